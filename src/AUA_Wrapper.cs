@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no members or behavior.
+/// </summary>
+public class AUA_Wrapper
+{
+}

@@ -1,0 +1,63 @@
+/// <summary>
+/// Bit flags over an enum, stored as an int. T must be an enum whose underlying type is int, or the
+/// unboxing casts throw at runtime.
+/// </summary>
+public class FlagsWrapper<T> where T : struct
+{
+	private int iFlags;
+
+	public FlagsWrapper(T flags)
+	{
+		iFlags = (int)(object)flags;
+	}
+
+	public FlagsWrapper(int flags)
+	{
+		iFlags = flags;
+	}
+
+	public FlagsWrapper()
+	{
+	}
+
+	public bool Has(T mask)
+	{
+		var num = (int)(object)mask;
+		// Has is true only when every bit of the mask is set. A zero mask always returns true.
+		return (iFlags & num) == num;
+	}
+
+	public void Set(T mask)
+	{
+		iFlags |= (int)(object)mask;
+	}
+
+	public void Set(T mask, bool value)
+	{
+		if (value)
+		{
+			Set(mask);
+		}
+		else
+		{
+			Reset(mask);
+		}
+	}
+
+	public void Reset(T mask)
+	{
+		var num = (int)(object)mask;
+		iFlags &= ~num;
+	}
+
+	public void Toggle(T mask)
+	{
+		var num = (int)(object)mask;
+		iFlags ^= num;
+	}
+
+	public T Get()
+	{
+		return (T)(object)iFlags;
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Named logger singleton used for global game messages.
+/// </summary>
+public class GlobalLogger : LoggerSingleton<GlobalLogger>
+{
+	public GlobalLogger()
+	{
+		LoggerSingleton<GlobalLogger>.SetLoggerName("GlobalLogger");
+	}
+}

@@ -1,0 +1,402 @@
+using Zenmetor.AssetBundles.IndexInfo;
+using Zenmetor.AssetBundles;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using System;
+using System.Collections.Generic;
+using DLC;
+
+namespace Services
+{
+    /// <summary>
+    /// Drives DLC start-up as a state machine advanced from Update: each state does its work in
+    /// StartState and calls CompleteState, and the next Update moves on. States that wait on a
+    /// callback stay put until it fires.
+    /// </summary>
+    public class DLCFlow : Service
+    {
+        public class Logger : LoggerSingleton<DLCFlow.Logger>
+        {
+            public Logger()
+            {
+                SetLoggerName("DLC.Flow");
+            }
+
+        }
+
+        private enum State
+        {
+            Error,
+            Idle,
+            Start,
+            CollectPacks,
+            CheckStatus,
+            CollectPacksForLoading,
+            CollectPacksFromInventory,
+            CollectPacksFromStore,
+            CollectPacksLocalization,
+            Load
+        }
+
+        /// <summary>
+        /// Defaults to Error, the first enum member, so Update does nothing until StartGame sets
+        /// Start.
+        /// </summary>
+        private DLCFlow.State _state;
+
+        /// <summary>
+        /// Reset on every SetState, so a state only advances after its own CompleteState call.
+        /// </summary>
+        private bool _stateCompleted;
+
+        private bool _processLocalizationOnly;
+
+        private DLC.DLC _dlc;
+
+        /// <summary>
+        /// Called once on reaching Idle, then cleared, so a later pass to Idle without a new
+        /// StartGame calls nothing.
+        /// </summary>
+        private Action _onIdleHandler;
+
+        public DLC.DLC dlc
+        {
+			get
+			{
+				return _dlc;
+			}
+        }
+
+        public DLCFlow()
+        {
+			_dlc = new DLC.DLC();
+            // Any DLC error moves the flow to Error, which has no transition out; only the retry
+            // dialog during loading or a new StartGame resumes it.
+            _dlc.OnError += new Action<global::Zenmetor.AssetBundles.IndexInfo.Error>(OnError);
+        }
+
+        public void StartGame(bool processLocalizationOnly, Action onGameStateSequenceCompleted)
+        {
+            _onIdleHandler = onGameStateSequenceCompleted;
+            _processLocalizationOnly = processLocalizationOnly;
+            SetState(DLCFlow.State.Start);
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            UpdateState();
+        }
+
+        /// <summary>
+        /// Advances at most one state per frame because every branch returns after SetState.
+        /// </summary>
+        private void UpdateState()
+        {
+            DLCFlow.State state = _state;
+            // Progress is logged every frame while in Load, before checking completion, so the
+            // last frame of loading is logged too.
+            if (state == DLCFlow.State.Load)
+            {
+                UpdateLoading();
+            }
+            if (_stateCompleted)
+            {
+                switch (_state)
+                {
+                    case DLCFlow.State.Start:
+                        {
+                            SetState(DLCFlow.State.CollectPacks);
+                            return;
+                        }
+                    case DLCFlow.State.CollectPacks:
+                        {
+                            SetState(DLCFlow.State.CheckStatus);
+                            return;
+                        }
+                    case DLCFlow.State.CheckStatus:
+                        {
+                            // Localization-only runs skip the inventory and store collection and
+                            // go straight to the language pack.
+                            if (_processLocalizationOnly)
+                            {
+                                this.SetState(DLCFlow.State.CollectPacksLocalization);
+                                return;
+                            }
+                            this.SetState(DLCFlow.State.CollectPacksForLoading);
+                            return;
+                        }
+                    case DLCFlow.State.CollectPacksForLoading:
+                        {
+                            SetState(DLCFlow.State.CollectPacksFromInventory);
+                            return;
+                        }
+                    case DLCFlow.State.CollectPacksFromInventory:
+                        {
+                            SetState(DLCFlow.State.CollectPacksFromStore);
+                            return;
+                        }
+                    case DLCFlow.State.CollectPacksFromStore:
+                        {
+                            SetState(DLCFlow.State.CollectPacksLocalization);
+                            return;
+                        }
+                    case DLCFlow.State.CollectPacksLocalization:
+                        {
+                            SetState(DLCFlow.State.Load);
+                            return;
+                        }
+                    case DLCFlow.State.Load:
+                        {
+                            SetState(DLCFlow.State.Idle);
+                            return;
+                        }
+                }
+            }
+        }
+
+        private void SetState(DLCFlow.State state)
+        {
+            this._state = state;
+            StartState();
+        }
+
+        /// <summary>
+        /// Clears the completed flag before running the state's work, so a state that completes
+        /// synchronously keeps its CompleteState.
+        /// </summary>
+        private void StartState()
+        {
+            LoggerSingleton<DLCFlow.Logger>.Info("state started -> {0}", new object[]
+			{
+				this._state
+			});
+            LoadingLogger.Info("DLCFlow.StartState" + _state);
+            this._stateCompleted = false;
+            switch (this._state)
+            {
+                case DLCFlow.State.Idle:
+                    this.OnIdle();
+                    break;
+                case DLCFlow.State.Start:
+                    this.Start();
+                    break;
+                case DLCFlow.State.CollectPacks:
+                    this.CollectPacks();
+                    break;
+                case DLCFlow.State.CheckStatus:
+                    this.CheckStatus();
+                    break;
+                case DLCFlow.State.CollectPacksForLoading:
+                    this.CollectPacksForLoading();
+                    break;
+                case DLCFlow.State.CollectPacksFromInventory:
+                    this.CollectPacksFromInventory();
+                    break;
+                case DLCFlow.State.CollectPacksFromStore:
+                    this.CollectPacksFromStore();
+                    break;
+                case DLCFlow.State.CollectPacksLocalization:
+                    this.CollectPacksLocalization();
+                    break;
+                case DLCFlow.State.Load:
+                    this.Load();
+                    break;
+            }
+        }
+
+        private void CompleteState()
+        {
+            this._stateCompleted = true;
+            LoggerSingleton<DLCFlow.Logger>.Info("state completed -> {0}", new object[]
+			{
+				this._state
+			});
+        }
+
+        private void Start()
+        {
+            CompleteState();
+        }
+
+        private void CollectPacks()
+        {
+            // The online or offline pack provider is chosen per run from Env.props.Online; both
+            // share the same size provider.
+            DLC.IAssetBundlePacksSizeProvider abTestingPacksSizeProvider = new DLC.ABTestingPacksSizeProvider();
+            DLC.IAssetBundlePacksProvider assetBundlePacksProvider = null;
+            if (Env.props.Online)
+            {
+                assetBundlePacksProvider = new DLC.ABTestingPacksProvider(abTestingPacksSizeProvider);
+            }
+            else
+            {
+                assetBundlePacksProvider = new DLC.ABTestingPacksProviderOffline(abTestingPacksSizeProvider);
+            }
+            _dlc.Init(assetBundlePacksProvider);
+            CompleteState();
+        }
+
+        /// <summary>
+        /// Waits for the asynchronous check; OnCheckStatusComplete completes the state.
+        /// </summary>
+        private void CheckStatus()
+        {
+			_dlc.Check(new Action(OnCheckStatusComplete));
+        }
+
+        private void CollectPacksForLoading()
+        {
+			_dlc.AddPacksToLoad();
+            CompleteState();
+        }
+
+        /// <summary>
+        /// Queues packs for equipped weapons that are missing or outdated. Weapons with a null or
+        /// empty pack_id need no pack and are skipped.
+        /// </summary>
+        private void CollectPacksFromInventory()
+        {
+            InventoryRef inventory = Env.play.rules.gameState.Inventory;
+            List<string> equippedWeaponIds = inventory.GetEquippedWeaponIds();
+            using (List<string>.Enumerator enumerator = equippedWeaponIds.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    string current = enumerator.Current;
+                    string pack_id = Env.play.reference.Get<PlayerWeaponRef>(current).pack_id;
+                    if (pack_id != null && pack_id.Length > 0)
+                    {
+                        DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
+                        // Other statuses are left alone, so a present, current pack is not
+                        // downloaded again.
+                        if (packStatus == DLC.AssetBundlePack.Status.NotPresent || packStatus == DLC.AssetBundlePack.Status.Outdated)
+                        {
+                            LoggerSingleton<DLCFlow.Logger>.Info("weapon \"{0}\" in inventory, but it's pack \"{1}\" is not present -> will be loaded", new object[]
+							{
+								current,
+								pack_id
+							});
+							_dlc.AddPackToLoad(pack_id);
+                        }
+                    }
+                }
+            }
+            CompleteState();
+        }
+
+        /// <summary>
+        /// Same rule as inventory, applied to every store item in the reference data, equipped or
+        /// not.
+        /// </summary>
+        private void CollectPacksFromStore()
+        {
+            List<StoreItemRef> all = Env.play.reference.GetAll<StoreItemRef>();
+            foreach (StoreItemRef current in all)
+            {
+                string pack_id = current.Get_pack_id();
+                if (pack_id != null && pack_id.Length > 0)
+                {
+                    DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
+                    if (packStatus == DLC.AssetBundlePack.Status.NotPresent || packStatus == DLC.AssetBundlePack.Status.Outdated)
+                    {
+                        LoggerSingleton<DLCFlow.Logger>.Info("Store item \"{0}\" uses pack \"{1}\" -> will be loaded", new object[]
+						{
+							current.id,
+							pack_id
+						});
+						_dlc.AddPackToLoad(pack_id);
+                    }
+                }
+            }
+            CompleteState();
+        }
+
+        /// <summary>
+        /// Exactly one localization pack is queued: the one holding the current locale, else the
+        /// one holding "en".
+        /// </summary>
+        private void CollectPacksLocalization()
+        {
+            List<PackRef> all = Env.play.reference.GetAll<PackRef>();
+            List<PackRef> localizationPacks = all.FindAll((PackRef pack) => pack.IsLocalization());
+            string locale = Zenmetor.Localization.Strings.Locale;
+            PackRef pack2 = localizationPacks.Find((PackRef pack) => pack.ContainsLocale(locale));
+            if (pack2 == null)
+            {
+                LoggerSingleton<DLCFlow.Logger>.Warn("Locale \"{0}\" was not found, using default \"{1}\"", new object[]
+				{
+					locale,
+					"en"
+				});
+                pack2 = localizationPacks.Find((PackRef pack) => pack.ContainsLocale("en"));
+            }
+			// If no localization pack contains the locale or "en", pack2 is null here and this
+			// line throws.
+			_dlc.AddPackToLoad(pack2.id);
+            CompleteState();
+        }
+
+        private void Load()
+        {
+			_dlc.Load(new Action(OnLoadComplete));
+        }
+
+        /// <summary>
+        /// Logging only; called each frame while in Load.
+        /// </summary>
+        private void UpdateLoading()
+        {
+            LoggerSingleton<DLCFlow.Logger>.Info("load pack " + _dlc.packIDOnLoad + " progress = " + _dlc.GetLoadingProgress(_dlc.packIDOnLoad), new object[]{});
+        }
+
+        private void OnError(Error error)
+        {
+            LoggerSingleton<DLCFlow.Logger>.Info("error {0} in state {1}", new object[]
+			{
+				error,
+				_state
+			});
+            DLCFlow.State state = _state;
+            // Only a loading failure offers the player a retry; errors in other states just stop
+            // in Error.
+            if (state == DLCFlow.State.Load)
+            {
+                OnLoadingError();
+            }
+            // Runs after OnLoadingError, so the flow sits in Error until the player presses RETRY.
+            SetState(DLCFlow.State.Error);
+        }
+
+        private void OnLoadingError()
+        {
+            LoadingScreen.HideImmediately();
+            StandardDialog.CreateWithButton("DLC status", "Error during bundles loading", delegate ()
+            {
+                // Retry restarts from CheckStatus rather than Load, so pack status is checked
+                // again and collection runs again before loading.
+                SetState(DLCFlow.State.CheckStatus);
+                LoadingScreen.ShowBootLoading();
+            }, "RETRY");
+        }
+
+        private void OnCheckStatusComplete()
+        {
+            CompleteState();
+        }
+
+        private void OnLoadComplete()
+        {
+            CompleteState();
+        }
+
+        private void OnIdle()
+        {
+            if (_onIdleHandler != null)
+            {
+                _onIdleHandler();
+                _onIdleHandler = null;
+            }
+        }
+    }
+}

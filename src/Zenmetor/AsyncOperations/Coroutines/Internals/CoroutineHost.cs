@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Zenmetor.AsyncOperations.Coroutines.Internals 
+{
+	internal class CoroutineHost : MonoBehaviour 
+	{
+	}
+}

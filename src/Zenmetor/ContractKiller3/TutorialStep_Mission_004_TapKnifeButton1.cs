@@ -1,0 +1,19 @@
+namespace Zenmetor.ContractKiller3
+{
+    public class TutorialStep_Mission_004_TapKnifeButton1 : TutorialStep_TapKnifeButton
+    {
+        public TutorialStep_Mission_004_TapKnifeButton1()
+            :base()
+        {
+        }
+        
+        /// <summary>
+        /// Records the first knife selection before the base cleanup.
+        /// </summary>
+        protected override void OnFinish()
+        {
+            Env.kontagent.tutorial.Process(TutorialAnalytics.Step.T4_KNIFE_SELECTED1);
+            base.OnFinish();
+        }
+    }
+}

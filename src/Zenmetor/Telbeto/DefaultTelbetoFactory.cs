@@ -1,0 +1,19 @@
+using zenmetor.Telbeto;
+
+namespace zenmetor.Telbeto
+{
+	public class DefaultTelbetoFactory : TelbetoFactory
+	{
+		public DefaultTelbetoFactory ()
+		{
+		}
+
+		public Telbeto Telbeto
+		{
+			get
+			{
+				return TelbetoImpl.Instance;
+			}
+		}
+	}
+} //ns
