@@ -4,13 +4,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.Plugins.AAds;
+using VideoAds = Zenmetor.Plugins.AAds.VideoAds;
 
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 
 using zenmetor.Telbeto;
-using AStats;
+using static AStats;
 using Services;
 
 public class AAds_Wrapper

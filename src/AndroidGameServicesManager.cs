@@ -1,4 +1,4 @@
-using AJavaTools;//New JavaTools for Android
+using static AJavaTools;//New JavaTools for Android
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -334,7 +334,7 @@ public class AndroidGameServicesManager
 		int level = -1;
 		int levelProgress = 0;
 		
-		if (Env.flags.Has(EnvFlags.GameServicesStarted))
+		if (Env.flags.Has(EnvFlags.PlayStateLoaded))
 		{
 			level = Env.play.rules.GetPlayerLevel();
 			levelProgress = (int)(Env.play.GetLevelProgress() * 100);

@@ -1,4 +1,4 @@
-using Zenmetor.AssetBundles.IndexInfo;
+using static Zenmetor.AssetBundles.IndexInfo;
 using Zenmetor.AssetBundles;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;

@@ -11,7 +11,7 @@ namespace Services
 	/// Counts down to the next energy refill, and asks the rules to apply it once the refill time
 	/// has passed.
 	/// </summary>
-	public class Energy : Service, Message.ISubscriber, MessageEnergyChanged.ISubscriber
+	public class Energy : Service, Zenmetor.Message.ISubscriber, MessageEnergyChanged.ISubscriber
 	{
 		public int SecondsBeforeRestoring
 		{

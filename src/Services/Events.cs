@@ -12,7 +12,7 @@ namespace Services
 	/// <summary>
 	/// Handles PvP event results that arrive by mail, and the once-per-event VIP announcement.
 	/// </summary>
-	public class Events : Service, Message.ISubscriber , MessageMailReceived.ISubscriber
+	public class Events : Service, Zenmetor.Message.ISubscriber , MessageMailReceived.ISubscriber
 	{
 		private const string LAST_VIP_EVENT_NAME = "last_vip_event_announced";
 		

@@ -4,12 +4,11 @@ using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.Plugins.ACustomerSupport;
 using System.Text;
 
-using Zenmetor.ContractKiller3.Game.Server.Internal;
 using Zenmetor.ContractKiller3.Model;
 using System;
 using Zenmetor.Localization;
 using System.Linq;
-using AJavaTools;
+using static AJavaTools;
 
 namespace Services
 {
@@ -529,7 +528,7 @@ namespace Services
         /// </summary>
         /// <param name="onMailReceived">On success callback.</param>
         /// <param name="onMailRecieveFailed">On fail callback.</param>
-        public void GetMail(Action<List<zenmetor.Telbeto.MailMessage>> onMailReceived, Action onMailRecieveFailed, bool unreadMessagesOnly)
+        public void GetMail(Action<List<zenmetor.Telbeto.MailMessage>> onMailReceived, Action onMailRecieveFailed, bool unreadMessagesOnly = false)
         {
             if (!IsReadyToGetMail())
             {
@@ -543,7 +542,7 @@ namespace Services
         {
             MarkMailAsReadCGS(new List<string>() { id }, OnComplete);
         }
-        public void MarkMailAsReadCGS(List<string> ids, Action OnComplete)
+        public void MarkMailAsReadCGS(List<string> ids, Action OnComplete = null)
         {
             if (ids == null || ids.Count == 0)
             {
@@ -571,7 +570,7 @@ namespace Services
             });
         }
 
-        public void MarkAsReadTelbeTo(string id, Action onComplete)
+        public void MarkAsReadTelbeTo(string id, Action onComplete = null)
         {
             _markedAsReadMailsInQueue++;
             MarkMailAsRead(id, () =>
@@ -586,7 +585,7 @@ namespace Services
             });
         }
 
-        public void DeleteMailTelbeTo(string id, Action onComplete)
+        public void DeleteMailTelbeTo(string id, Action onComplete = null)
         {
             new ActionSequence(
                     new ActionTrigger(() => Env.telbeto.IsConnectionEstablished()),
@@ -690,7 +689,7 @@ namespace Services
                         onFail.InvokeEvent();
                     }
                 },
-                Env.netflow.GetOperationTimeout(Zenmetor.ContractKiller3.Services.OperationCode.TelbeToMail));
+                Env.netflow.GetOperationTimeout(OperationCode.TelbeToMail));
         }
 
         protected virtual void GetTelbeToMail(Action<zenmetor.Telbeto.GetMailResponse> onSucceed, Action onFail, bool unreadMessagesOnly)
@@ -708,7 +707,7 @@ namespace Services
                         onFail.InvokeEvent();
                     }
                 },
-                Env.netflow.GetOperationTimeout(Zenmetor.ContractKiller3.Services.OperationCode.TelbeToMail));
+                Env.netflow.GetOperationTimeout(OperationCode.TelbeToMail));
         }
         
         protected virtual void SubscribeToMailMessages()

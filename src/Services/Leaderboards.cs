@@ -24,7 +24,7 @@ namespace Services
 			_syncingInProcess = false;
 		}
 
-		public void SyncIfNeeded( Action onComplete, bool forced )
+		public void SyncIfNeeded( Action onComplete, bool forced = false )
 		{
 			var lastSyncTime = Env.play.rules.gameState.PlayerData.LastLeaderboardSync;
 

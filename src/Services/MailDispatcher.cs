@@ -11,7 +11,7 @@ namespace Services
 	/// Fetches the player's mail whenever the unread count changes or a push notification arrives,
 	/// then raises MailReceived.
 	/// </summary>
-	public class MailDispatcher : Service, Message.ISubscriber, MessageUnreadMailCountChanged.ISubscriber
+	public class MailDispatcher : Service, Zenmetor.Message.ISubscriber, MessageUnreadMailCountChanged.ISubscriber
 	{
 		public event EventHandler<MailReceivedEventArgs> MailReceived;
 		public System.Action MailRecieveFailed;

@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Network.UI;
-using Zenmetor.ContractKiller3.Title;
-using Zenmetor.Diagnostics;
 using Zenmetor.Localization;
-using Zenmetor.Plugins.ADrive;
-using Zenmetor.Plugins.ANM;
 using UnityEngine;
 
 namespace Services

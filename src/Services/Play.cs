@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using AJavaTools;
+using static AJavaTools;
 using DLC;
-using ZenmetorWatch;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Commands;
-using Zenmetor.ContractKiller3.Game.Client;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Kontagent;
-using Zenmetor.ContractKiller3.GameplayController;
-using LZ4Sharp;
 using PlayHaven;
 using zenmetor.Telbeto;
 using Zenmetor.JSON;
@@ -171,7 +165,7 @@ namespace Services
 
             DialogWait.ShowModal();
 
-            ObjectiveResult objectiveResult = ObjectiveController.Objective.Result;
+            ObjectiveResult objectiveResult = GameplayController.ObjectiveController.Objective.Result;
             PlayerPrefs.SetInt("LastMissionObjectiveResult", (int)objectiveResult);
 
             bool forfeit = objectiveResult == ObjectiveResult.Forfeit;
@@ -278,7 +272,7 @@ namespace Services
         {
             DialogWait.ShowModal ();
 
-            bool forfeit = ObjectiveController.Objective.Result == ObjectiveResult.Forfeit;
+            bool forfeit = GameplayController.ObjectiveController.Objective.Result == ObjectiveResult.Forfeit;
             CVAOfferRef offer = rules.GetCVAPVPOffer( missionResult.win );
             bool isOfferVideoAvailable = !forfeit && offer != null && Env.videoAds != null ? Env.videoAds.IsAdColonyVideoAvailableByZone( Env.ids.FindEndPointZoneId( offer.adColonyZoneIds ) ) : false;
 
@@ -973,7 +967,7 @@ namespace Services
             }
         }
 
-        public void ShowInsufficiencyOf(CountableItem.Type currency, bool findingOpponent)
+        public void ShowInsufficiencyOf(CountableItem.Type currency, bool findingOpponent = false)
         {
             if (currency == CountableItem.Type.tc)
             {
@@ -1594,7 +1588,7 @@ namespace Services
 
         public string GetLeaderboardName()
         {
-            string[] leaderboards = rules.gameState.PlayerData.ActiveLeaderboards;
+            List<string> leaderboards = rules.gameState.PlayerData.ActiveLeaderboards;
             foreach (var leaderboard in leaderboards)
             {
                 // A leaderboard is matched by the part of its name before the first underscore.
@@ -2059,7 +2053,7 @@ namespace Services
 
         private void ProcessFinishDuel(bool isOfferVideoAvailable, float armorSufferedDamage, RewardData reward, string mailId, Action<RewardData,bool,DateTime> finishingDelegate)
         {
-            rules.SetBragData(mailId, rules.gameState.ActiveDuelData.opponentId);
+            rules.SetBragData(rules.gameState.ActiveDuelData.opponentId, mailId);
 
             Env.flags.Reset( EnvFlags.GameplayRunning );
 

@@ -10,7 +10,7 @@ using Zenmetor.ContractKiller3.Model;
 
 namespace Services
 {
-	public class VideoAds : Service, Message.ISubscriber, MessageMailReceived.ISubscriber
+	public class VideoAds : Service, Zenmetor.Message.ISubscriber, MessageMailReceived.ISubscriber
 	{
 		private float _volumeMusic = 0;
 		private float _volumeSounds = 0;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenmetor.Localization;
-using Zenmetor.TimeExtensions;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.JSON;
 

@@ -27,7 +27,7 @@ namespace Zenmetor.ContractKiller3
 
 		public StoreItemRef Item { get; private set; }
 
-		virtual public void Init(StoreItemRef itemRef, int level)
+		virtual public void Init(StoreItemRef itemRef, int level = -1)
 		{
 			Item = itemRef;
 			_level = level;

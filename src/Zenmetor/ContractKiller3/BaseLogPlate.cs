@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.TimeExtensions;
 using Zenmetor.Localization;
 using System;
 

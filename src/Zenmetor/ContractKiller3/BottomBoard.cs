@@ -5,7 +5,7 @@ using System.Linq;
 using zenmetor.Telbeto;
 using NGUIControlsLibrary;
 using UnityEngine;
-using Assert = Zenmetor.ContractKiller3.Assertion;
+using Assert = Assertion;
 
 #endregion
 

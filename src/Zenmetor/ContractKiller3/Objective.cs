@@ -66,6 +66,7 @@ namespace Zenmetor.ContractKiller3
         {
             if (inputType == MessageInput.Type.Exit && pressed)
             {
+                SetFinalSequence(PlayerFailSequence.Create(false));
                 SetObjectiveResult(ObjectiveResult.Forfeit);
             }
         }

@@ -28,7 +28,7 @@ namespace Zenmetor.ContractKiller3
 
         private Action _onClaimTapped;
 
-        public static PVPEventRewardDialog CreateForRank(PVPEventRewardRef rewardRef, long rank, Action onClaimTapped)
+        public static PVPEventRewardDialog CreateForRank(PVPEventRewardRef rewardRef, long rank, Action onClaimTapped = null)
         {
             var menu = CreateCommon(onClaimTapped);
             menu.RewardForRank.gameObject.SetActive(true);
@@ -40,7 +40,7 @@ namespace Zenmetor.ContractKiller3
             return menu;
         }
 
-        public static PVPEventRewardDialog CreateForScore(PVPEventRewardRef rewardRef, Action onClaimTapped)
+        public static PVPEventRewardDialog CreateForScore(PVPEventRewardRef rewardRef, Action onClaimTapped = null)
         {
             var menu = CreateCommon(onClaimTapped);
             menu.RewardForScore.SetActive(true);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Message;
+using ISubscriber = Zenmetor.Message.ISubscriber;
 
 namespace Zenmetor.ContractKiller3
 {

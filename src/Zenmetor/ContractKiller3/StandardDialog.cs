@@ -45,7 +45,7 @@ namespace Zenmetor.ContractKiller3
             return menu;
         }
 
-        public static StandardDialog CreateOK(string title, string message, Action onOk)
+        public static StandardDialog CreateOK(string title, string message, Action onOk = null)
         {
             var menu = Create(title, message);
             menu.OnOk = onOk;

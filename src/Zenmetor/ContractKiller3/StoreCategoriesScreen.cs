@@ -1,10 +1,7 @@
 using System.Linq;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.UI;
-using Zenmetor.ContractKiller3.Utils;
 using Zenmetor.Localization;
-using Zenmetor.PlayHaven.Wrappers;
 using Zenmetor.UIAnimation;
 using UnityEngine;
 

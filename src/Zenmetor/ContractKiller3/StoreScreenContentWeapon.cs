@@ -170,7 +170,7 @@ namespace Zenmetor.ContractKiller3
 		void UpdateButtons()
 		{
 			var id = _storeItem.Get_item_id();
-			InventoryData inventory = Env.play.rules.gameState.Inventory;
+			InventoryRef inventory = Env.play.rules.gameState.Inventory;
 			bool exists = inventory.HasItem(id);
 			// An equipped flag without ownership is ignored.
 			bool isEquipped = inventory.IsItemEquipped(id) && exists;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using AJavaTools;
+using static AJavaTools;
 using Services;
 
 

@@ -1,0 +1,70 @@
+using System;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// Home screen: the supply gathered for collection and the Play button that leads to the
+	/// campaign.
+	/// </summary>
+	public class LandingScreen : BaseScreen, Message.ISubscriber, MessageSupplyChanged.ISubscriber
+	{
+		public LabelLocalization SupplyLabel;
+		public GameObject SupplyFull;
+
+		private Action _oneTimeCollectAction;
+
+		public override string TopPanelTitle { get { return "LID_LANDING_SCREEN_TITLE"; } }
+		public override BottomBoard.Category BottomBoardCategory { get { return BottomBoard.Category.Home; } }
+
+		public override Action Play
+		{
+			get { return () => ScreensManager.Instance.SwitchTo<PVECampaignScreen>(null, true, true); }
+		}
+
+		/// <summary>
+		/// The next tap on Collect runs action too, once.
+		/// </summary>
+		public void SetOneTimeCollectAction(Action action)
+		{
+			_oneTimeCollectAction = action;
+		}
+
+		/// <summary>
+		/// Called from the Collect button.
+		/// </summary>
+		public void OnCollectTapped()
+		{
+			if (Env.play.collectingSupplyInProcess)
+			{
+				return;
+			}
+			var action = _oneTimeCollectAction;
+			_oneTimeCollectAction = null;
+			LangUtils.InvokeEvent(action);
+			Env.play.CollectSupply(count => RefreshSupply());
+		}
+
+		public void OnSupplyChanged()
+		{
+			RefreshSupply();
+		}
+
+		protected override void OnActivate()
+		{
+			GameMessenger.Get<MessageSupplyChanged>().Subscribe(this);
+			RefreshSupply();
+		}
+
+		protected override void OnDeactivate()
+		{
+			GameMessenger.UnsubscribeFromAll(this);
+		}
+
+		private void RefreshSupply()
+		{
+			SupplyLabel.nonLocalizedText = Mathf.FloorToInt(Env.supplyCollector.supplyPercent * 100f) + "%";
+			SupplyFull.SetActive(Env.supplyCollector.full);
+		}
+	}
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// A player's firearm: it shoots when fire is pressed and, while fire is held, every
+	/// FireInterval seconds, at the actor the camera aims at, hitting it for Damage.
+	/// </summary>
+	public class PlayerWeapon : MonoBehaviour, IWeapon
+	{
+		public WeaponType type;
+		public float Damage = 25f;
+		public float FireInterval = 0.3f;
+		public float Range = 100f;
+		public bool zoomMode;
+		public GameObject Model;
+		public GameObject HudScope;
+		public Transform bulletDummyTransform;
+		public GameObject bulletCameraProjectileEffect;
+		public GameObject bulletCameraTrailEffect;
+
+		bool _firing;
+		float _nextShot;
+
+		public DamageDescription GetDamage()
+		{
+			return new DamageDescription(Damage);
+		}
+
+		public void StartFiring()
+		{
+			_firing = true;
+			Update();
+		}
+
+		public void StopFiring()
+		{
+			_firing = false;
+		}
+
+		void Update()
+		{
+			if (_firing && Time.time >= _nextShot && GameplayController.isGameplayActive)
+			{
+				_nextShot = Time.time + FireInterval;
+				Fire();
+			}
+		}
+
+		void Fire()
+		{
+			var cameraController = GameplayController.PlayerController.PlayerCameraController;
+			var target = cameraController.GetAimedActor();
+			ReplayMuzzleEffect(cameraController.Camera.transform.position, cameraController.Camera.transform.forward);
+			if (target != null)
+			{
+				target.destructible.Hit(this);
+			}
+		}
+
+		/// <summary>
+		/// Shows the muzzle flash, if the weapon has one, at the muzzle facing the shot.
+		/// </summary>
+		public void ReplayMuzzleEffect(Vector3 position, Vector3 direction)
+		{
+			var muzzle = transform.Find("Muzzle");
+			if (muzzle != null)
+			{
+				muzzle.position = position;
+				muzzle.rotation = Quaternion.LookRotation(direction);
+				muzzle.gameObject.SetActive(true);
+			}
+		}
+	}
+}

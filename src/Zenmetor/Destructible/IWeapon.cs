@@ -1,0 +1,10 @@
+namespace Zenmetor.Destructible
+{
+	/// <summary>
+	/// Whatever deals damage: a player weapon, an enemy, an explosion.
+	/// </summary>
+	public interface IWeapon
+	{
+		DamageDescription GetDamage();
+	}
+}

@@ -1,0 +1,11 @@
+namespace Zenmetor.SoundManager
+{
+	/// <summary>
+	/// Groups of sounds that can be paused together.
+	/// </summary>
+	public enum AudioType
+	{
+		NonDialogue,
+		Music
+	}
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using DLC;
+using Services;
+using UnityEngine;
+using Zenmetor;
+using Zenmetor.ContractKiller3;
+using Zenmetor.Destructible;
+using Xunit;
+
+namespace Tests.Gameplay
+{
+	[Collection("Engine")]
+	public class GameplayTests
+	{
+		public GameplayTests()
+		{
+			Runner.Reset();
+			Runner.DataPath = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N"));
+			Env.kontagent = new Kontagent();
+		}
+
+		class Rifle : IWeapon
+		{
+			public DamageDescription GetDamage()
+			{
+				return new DamageDescription(30f);
+			}
+		}
+
+		class Listener : Message.ISubscriber, MessageUnitReadyToDie.ISubscriber, MessageUnitDied.ISubscriber
+		{
+			public readonly List<string> Log = new List<string>();
+
+			public void OnUnitReadyToDie(Unit unit, IWeapon weapon, DamageDescription damage, Hitable hitable)
+			{
+				Log.Add("ready to die");
+			}
+
+			public void OnUnitDied(Unit unit, IWeapon weapon, Hitable hitable)
+			{
+				Log.Add("died");
+			}
+		}
+
+		[Fact]
+		public void UnitHitToZeroHpDiesThroughTheObjective()
+		{
+			var objective = new GameObject("Objective").AddComponent<ObjectiveKillAll>();
+			var guard = (UnityEngine.Object.Instantiate(Resources.Load("Units/Prefabs/Guard")) as GameObject).GetComponent<Unit>();
+			var listener = new Listener();
+			GameMessenger.Get<MessageUnitReadyToDie>().Subscribe(listener);
+			GameMessenger.Get<MessageUnitDied>().Subscribe(listener);
+			try
+			{
+				Runner.Step();
+				var rifle = new Rifle();
+				guard.destructible.Hit(rifle);
+				Assert.True(guard.IsAlive);
+				Assert.Empty(listener.Log);
+				guard.destructible.Hit(rifle);
+				Assert.False(guard.IsAlive);
+				Assert.Equal(new[] { "ready to die" }, listener.Log);
+
+				Runner.Step();
+				Runner.Step();
+				Assert.Equal(new[] { "ready to die", "died" }, listener.Log);
+				Assert.Equal(1, objective.EnemiesKilled);
+				Assert.True(guard == null);
+			}
+			finally
+			{
+				GameMessenger.UnsubscribeFromAll(listener);
+			}
+		}
+
+		[Fact]
+		public void TutorialStepCompletesAndTheNextStarts()
+		{
+			new GameObject("TutorialHUD").AddComponent<TutorialHUD>().Activate();
+			var fire = new GameObject("Fire").AddComponent<TutorialElement>();
+			fire.Type = TutorialElements.ItemType.Fire;
+			TutorialStep plant = new TutorialStep_Mission_004_PlantBomb();
+			TutorialStep finish = new TutorialStep_Mission_004_Finish();
+
+			plant.Prepare();
+			plant.Start();
+			Assert.False(plant.IsCompleted());
+			GameMessenger.Get<MessageBombPlanted>().Send();
+			Assert.True(plant.IsCompleted());
+			plant.Finish();
+
+			finish.Prepare();
+			finish.Start();
+			Assert.True(fire.Visible);
+			GameMessenger.Get<MessageGame>().Send(MessageGame.Type.GameplayFinished);
+			Assert.False(finish.IsCompleted());
+			GameMessenger.Get<MessageGame>().Send(MessageGame.Type.LevelFinished);
+			Assert.True(finish.IsCompleted());
+			finish.Finish();
+		}
+
+		[Fact]
+		public void DlcStartUpFindsTheLocalizationPackInStreamingAssets()
+		{
+			Env.props = new GameProperties();
+			Env.play = new Play();
+			Env.play.AssignReference(Resources.Load<TextAsset>("Reference").bytes);
+			var flow = new DLCFlow();
+			bool done = false;
+			flow.StartGame(true, () => done = true);
+			for (int i = 0; i < 60 && !done; i++)
+			{
+				Runner.Step();
+				flow.Update();
+			}
+
+			Assert.True(done);
+			Assert.Equal(AssetBundlePack.Status.UpToDate, flow.dlc.GetPackStatus("pack_localization_en"));
+			Assert.Equal(AssetBundlePack.Status.NotPresent, flow.dlc.GetPackStatus("weapons_pack"));
+		}
+	}
+}

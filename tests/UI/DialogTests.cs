@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.Localization;
+
+namespace Tests.UI
+{
+	[Collection("Engine")]
+	public class DialogTests
+	{
+		public DialogTests()
+		{
+			Runner.Reset();
+			Runner.DataPath = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
+		}
+
+		private static void Tap(Component dialog, string path)
+		{
+			dialog.transform.Find(path).gameObject.SendMessage("OnClick");
+			Runner.Step();
+		}
+
+		[Fact]
+		public void StandardDialogOkRunsItsActionAndCloses()
+		{
+			int oks = 0;
+			var dialog = StandardDialog.CreateOK("TITLE", "TEXT", () => oks++);
+
+			Assert.Same(dialog, ModalDialog.Top);
+			Assert.True(dialog.OkGroup.activeSelf);
+			Assert.False(dialog.YesNoGroup.activeSelf);
+			Assert.Equal(Strings.GetString("LID_OK"), dialog.OkGroup.GetComponentInChildren<LabelLocalization>().nonLocalizedText);
+
+			Tap(dialog, "OkGroup/ButtonOk");
+
+			Assert.Equal(1, oks);
+			Assert.True(dialog == null);
+			Assert.Null(ModalDialog.Top);
+		}
+
+		[Fact]
+		public void NetworkErrorButtonRunsTheWatchdogActionOnce()
+		{
+			int actions = 0;
+			var watchdog = new NetworkWatchdog();
+			watchdog.ErrorDispatch(new NetworkErrorDesc { caption = "C", message = "M", dialogType = ErrorDialogType.Restart }, () => actions++);
+			var dialog = ModalDialog.Top as NetworkErrorDialog;
+
+			Assert.Equal(Strings.GetString("LID_RESTART"), dialog.ButtonLabel.nonLocalizedText);
+
+			Tap(dialog, "Button");
+
+			Assert.Equal(1, actions);
+			Assert.Null(ModalDialog.Top);
+		}
+	}
+}
