@@ -59,13 +59,25 @@ namespace Services
 			Log("PROG", "MISSION_STARTED", "PVP", LastMission(), opponentVP);
 		}
 
+		/// <summary>
+		/// A PvP end reports the opponent's rating and the victory points won (from the duel reward
+		/// when there is one); any other mission the rooms cleared and the health left.
+		/// </summary>
 		public void PROG__MISSION_ENDED(bool win, bool pvp)
 		{
 			int rooms, health;
 			Calculator.TakeMissionProgress(out rooms, out health);
 			string outcome = (win ? "WIN" : "LOSE") + (pvp ? "_PVP" : string.Empty);
-			int? value = pvp ? Calculator.GetPlayerPVP_VPReward() : health;
-			Log("PROG", "MISSION_ENDED", outcome, LastMission() + ":" + rooms, value);
+			if (pvp)
+			{
+				RewardData reward = Calculator.GetPlayerPVPReward();
+				int vp = reward != null ? reward.VictoryPoints : Calculator.GetPlayerPVP_VPReward();
+				Log("PROG", "MISSION_ENDED", outcome, LastMission() + ":" + Calculator.GetOpponentRating(), vp);
+			}
+			else
+			{
+				Log("PROG", "MISSION_ENDED", outcome, LastMission() + ":" + rooms, health);
+			}
 		}
 
 		public void PROG__LEVEL_UP(int level)

@@ -1,5 +1,5 @@
 // Stands in for the native plugins' callbacks into the game: answers the Android bridges give
-// on a later frame are queued here and run by a hidden object's Update.
+// on a later frame are queued here and run by a hidden object's Update; one that throws is logged, as the engine does for messages.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,7 +31,14 @@ namespace Zenmetor.Plugins
 			pending.Clear();
 			foreach (var action in due)
 			{
-				action();
+				try
+				{
+					action();
+				}
+				catch (Exception e)
+				{
+					Runner.Error(e);
+				}
 			}
 		}
 	}

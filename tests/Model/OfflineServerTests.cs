@@ -106,5 +106,26 @@ namespace Tests.Model
 			Assert.Equal(sc + 500, saved.Inventory.SoftCurrency);
 			Assert.Empty(saved.PlayerData.PendingVIPEventRewards);
 		}
+
+		[Fact]
+		public void DuelWithARandomBotPaysTheFindPriceAndTheDuelReward()
+		{
+			ModelFixture.Answer<Cmd_setTutorialStep.Response>(cb => _cgs.SendCmd_setTutorialStep(new Cmd_setTutorialStep.Request.Parameters { step = TutorialData.Step.Completed }, cb));
+			Cmd_findOpponent.Response found = null;
+			// Level 1 find prices are 0, then 10 SC: each find in a row costs more.
+			for (int i = 0; i < 2; i++)
+			{
+				found = ModelFixture.Answer<Cmd_findOpponent.Response>(cb => _cgs.SendCmd_findOpponent(new Cmd_findOpponent.Request.Parameters { opponentID = "" }, cb));
+			}
+			ModelFixture.Answer<Cmd_startDuel.Response>(cb => _cgs.SendCmd_startDuel(new Cmd_startDuel.Request.Parameters { opponentID = found.duelData.opponentId }, cb));
+			var finished = ModelFixture.Answer<Cmd_finishDuel.Response>(cb => _cgs.SendCmd_finishDuel(new Cmd_finishDuel.Request.Parameters { result = new MissionResult { win = true } }, cb));
+
+			GameState saved = ModelFixture.Saved();
+			Assert.Equal(_start.Inventory.SoftCurrency - 10, saved.Inventory.SoftCurrency);
+			Assert.Equal(_start.PlayerData.EnergyBars - 1, saved.PlayerData.EnergyBars);
+			Assert.Equal(_start.Inventory.ThirdCurrency + found.duelData.resultSelf.tcVaultRewardWin, saved.Inventory.ThirdCurrency);
+			Assert.Equal(finished.reward.ThirdCurrencyVault, found.duelData.resultSelf.tcVaultRewardWin);
+			Assert.Null(saved.ActiveDuelData);
+		}
 	}
 }

@@ -9,15 +9,21 @@ using Zenmetor.ContractKiller3.Game.Server;
 namespace Tests.Services
 {
 	[Collection("Engine")]
-	public class ServicesTests : MessageWatchdogItemExpired.ISubscriber
+	public class ServicesTests : MessageWatchdogItemExpired.ISubscriber, IDisposable
 	{
 		private readonly List<string> _expired = new List<string>();
+		private readonly RealTime _realTime = Env.realTime;
 
 		public ServicesTests()
 		{
 			Runner.Reset();
 			Env.realTime = new RealTime();
 			Env.realTime.StartUp();
+		}
+
+		public void Dispose()
+		{
+			Env.realTime = _realTime;
 		}
 
 		public void OnWatchdogItemExpired(string itemId)
@@ -45,6 +51,24 @@ namespace Tests.Services
 			}
 		}
 
+		/// <summary>An operation that fails the first time it runs.</summary>
+		private class FlakyOperation : NetworkOperation
+		{
+			public int runs;
+
+			protected override void Execute()
+			{
+				if (++runs == 1)
+				{
+					Fail("no answer");
+				}
+				else
+				{
+					Succeed();
+				}
+			}
+		}
+
 		private void Frame(Netflow netflow)
 		{
 			Runner.Step();
@@ -52,28 +76,32 @@ namespace Tests.Services
 			netflow.Update();
 		}
 
+		/// <summary>A service no other code starts.</summary>
+		public class ProbeService : Service
+		{
+		}
+
 		[Fact]
 		public void SecondStartOfAServiceIsRefused()
 		{
-			HelpShift first = Env.StartupService<HelpShift>();
+			ProbeService first = Env.StartupService<ProbeService>();
 			try
 			{
 				Assert.Equal(Service.SrvState.Running, first.srvState);
-				Assert.Throws<Exception>(() => Env.StartupService<HelpShift>());
+				Assert.Throws<Exception>(() => Env.StartupService<ProbeService>());
 			}
 			finally
 			{
 				Env.ShutdownService(first);
 			}
-			Env.ShutdownService(Env.StartupService<HelpShift>());
+			Assert.Equal(Service.SrvState.Stoped, first.srvState);
+			Env.ShutdownService(Env.StartupService<ProbeService>());
 		}
 
 		[Fact]
 		public void NetflowRunsQueuedOperationsInOrderAndCallsBack()
 		{
 			Tests.Model.ModelFixture.StartUp();
-			Env.realTime = new RealTime();
-			Env.realTime.StartUp();
 			Env.play.AssignReference((Zenmetor.ContractKiller3.Model.Reference)null);
 			List<string> log = new List<string>();
 			Netflow netflow = new Netflow();
@@ -92,6 +120,24 @@ namespace Tests.Services
 
 			netflow.FlushOperationsQueue(() => log.Add("empty queue flushed at once"));
 			Assert.Equal("empty queue flushed at once", log[log.Count - 1]);
+		}
+
+		[Fact]
+		public void FailedOperationHoldsTheQueueUntilRetried()
+		{
+			Env.networkWatchdog = new NetworkWatchdog();
+			Netflow netflow = new Netflow();
+			List<string> log = new List<string>();
+			FlakyOperation flaky = new FlakyOperation { OnSucceed = () => log.Add("flaky done") };
+
+			netflow.ExecuteOperation(flaky);
+			netflow.FlushOperationsQueue(() => log.Add("flushed"));
+			Assert.Empty(log);
+
+			netflow.Retry();
+			Assert.Equal(2, flaky.runs);
+			Assert.Equal(new[] { "flaky done", "flushed" }, log);
+			Env.networkWatchdog.ClearDialogs();
 		}
 
 		[Fact]
@@ -116,6 +162,7 @@ namespace Tests.Services
 			Env.cgs = cgs;
 			Env.play.AssignGameState(Tests.Model.ModelFixture.Answer<Cmd_startSession.Response>(cb => cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), cb)).data);
 			Env.serverTime.UpdateServerTime(DateTime.UtcNow);
+			bool wasLoaded = Env.flags.Has(EnvFlags.PlayStateLoaded);
 			Env.flags.Set(EnvFlags.PlayStateLoaded);
 			Env.play.rules.AddWatchdogItem("shield_test", Env.serverTime.UtcNow.AddSeconds(1));
 			Watchdog watchdog = new Watchdog();
@@ -134,7 +181,41 @@ namespace Tests.Services
 			finally
 			{
 				GameMessenger.Get<MessageWatchdogItemExpired>().Unsubscribe(this);
-				Env.flags.Reset(EnvFlags.PlayStateLoaded);
+				Env.flags.Set(EnvFlags.PlayStateLoaded, wasLoaded);
+			}
+		}
+
+		[Fact]
+		public void TutorialContinuedAtItsLastChapterCompletesAndShutsDown()
+		{
+			Tests.Model.ModelFixture.StartUp();
+			CGSOffline cgs = new CGSOffline();
+			Env.cgs = cgs;
+			Env.play.AssignGameState(Tests.Model.ModelFixture.Answer<Cmd_startSession.Response>(cb => cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), cb)).data);
+			Env.play.rules.gameState.TutorialData.step = TutorialData.Step.Complete;
+			Env.qualitySettings = new QualitySettingsService();
+			Env.qualitySettings.StartUp();
+			Env.achievements = new Achievements();
+			Env.nanigans = new Nanigans();
+			Env.playhaven = new Playhaven();
+			Env.adx = new AdX();
+			Env.netflow = new Netflow();
+			Env.UpdateTutorialService();
+			try
+			{
+				Assert.NotNull(Env.tutorial);
+				Env.tutorial.Continue();
+				Env.tutorial.Update();
+
+				Assert.Equal(TutorialData.Step.Completed, Env.play.rules.gameState.TutorialData.step);
+				Assert.Null(Env.tutorial);
+			}
+			finally
+			{
+				if (Env.tutorial != null)
+				{
+					Env.ShutdownTutorial();
+				}
 			}
 		}
 

@@ -61,6 +61,12 @@ namespace Zenmetor.ContractKiller3
 			GameMessenger.UnsubscribeFromAll(this);
 		}
 
+		void OnDestroy()
+		{
+			// A scene load destroys the screen without deactivating it.
+			GameMessenger.UnsubscribeFromAll(this);
+		}
+
 		private void RefreshSupply()
 		{
 			SupplyLabel.nonLocalizedText = Mathf.FloorToInt(Env.supplyCollector.supplyPercent * 100f) + "%";

@@ -24,6 +24,13 @@ namespace Zenmetor.ContractKiller3
 		bool _firing;
 		float _nextShot;
 
+		public void Init(PlayerWeaponRef weaponRef, PlayerWeaponDescriptor weapon)
+		{
+			type = weaponRef.type;
+			Damage = weapon.GetParameter(WeaponParameter.id(WeaponParameter.Type.damage));
+			FireInterval = 1f / weapon.GetParameter(WeaponParameter.id(WeaponParameter.Type.fire_rate));
+		}
+
 		public DamageDescription GetDamage()
 		{
 			return new DamageDescription(Damage);

@@ -1,3 +1,4 @@
+using NGUIControlsLibrary;
 using UnityEngine;
 using Zenmetor.UIAnimation;
 
@@ -16,13 +17,13 @@ namespace Zenmetor.ContractKiller3
 
 		public static void SetButtonFocus(Button button, bool focus)
 		{
-			var widget = GetButtonWidget(button);
-			var uiButton = widget.GetComponent<UIButton>();
+			var tab = GetTab(button);
+			var uiButton = tab.GetComponentInChildren<UIButton>(true);
 			if (uiButton != null && focus)
 			{
 				uiButton.isEnabled = true;
 			}
-			var sprite = widget as UISprite;
+			var sprite = tab.GetComponentInChildren<UISprite>(true);
 			if (focus)
 			{
 				UIAnimationPresets.StartTutorialBlinking(sprite);
@@ -35,9 +36,13 @@ namespace Zenmetor.ContractKiller3
 
 		public static UIWidget GetButtonWidget(Button button)
 		{
+			return GetTab(button).GetComponentInChildren<UIWidget>(true);
+		}
+
+		static TabButton GetTab(Button button)
+		{
 			var board = ScreensManager.Instance.BottomBoard;
-			var tab = button == Button.PVP ? board.PVPButton : board.HomeButton;
-			return tab.GetComponentInChildren<UIWidget>(true);
+			return button == Button.PVP ? board.PVPButton : board.HomeButton;
 		}
 	}
 }

@@ -5,16 +5,28 @@ using UnityEngine;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// A row of options of which one is selected; each option's button calls OnOptionTapped with
-	/// itself. Choosing reports the option's index.
+	/// A row of options of which one is selected; a tap on an option selects it and reports its
+	/// index.
 	/// </summary>
 	public class UISelector : MonoBehaviour
 	{
+		/// <summary>
+		/// Passes a tap on its option object to the selector.
+		/// </summary>
+		private class Option : MonoBehaviour
+		{
+			public UISelector Selector;
+
+			private void OnClick()
+			{
+				Selector.OnOptionTapped(gameObject);
+			}
+		}
+
 		public List<GameObject> Options = new List<GameObject>();
 		public List<GameObject> Selections = new List<GameObject>();
 
 		private Action<int> _onSelected;
-
 		private int _selected;
 
 		public void Init(int selected, Action<int> onSelected)
@@ -23,10 +35,18 @@ namespace Zenmetor.ContractKiller3
 			Show(selected);
 		}
 
-		public void OnOptionTapped(GameObject option)
+		private void Awake()
+		{
+			foreach (var option in Options)
+			{
+				option.AddComponent<Option>().Selector = this;
+			}
+		}
+
+		private void OnOptionTapped(GameObject option)
 		{
 			int index = Options.IndexOf(option);
-			if (index >= 0 && index != _selected)
+			if (index != _selected)
 			{
 				Show(index);
 				LangUtils.InvokeEvent(_onSelected, index);

@@ -1,9 +1,10 @@
 using UnityEngine;
+using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// The player's firearms; the first one is taken at the start.
+	/// The player's firearm, set up as the first equipped weapon with its upgrades.
 	/// </summary>
 	public class WeaponController : MonoBehaviour
 	{
@@ -12,6 +13,11 @@ namespace Zenmetor.ContractKiller3
 		void Awake()
 		{
 			CurrentWeapon = GetComponentInChildren<PlayerWeapon>(true);
+			var equipped = Env.play.rules.gameState.Inventory.GetEquippedWeaponIds();
+			if (equipped.Count > 0)
+			{
+				CurrentWeapon.Init(Env.play.reference.Get<PlayerWeaponRef>(equipped[0]), Env.player.GetWeapon(equipped[0]));
+			}
 		}
 
 		void Start()
