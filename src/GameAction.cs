@@ -11,7 +11,7 @@ public abstract class GameAction
 	private static readonly List<GameAction> _running = new List<GameAction>();
 	private static GameObject _updater;
 
-	public bool IsDone { get; private set; }
+	internal bool IsDone { get; private set; }
 
 	public void Start()
 	{

@@ -81,6 +81,11 @@ namespace Services
 			TutorialData.Step saved = Env.play.rules.gameState.TutorialData.step;
 			int first = _steps.FindIndex(s => s.HasChapter && s.Chapter == saved);
 			Logger.Info("Continue from {0} (step {1})", saved, first);
+			// The menu chapters before the last one start on the menu, which the last one loads itself.
+			if (saved > TutorialData.Step.Mission_1001 && saved < TutorialData.Step.Complete)
+			{
+				LevelLoader.LoadMenu();
+			}
 			StartStep(Math.Max(first, 0));
 		}
 
@@ -117,6 +122,7 @@ namespace Services
 		public override void ShutDown()
 		{
 			StopCurrent();
+			SetProps(false, false, false);
 			base.ShutDown();
 		}
 
@@ -129,8 +135,26 @@ namespace Services
 			{
 				Env.play.SetTutorialStep(step.Chapter);
 			}
+			SetProps(true, Env.play.rules.gameState.TutorialData.step <= TutorialData.Step.Mission_1001,
+				_steps.FindIndex(index + 1, s => s is TutorialStep_Mission) >= 0);
 			step.Prepare();
 			step.Start();
+		}
+
+		/// <summary>
+		/// Sets the switches the game reads while the tutorial runs. Its missions take no items,
+		/// never time out and cannot be forfeited; one followed by another mission is left by the
+		/// tutorial, not by a return to the menu.
+		/// </summary>
+		private static void SetProps(bool inProgress, bool mission, bool missionFollows)
+		{
+			TutorialProps.InProgress = inProgress;
+			TutorialProps.PVPIsFree = inProgress;
+			TutorialProps.IgnoreItemConsuming = mission;
+			TutorialProps.IgnoreMissionTimer = mission;
+			TutorialProps.SkipMissionObjectiveAtStart = mission;
+			TutorialProps.HideForfeitInPause = mission;
+			TutorialProps.MissionFinishedByTutorial = missionFollows;
 		}
 
 		private void StopCurrent()

@@ -1,6 +1,7 @@
 // Stands in for the device's host of the engine: boots the game headless and drives it from commands on standard input.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,6 +34,8 @@ static class Program
 			if (scene == "Boot" && UnityEngine.Object.FindObjectOfType(boot) == null) createBoot();
 		};
 		createBoot();
+		// Like a device, the player is shown the game once it has left the boot scene.
+		Runner.RunUntil(() => Application.loadedLevel != 0, 60f);
 		Runner.Run(1f);
 		string line;
 		while (!Runner.QuitRequested && (line = Console.ReadLine()) != null)
@@ -75,8 +78,10 @@ static class Program
 				break;
 			case "drag":
 				Vector2 delta = new Vector2(Number(parts[1]), Number(parts[2].Split(' ')[0]));
+				// Once to each object that takes drags on its own; list rows only pass drags to their scroll view.
+				var dragged = new HashSet<GameObject>();
 				foreach (Component c in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
-					if (c.GetType().GetMethod("OnDrag", Members, null, new[] { typeof(Vector2) }, null) != null)
+					if (!(c is UIDragScrollView) && c.GetType().GetMethod("OnDrag", Members, null, new[] { typeof(Vector2) }, null) != null && dragged.Add(c.gameObject))
 						c.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 				break;
 			case "key":

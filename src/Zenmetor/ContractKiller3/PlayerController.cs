@@ -119,7 +119,7 @@ namespace Zenmetor.ContractKiller3
 			Protagonist.transform.position = node.transform.position;
 		}
 
-		void PublishDirections()
+		public void PublishDirections()
 		{
 			var message = GameMessenger.Get<MessageAvailableDirectionsChanged>();
 			foreach (PlayerNodeLink.SideType side in System.Enum.GetValues(typeof(PlayerNodeLink.SideType)))

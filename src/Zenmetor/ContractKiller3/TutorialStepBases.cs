@@ -160,6 +160,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			_coverChanged = false;
 			ShowAndUnlock(_button);
+			// The button had no node while hidden.
+			GameplayController.PlayerController.PublishDirections();
 			hud.Message.Show(LocalizedText);
 			hud.Focus.FocusOn(_button);
 			hud.Arrow.PointAt(hud.Elements.GetFirst(_button), _pivot);
@@ -244,11 +246,13 @@ namespace Zenmetor.ContractKiller3
 		protected override void OnStart()
 		{
 			_screenStarted = false;
-			if (ScreensManager.Instance.GetCurrentScreen() is T)
+			// While the menu loads there is no screen yet: the step waits for the first one.
+			var current = ScreensManager.Instance != null ? ScreensManager.Instance.GetCurrentScreen() : null;
+			if (current is T)
 			{
 				OnScreenStarted();
 			}
-			else if (IgnoreIfOnAnotherScreen)
+			else if (current != null && IgnoreIfOnAnotherScreen)
 			{
 				_screenStarted = true;
 			}

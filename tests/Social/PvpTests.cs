@@ -1,0 +1,93 @@
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
+using Tests.UI;
+
+namespace Tests.Social
+{
+	[Collection("Engine")]
+	public class PvpTests : IClassFixture<MenuFixture>
+	{
+		private readonly ScreensManager _screens = ScreensManager.Instance;
+
+		private static void Click(GameObject go)
+		{
+			go.SendMessage("OnClick");
+			Runner.Run(2f);
+		}
+
+		[Fact]
+		public void HubFindAttackPauseForfeitAndResultReturnToTheHub()
+		{
+			int errors = Runner.Errors.Count;
+			_screens.SwitchTo<PVPLandingScreen>(true);
+			Runner.Run(2f);
+			var nickname = Object.FindObjectOfType<NicknameDialog>();
+			nickname.Input.value = "Hunter";
+			nickname.OnOKTapped();
+			Runner.Run(2f);
+			var landing = Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
+			Assert.Equal("Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
+
+			Click(landing.CommonPanel.FindButton.transform.Find("ButtonBuy").gameObject);
+			var matchup = Assert.IsType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+			Assert.Equal(Env.staticData.OpponentName, matchup.EnemyName.nonLocalizedText);
+
+			matchup.OnAttack();
+			Runner.Run(5f);
+			Assert.Equal("HUD", Application.loadedLevelName);
+			Assert.True(PrototypeGame.Mission.IsPVP);
+
+			GameObject.Find("PauseButton").SendMessage("OnPress", true);
+			Runner.Run(1f);
+			var pause = Object.FindObjectOfType<PauseDialog>();
+			Assert.True(pause.gameObject.activeSelf);
+			Assert.Equal(0f, Time.timeScale);
+			Click(pause.transform.Find("ButtonResume").gameObject);
+			Assert.False(pause.gameObject.activeSelf);
+			Assert.Equal(1f, Time.timeScale);
+
+			GameObject.Find("PauseButton").SendMessage("OnPress", true);
+			Runner.Run(1f);
+			Click(pause.ButtonExit);
+			((StandardDialog)ModalDialog.Top).OnYes();
+			Runner.Run(3f);
+			var result = Object.FindObjectOfType<ResultDialog>();
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), result.Title.nonLocalizedText);
+			Assert.False(result.BragInput.gameObject.activeSelf);
+
+			result.OnNextTapped();
+			Runner.Run(5f);
+			Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
+			Assert.Equal(errors, Runner.Errors.Count);
+		}
+
+		[Fact]
+		public void ShortRangeMatchupWithNoShortRangeWeaponShowsAHardFightThenExpires()
+		{
+			int errors = Runner.Errors.Count;
+			Cmd_findOpponent.Response found = null;
+			Env.play.FindOpponent("bot_2", CountableItem.Type.sc, 0, false, r => found = r);
+			Runner.Run(1f);
+			_screens.SwitchTo<PVPMatchupScreen>(s => ((PVPMatchupScreen)s).Setup(found));
+			Runner.Run(1f);
+			var matchup = Assert.IsType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+
+			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Equal(Strings.GetString("LID_SHORT_RANGE_ASSAULT"), matchup.RangeTitle.nonLocalizedText);
+			Assert.Equal("0", matchup.PlayerAttackPower.nonLocalizedText);
+			Assert.True(matchup.RedBorder.activeSelf);
+			Assert.False(matchup.FindNewTargetButton.gameObject.activeSelf);
+
+			Runner.Run(RefUtils.GetFloat(Env.play.reference, "attack_lock_duration_menu"));
+			var expired = Assert.IsType<StandardDialog>(ModalDialog.Top);
+			Assert.Equal(Strings.GetString("LID_LOCK_EXPIRED_TITLE"), expired.Title.nonLocalizedText);
+			Click(expired.OkGroup.transform.Find("ButtonOk").gameObject);
+			Assert.IsNotType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+		}
+	}
+}

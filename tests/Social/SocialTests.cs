@@ -1,0 +1,82 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.Localization;
+using Tests.UI;
+
+namespace Tests.Social
+{
+	[Collection("Engine")]
+	public class SocialTests : IClassFixture<MenuFixture>
+	{
+		private readonly ScreensManager _screens = ScreensManager.Instance;
+
+		private SocialScreen OpenSocial()
+		{
+			_screens.SwitchTo<SocialScreen>(true);
+			Runner.Run(2f);
+			return Assert.IsType<SocialScreen>(_screens.GetCurrentScreen());
+		}
+
+		private static void Tap(Component root, string path)
+		{
+			root.transform.Find(path).gameObject.SendMessage("OnClick");
+			Runner.Run(2f);
+		}
+
+		[Fact]
+		public void BattleLogShowsTheMailAndOffersRevengeOnlyForAPlainLoss()
+		{
+			var social = OpenSocial();
+
+			Assert.Equal(2, social.UIGrid.GetComponentsInChildren<AttackLogPlate>().Length);
+			var defenses = social.UIGrid.GetComponentsInChildren<DefenseLogPlate>();
+			Assert.Equal(4, defenses.Length);
+			Assert.False(social.BattleLog.loadingPlate.activeSelf);
+			Assert.False(social.BattleLog.errorPlate.activeSelf);
+			// The offline inbox holds one lost defense that was not itself a revenge: Kasha's.
+			Assert.Equal(new[] { "Kasha" }, defenses.Where(d => d.RevengeButton.activeSelf).Select(d => d.Name.nonLocalizedText));
+			foreach (var d in defenses)
+			{
+				Assert.Equal(!d.DefenseWon, d.BragPlate.activeSelf);
+				Assert.Equal(d.DefenseWon ? 80 : 160, d.GetHeight());
+			}
+			Assert.EndsWith(Strings.GetString("LID_NOTHING"), defenses.First(d => !d.DefenseWon).BragText.nonLocalizedText);
+		}
+
+		[Fact]
+		public void RevengeOnAPlayerTheServerCannotFindSaysSo()
+		{
+			var social = OpenSocial();
+			var kasha = social.UIGrid.GetComponentsInChildren<DefenseLogPlate>().First(d => d.RevengeButton.activeSelf);
+
+			kasha.OnRevengeTapped();
+			Runner.Run(2f);
+
+			var dialog = Assert.IsType<StandardDialog>(ModalDialog.Top);
+			Assert.Equal(Strings.GetString("LID_CANNOT_REVENGE_TITLE"), dialog.Title.nonLocalizedText);
+			Assert.Same(social, _screens.GetCurrentScreen());
+			dialog.Destroy();
+		}
+
+		[Fact]
+		public void LeaderboardTabReplacesTheLogWithRanksAndTintsThePlayer()
+		{
+			// The offline build never logs in to the back end; the test does, and posts a score.
+			zenmetor.Telbeto.Telbeto.Instance.Login(ok => { });
+			Env.telbeto.SetLeaderboardPlayerEntry(Env.play.GetLeaderboardName(), 77, null);
+			var social = OpenSocial();
+
+			Tap(social, "Tabs/2. LeaderboardsButton");
+
+			Assert.Empty(social.UIGrid.GetComponentsInChildren<BaseLogPlate>());
+			Assert.False(social.BattleLog.gameObject.activeSelf);
+			var row = Assert.Single(social.UIGrid.GetComponentsInChildren<LeaderboardPlate>());
+			Assert.Equal("1", row.Position.nonLocalizedText);
+			Assert.Equal("77", row.Score.nonLocalizedText);
+			Assert.Equal(row.PlayerColor, row.Border.color);
+			Assert.Equal("LeaderboardSocial", social.GetScreenName());
+		}
+	}
+}
