@@ -106,7 +106,7 @@ namespace DLC
     {
         public int GetSize(string packId)
         {
-            var pack = Env.play.reference.Find<PackRef>(packId);
+            var pack = Env.play.reference.Get<PackRef>(packId);
             if (pack == null)
             {
                 LoggerSingleton<AppLogger>.Error("Can not find pack with id {0}", packId);

@@ -15,6 +15,9 @@ namespace Services
 		private readonly List<KeyValuePair<Cmd, CustomGameServerMessageMessage>> _pending = new List<KeyValuePair<Cmd, CustomGameServerMessageMessage>>();
 		private Cmd_checkPartnerCurrency _pendingPartnerCurrencyCheck;
 
+		/// <summary>Raised with each command as it is sent, before it can be answered.</summary>
+		public event Action<Cmd> CommandSent;
+
 		#region commands
 		public Cmd_startSession SendCmd_startSession(Cmd_startSession.Request.Parameters parameters, Action<Cmd_startSession.Response> onResponse)
 		{
@@ -233,6 +236,7 @@ namespace Services
 		{
 			cmd.parameters = parameters;
 			cmd.OnResponse += onResponse;
+			CommandSent.InvokeEvent(cmd);
 			Env.sessionWriter.WriteCommand(cmd);
 			Execute(cmd);
 			return cmd;

@@ -50,9 +50,10 @@ namespace Services
 				Load();
 			}
 			_rules.SetLastRequestTime(now);
-			// Energy regained and supply accrued since the last command count first.
+			// Energy regained, supply accrued and timers run out since the last command count first.
 			_rules.GetEnergyParamsByTime(now);
 			_rules.GetAvailableSupply(now);
+			_rules.gameState.WatchdogItems.FindAll(item => item.ExpirationTime <= now).ForEach(_rules.FinishWatchdogForItem);
 			string response = JSONCodec.Encode(Run(cmd, now), false);
 			File.WriteAllText(SavePath, JSONCodec.Encode(_rules.gameState, true));
 
@@ -289,6 +290,8 @@ namespace Services
 				Experience = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose).xp
 			};
 			ConsumeItems(parameters.result);
+			// The client keeps the opponent to brag to; offline no mail is sent, so there is no mail id.
+			_rules.SetBragData(duel.opponentId, null);
 			_rules.FinishDuel(reward, parameters.isOfferVideoAvailaible, now);
 			_rules.SetArmorSufferedDamageAfterMission(parameters.result.armorSufferedDamage);
 			return new Cmd_finishDuel.Response { serverTime = now, reward = reward };

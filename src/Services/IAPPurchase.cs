@@ -6,9 +6,10 @@ namespace Services
 {
 	/// <summary>
 	/// Buys one in-app product through IAPs and ends with the store's answer. A receipt is handed
-	/// by IAPs itself to the server for validation (Cmd_validateIAP) and granted there; a cancel or a
-	/// store failure is reported to the callbacks. The Android store has no parental refusal of its
-	/// own, so OnDeniedByParentalControl is for stores that do.
+	/// by IAPs itself to the server for validation (Cmd_validateIAP, handed to OnValidationQueued
+	/// as it is sent) and granted there; a cancel or a store failure is reported to the callbacks.
+	/// The Android store has no parental refusal of its own, so OnDeniedByParentalControl is for
+	/// stores that do.
 	/// </summary>
 	public class IAPPurchase : NetworkOperation
 	{
@@ -26,16 +27,36 @@ namespace Services
 
 		protected override void Execute()
 		{
-			Env.iaps.BuyIAP(_iap, Succeed, delegate
+			Env.cgs.CommandSent += OnCommandSent;
+			Env.iaps.BuyIAP(_iap, End, delegate
 			{
 				OnCanceled.InvokeEvent();
-				Succeed();
+				End();
 			}, delegate(int errorCode, string errorMessage)
 			{
 				LoggerSingleton<GlobalLogger>.Error("IAP {0} failed: {1}", _iap.id, errorMessage);
 				OnTransactionFailed.InvokeEvent(errorCode);
-				Succeed();
+				End();
 			});
+		}
+
+		/// <summary>
+		/// The receipt's validation is sent before the purchase reports complete.
+		/// </summary>
+		private void OnCommandSent(Cmd cmd)
+		{
+			Cmd_validateIAP validation = cmd as Cmd_validateIAP;
+			if (validation != null && validation.parameters.productId == _iap.Get_product_id())
+			{
+				Env.cgs.CommandSent -= OnCommandSent;
+				OnValidationQueued.InvokeEvent(validation);
+			}
+		}
+
+		private void End()
+		{
+			Env.cgs.CommandSent -= OnCommandSent;
+			Succeed();
 		}
 	}
 }

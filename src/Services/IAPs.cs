@@ -391,6 +391,7 @@ namespace Services
 
                         if (response.shouldFinalize || !AJavaTools.Properties.IsBuildGoogle())
                         {
+                            FinalizeServerValidationForProduct(productId);
                             LoggerSingleton<GlobalLogger>.Error("IAPS: Purchase was succesfully validated and granted to player. ProductId = " + productId);
                             decimal price;
                             string currency;

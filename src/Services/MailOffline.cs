@@ -206,6 +206,24 @@ namespace Services
 			});
 		}
 
+		protected override void MarkTelbeToMailAsRead(string id, Action<zenmetor.Telbeto.MarkMailAsReadResponse> onSucceed, Action onFail)
+		{
+			SimulateDelay(0.5f, ()=>
+			{
+				Messages.FindAll(m => m.id == id).ForEach(m => m.isRead = true);
+				LangUtils.InvokeEvent(onSucceed, new zenmetor.Telbeto.MarkMailAsReadResponse { status = zenmetor.Telbeto.TelbetoResponseStatus.SUCCESS });
+			});
+		}
+
+		protected override void DeleteTelbeToMail(string id, Action<zenmetor.Telbeto.DeleteMailResponse> onSucceed, Action onFail)
+		{
+			SimulateDelay(0.5f, ()=>
+			{
+				Messages.RemoveAll(m => m.id == id);
+				LangUtils.InvokeEvent(onSucceed, new zenmetor.Telbeto.DeleteMailResponse { status = zenmetor.Telbeto.TelbetoResponseStatus.SUCCESS });
+			});
+		}
+
 		protected override void SubscribeToMailMessages()
 		{
 			_subscribed = true;

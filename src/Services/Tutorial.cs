@@ -81,7 +81,7 @@ namespace Services
 			TutorialData.Step saved = Env.play.rules.gameState.TutorialData.step;
 			int first = _steps.FindIndex(s => s.HasChapter && s.Chapter == saved);
 			Logger.Info("Continue from {0} (step {1})", saved, first);
-			// The menu chapters before the last one start on the menu, which the last one loads itself.
+			// A chapter played on the menu starts by loading it; the Complete step loads it itself.
 			if (saved > TutorialData.Step.Mission_1001 && saved < TutorialData.Step.Complete)
 			{
 				LevelLoader.LoadMenu();

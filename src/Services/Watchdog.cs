@@ -8,8 +8,9 @@ namespace Services
 {
 	/// <summary>
 	/// Watches the timed items of the game state (upgrades in progress, shields, offers, events):
-	/// finds them, and sends MessageWatchdogItemExpired once when an item's time is up on the server
-	/// clock. Removing items is left to the rules.
+	/// finds them; once an item's time is up on the server clock, it finishes the item through Play
+	/// (a timed upgrade is granted) and sends MessageWatchdogItemExpired. Removing items is left to
+	/// the rules.
 	/// </summary>
 	public class Watchdog : Service
 	{
@@ -53,6 +54,7 @@ namespace Services
 			{
 				if (item.ExpirationTime <= now && _expired.Add(item))
 				{
+					Env.play.FinishWatchdogForItem(item);
 					GameMessenger.Get<MessageWatchdogItemExpired>().Send(item.Id);
 				}
 			}

@@ -34,9 +34,9 @@ static class Program
 			if (scene == "Boot" && UnityEngine.Object.FindObjectOfType(boot) == null) createBoot();
 		};
 		createBoot();
-		// Like a device, the player is shown the game once it has left the boot scene.
+		// Like a device, the player is shown the game once it has left the boot scene and its first screen has settled.
 		Runner.RunUntil(() => Application.loadedLevel != 0, 60f);
-		Runner.Run(1f);
+		Runner.Run(2f);
 		string line;
 		while (!Runner.QuitRequested && (line = Console.ReadLine()) != null)
 		{

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Services;
 using UnityEngine;
 using Xunit;
@@ -12,7 +14,9 @@ namespace Tests.Services
 	public class ServicesTests : MessageWatchdogItemExpired.ISubscriber, IDisposable
 	{
 		private readonly List<string> _expired = new List<string>();
-		private readonly RealTime _realTime = Env.realTime;
+		/// <summary>The services of a booted game these tests replace, given back afterwards.</summary>
+		private readonly Dictionary<FieldInfo, object> _env = typeof(Env).GetFields(BindingFlags.Public | BindingFlags.Static)
+			.Where(f => typeof(Service).IsAssignableFrom(f.FieldType)).ToDictionary(f => f, f => f.GetValue(null));
 
 		public ServicesTests()
 		{
@@ -23,7 +27,10 @@ namespace Tests.Services
 
 		public void Dispose()
 		{
-			Env.realTime = _realTime;
+			foreach (var field in _env)
+			{
+				field.Key.SetValue(null, field.Value);
+			}
 		}
 
 		public void OnWatchdogItemExpired(string itemId)

@@ -3,7 +3,9 @@ using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.HUD;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
 using Zenmetor.Localization;
 using Tests.UI;
 
@@ -12,7 +14,8 @@ namespace Tests.Social
 	[Collection("Engine")]
 	public class PvpTests : IClassFixture<MenuFixture>
 	{
-		private readonly ScreensManager _screens = ScreensManager.Instance;
+		// Read on each use: a mission reloads the menu and its manager.
+		private static ScreensManager _screens { get { return ScreensManager.Instance; } }
 
 		private static void Click(GameObject go)
 		{
@@ -42,6 +45,15 @@ namespace Tests.Social
 			Assert.Equal("HUD", Application.loadedLevelName);
 			Assert.True(PrototypeGame.Mission.IsPVP);
 
+			var player = Object.FindObjectOfType<PlayerUnit>();
+			var armor = ((ArmoredDestructible)player.destructible).GetArmor();
+			player.destructible.ApplyDamage(null, new DamageDescription(10f), null);
+			Runner.Run(1f);
+			var health = GameObject.Find("PlayerHealth").GetComponent<PlayerHealthInfo>();
+			Assert.Equal(player.destructible.hp / player.destructible.maxHP, health.Bar.Target);
+			Assert.True(player.destructible.hp < player.destructible.maxHP);
+			Assert.Equal(armor != null && armor.GetDurability() > 0, health.transform.parent.Find("PlayerArmor").gameObject.activeSelf);
+
 			GameObject.Find("PauseButton").SendMessage("OnPress", true);
 			Runner.Run(1f);
 			var pause = Object.FindObjectOfType<PauseDialog>();
@@ -54,7 +66,7 @@ namespace Tests.Social
 			GameObject.Find("PauseButton").SendMessage("OnPress", true);
 			Runner.Run(1f);
 			Click(pause.ButtonExit);
-			((StandardDialog)ModalDialog.Top).OnYes();
+			Object.FindObjectOfType<StandardDialog>().OnYes();
 			Runner.Run(3f);
 			var result = Object.FindObjectOfType<ResultDialog>();
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), result.Title.nonLocalizedText);
@@ -84,10 +96,33 @@ namespace Tests.Social
 			Assert.False(matchup.FindNewTargetButton.gameObject.activeSelf);
 
 			Runner.Run(RefUtils.GetFloat(Env.play.reference, "attack_lock_duration_menu"));
-			var expired = Assert.IsType<StandardDialog>(ModalDialog.Top);
+			var expired = Object.FindObjectOfType<StandardDialog>();
 			Assert.Equal(Strings.GetString("LID_LOCK_EXPIRED_TITLE"), expired.Title.nonLocalizedText);
 			Click(expired.OkGroup.transform.Find("ButtonOk").gameObject);
 			Assert.IsNotType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+		}
+
+		[Fact]
+		public void ForfeitedCampaignMissionShowsADefeatWithItsObjectiveThenReturnsToTheMenu()
+		{
+			int errors = Runner.Errors.Count;
+			var mission = Env.play.reference.Get<MissionRef>("mission_1_01");
+			_screens.SwitchTo<PVECampaignScreen>(true);
+			((PVECampaignScreen)_screens.GetCurrentScreen()).StartMission(mission);
+			Runner.Run(5f);
+			Assert.Equal("HUD", Application.loadedLevelName);
+
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+			Runner.Run(3f);
+			var result = Object.FindObjectOfType<ResultDialog>();
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), result.Title.nonLocalizedText);
+			Assert.Equal(mission.objective == ObjectiveType.KillAll, result.KillAllObjective.activeSelf);
+			Assert.False(result.PVPIcon.activeSelf);
+
+			result.OnNextTapped();
+			Runner.Run(5f);
+			Assert.NotNull(_screens.GetCurrentScreen());
+			Assert.Equal(errors, Runner.Errors.Count);
 		}
 	}
 }

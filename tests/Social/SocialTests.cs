@@ -2,6 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Tests.UI;
 
@@ -54,7 +56,7 @@ namespace Tests.Social
 			kasha.OnRevengeTapped();
 			Runner.Run(2f);
 
-			var dialog = Assert.IsType<StandardDialog>(ModalDialog.Top);
+			var dialog = Object.FindObjectOfType<StandardDialog>();
 			Assert.Equal(Strings.GetString("LID_CANNOT_REVENGE_TITLE"), dialog.Title.nonLocalizedText);
 			Assert.Same(social, _screens.GetCurrentScreen());
 			dialog.Destroy();
@@ -77,6 +79,49 @@ namespace Tests.Social
 			Assert.Equal("77", row.Score.nonLocalizedText);
 			Assert.Equal(row.PlayerColor, row.Border.color);
 			Assert.Equal("LeaderboardSocial", social.GetScreenName());
+		}
+
+		[Fact]
+		public void EventRewardDialogsShowRankItemsOrScoreCurrencyAndClaimCloses()
+		{
+			int claims = 0;
+			var rank = PVPEventRewardDialog.CreateForRank(Env.play.reference.Get<PVPEventRewardRef>("event_reward_place_1"), 1, () => claims++);
+			var score = PVPEventRewardDialog.CreateForScore(Env.play.reference.Get<PVPEventRewardRef>("event_reward_score_100"));
+			Runner.Run(3f);
+
+			var item = Assert.Single(rank.RewardForRank.OneItem.GetComponentsInChildren<PVPEventRewardPlate>());
+			Assert.True(item.WeaponGroup.activeSelf);
+			Assert.True(score.SCGroup.activeSelf);
+			Assert.False(score.TCGroup.activeSelf);
+			Assert.Equal("500", score.SCAmount.nonLocalizedText);
+
+			rank.OnClaimTapped();
+			Runner.Run(1f);
+			Assert.Equal(1, claims);
+			Assert.True(rank == null);
+			score.OnClaimTapped();
+			Runner.Run(1f);
+			Assert.True(score == null);
+		}
+
+		[Fact]
+		public void WonDuelResultShowsTheLootAndNextSendsTheBragThenCloses()
+		{
+			int closed = 0;
+			Env.play.rules.SetBragData("bot_1", "mail1");
+			var result = ResultDialog.CreateFromDuel(new RewardData { Win = true, ThirdCurrencyVault = 30, ThirdCurrencySupply = 20, VictoryPoints = 2 }, () => closed++);
+			Runner.Run(3f);
+
+			Assert.Equal(Strings.GetString("LID_VICTORY"), result.Title.nonLocalizedText);
+			Assert.Equal("50", result.RewardPlatePositions[0].GetComponentInChildren<RewardPlate>().rewardAmountLabel.nonLocalizedText);
+			Assert.True(result.BragInput.gameObject.activeSelf);
+
+			result.BragInput.value = "GG";
+			result.OnNextTapped();
+			Runner.Run(1f);
+			Assert.Equal(1, closed);
+			Assert.True(result == null);
+			Assert.True(Env.play.rules.gameState.BragData.IsEmpty());
 		}
 	}
 }

@@ -5,6 +5,8 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
+using Zenmetor.Platform;
 
 namespace Tests.Start
 {
@@ -57,8 +59,10 @@ namespace Tests.Start
 			Assert.Empty(Runner.Errors);
 		}
 
-		[Fact]
-		public void SavedPlayerWithTheTutorialDoneRestartsOnTheLandingScreen()
+		/// <summary>
+		/// A new player whose tutorial the game marks done, started again on the same folder.
+		/// </summary>
+		private static void StartOnTheLandingScreen()
 		{
 			string data = NewFolder();
 			Boot(data);
@@ -70,10 +74,74 @@ namespace Tests.Start
 
 			Assert.True(Runner.RunUntil(OnLandingScreen, 60f));
 			Runner.Run(2f);
+		}
+
+		/// <summary>
+		/// Runs the given virtual seconds in frames of a second each.
+		/// </summary>
+		private static void RunLong(float seconds)
+		{
+			float step = Runner.StepSeconds;
+			Runner.StepSeconds = 1f;
+			try
+			{
+				Runner.Run(seconds);
+			}
+			finally
+			{
+				Runner.StepSeconds = step;
+			}
+		}
+
+		[Fact]
+		public void SavedPlayerWithTheTutorialDoneRestartsOnTheLandingScreen()
+		{
+			StartOnTheLandingScreen();
+
 			Assert.Null(Env.tutorial);
 			TopBoard top = ScreensManager.Instance.TopBoard;
+			Assert.Equal(Strings.GetStringFormat("LID_PLAYER_LEVEL", Env.play.rules.GetPlayerLevel()), top.LvlLabel.nonLocalizedText);
 			Assert.Equal(Env.play.rules.SoftCurrency.ToString("n0"), top.SoftCurrencyLabel.nonLocalizedText);
 			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void ResumingAfterALongPauseRestartsIntoTheMenu()
+		{
+			StartOnTheLandingScreen();
+			var landing = ScreensManager.Instance.GetCurrentScreen();
+
+			Runner.Pause(true);
+			RunLong(RefUtils.GetFloat(Env.play.reference, "seconds_in_pause_to_restart_menu") + 10f);
+			Runner.Pause(false);
+
+			Assert.False(Env.flags.Has(EnvFlags.GameStarted));
+			Assert.True(Runner.RunUntil(OnLandingScreen, 30f));
+			Assert.True(landing == null);
+			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void OfflineInTheMenuTheNetworkErrorRetryRestartsTheGame()
+		{
+			StartOnTheLandingScreen();
+			Networking.connectionStatus = Networking.InternetConnectionStatus.Offline;
+			try
+			{
+				RunLong(RefUtils.GetFloat(Env.play.reference, "seconds_in_menu_to_restart_popup") + 10f);
+				var dialog = Assert.IsType<NetworkErrorDialog>(ModalDialog.Top);
+				Networking.connectionStatus = Networking.InternetConnectionStatus.WiFi;
+
+				dialog.transform.Find("Button").gameObject.SendMessage("OnClick");
+
+				Assert.False(Env.flags.Has(EnvFlags.GameStarted));
+				Assert.True(Runner.RunUntil(OnLandingScreen, 30f));
+				Assert.Empty(Runner.Errors);
+			}
+			finally
+			{
+				Networking.connectionStatus = Networking.InternetConnectionStatus.WiFi;
+			}
 		}
 	}
 }

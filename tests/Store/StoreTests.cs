@@ -4,14 +4,38 @@ using Tests.UI;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 
 namespace Tests.Store
 {
+	/// <summary>
+	/// Store, offer and board jobs from the menu's own buttons, in the game the menu fixture boots.
+	/// Each test starts from a fresh save (500 sc, 20 hc, 100 tc, the first sniper rifle), made
+	/// and loaded through the offline server's own commands.
+	/// </summary>
 	[Collection("Engine")]
 	public class StoreTests : IClassFixture<MenuFixture>
 	{
 		private readonly ScreensManager _screens = ScreensManager.Instance;
+		private readonly PlayRules _rules;
+
+		public StoreTests()
+		{
+			for (var top = ModalDialog.Top; top != null; top = ModalDialog.Top)
+			{
+				top.Destroy();
+			}
+			Env.cgs.SendCmd_cheat(new Cmd_cheat.Request.Parameters { cheat = new Cheat { deleteSave = true } }, r => { });
+			Env.cgs.SendCmd_setTutorialStep(new Cmd_setTutorialStep.Request.Parameters { step = TutorialData.Step.Completed }, r => { });
+			GameState state = null;
+			Env.cgs.SendCmd_load(new Cmd_load.Request.Parameters(), r => state = r.data);
+			Assert.True(Runner.RunUntil(() => state != null, 5f));
+			Env.play.AssignGameState(state);
+			Env.player.Init(Env.play.reference, state);
+			_rules = Env.play.rules;
+		}
 
 		private static void Tap(GameObject button)
 		{
@@ -19,34 +43,264 @@ namespace Tests.Store
 			Runner.Step();
 		}
 
-		private BigItemPlate OpenPlate(string storeItemId)
+		private static void BuyOn(Component plate)
+		{
+			Tap(plate.GetComponentsInChildren<ButtonBuy>().Last().gameObject);
+			Runner.Run(1f);
+		}
+
+		private static T Top<T>() where T : ModalDialogContent
+		{
+			return Assert.IsType<T>(ModalDialog.Top);
+		}
+
+		/// <summary>Applies a cheat here and on the server, as an ad reward does.</summary>
+		private void Apply(Cheat cheat)
+		{
+			_rules.Cheat(cheat, Env.serverTime.UtcNow);
+			Env.cgs.SendCmd_cheat(new Cmd_cheat.Request.Parameters { cheat = cheat }, r => { });
+			Runner.Step();
+		}
+
+		private int Balance(CountableItem.Type currency)
+		{
+			return currency == CountableItem.Type.sc ? _rules.SoftCurrency : currency == CountableItem.Type.hc ? _rules.HardCurrency : _rules.ThirdCurrency;
+		}
+
+		/// <summary>Opens a tile of the store's categories screen.</summary>
+		private T OpenTile<T>(string tile) where T : StoreScreen
 		{
 			_screens.SwitchTo<LandingScreen>(true);
 			Tap(_screens.BottomBoard.StoreButton.gameObject);
 			var categories = Assert.IsType<StoreCategoriesScreen>(_screens.GetCurrentScreen());
-			Tap(categories.EquipmentPlate.gameObject);
-			var store = Assert.IsType<EquipmentStoreScreen>(_screens.GetCurrentScreen());
-			return store.ItemsGrid.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == storeItemId);
+			Tap(categories.transform.Find(tile).gameObject);
+			return Assert.IsType<T>(_screens.GetCurrentScreen());
 		}
 
-		private static int Balance(CountableItem.Type currency)
+		private BigItemPlate Plate(string storeItemId)
 		{
-			var rules = Env.play.rules;
-			return currency == CountableItem.Type.sc ? rules.SoftCurrency : currency == CountableItem.Type.hc ? rules.HardCurrency : rules.ThirdCurrency;
+			return OpenTile<EquipmentStoreScreen>("Equipment").ItemsGrid.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == storeItemId);
+		}
+
+		private StoreScreenContentWeapon Weapon(string storeItemId)
+		{
+			var store = OpenTile<StoreScreen>("Weapons");
+			store.Select(storeItemId);
+			return store.Contents.OfType<StoreScreenContentWeapon>().Single();
 		}
 
 		[Theory]
-		[InlineData("item_armor_light", CountableItem.Type.sc, 300)]
 		[InlineData("item_knife_small_pack", CountableItem.Type.hc, 2)]
 		[InlineData("item_s_grenade_small_pack", CountableItem.Type.tc, 50)]
-		public void ABigPlateBuysInItsFirstPricedCurrency(string storeItemId, CountableItem.Type currency, int price)
+		public void ABigPlateBuysInItsFirstPricedCurrencyAndTheTopBoardShowsTheRest(string storeItemId, CountableItem.Type currency, int price)
 		{
-			var plate = OpenPlate(storeItemId);
 			int before = Balance(currency);
+			var plate = Plate(storeItemId);
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(2f);
+
+			Assert.Equal(before - price, Balance(currency));
+			Assert.Equal(plate.Item.Get_amount(), _rules.GetAmount(plate.Item.Get_item_id()));
+			var top = _screens.TopBoard;
+			var label = currency == CountableItem.Type.hc ? top.HardCurrencyLabel : top.ThirdCurrencyLabel;
+			Assert.Equal((before - price).ToString("n0"), label.GetComponent<UILabel>().text);
+		}
+
+		[Fact]
+		public void ArmorIsBoughtWithSoftCurrencyAndEquipped()
+		{
+			var plate = Plate("item_armor_light");
 
 			Tap(plate.BuyButton.gameObject);
 
-			Assert.Equal(before - price, Balance(currency));
+			Assert.Equal(200, _rules.SoftCurrency);
+			Assert.True(_rules.gameState.Inventory.IsItemEquipped("armor_light"));
+			Assert.False(plate.BuyButton.gameObject.activeSelf);
+			Assert.True(plate.EquippedPlate.activeSelf);
+		}
+
+		[Fact]
+		public void AWeaponShortOfSoftCurrencyIsBoughtByConversionAndEquipped()
+		{
+			int hcPrice = _rules.GetConvertedHCPrice(CountableItem.Type.sc, 300);
+			var panel = Weapon("item_assault_01");
+
+			BuyOn(panel.TopButtonPosition);
+			var dialog = Top<CurrencyConversionDialog>();
+			BuyOn(dialog);
+
+			Assert.True(dialog == null);
+			Assert.Equal(0, _rules.SoftCurrency);
+			Assert.Equal(20 - hcPrice, _rules.HardCurrency);
+			Assert.True(_rules.gameState.Inventory.IsItemEquipped("weapon_assault_01"));
+			Assert.True(panel.EquippedPlate.activeSelf);
+		}
+
+		[Fact]
+		public void ClosingTheConversionDialogBuysNothingAndItsPvPButtonLeadsToPvP()
+		{
+			Apply(new Cheat { clearCurrency = true });
+			Apply(new Cheat { addTC = 10, addHC = 20 });
+			var plate = Plate("item_s_grenade_small_pack");
+
+			BuyOn(plate);
+			var dialog = Top<CurrencyConversionDialog>();
+			Assert.True(dialog.GoToPVPButton.activeSelf);
+			Assert.False(dialog.GoToBaseUpgradeButton.activeSelf);
+			Tap(dialog.transform.Find("CloseButton").gameObject);
+
+			Assert.Null(ModalDialog.Top);
+			Assert.Equal(10, _rules.ThirdCurrency);
+			Assert.Equal(0, _rules.GetAmount("sticky_grenade"));
+
+			BuyOn(plate);
+			Tap(Top<CurrencyConversionDialog>().GoToPVPButton);
+
+			Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
+		}
+
+		[Fact]
+		public void ShortOfHardCurrencyTheBankOpensAndItsPurchaseEndsCancelled()
+		{
+			Apply(new Cheat { clearCurrency = true });
+			Apply(new Cheat { addHC = 1 });
+			var plate = Plate("item_knife_small_pack");
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(1f);
+			var bank = Top<BankDialog>();
+			Tap(bank.Grid.GetComponentInChildren<BankIAPPlate>().transform.Find("ButtonBuy").gameObject);
+			Assert.True(Runner.RunUntil(() => ModalDialog.Top is StandardDialog, 5f));
+
+			var dialog = Top<StandardDialog>();
+			Assert.Equal(Strings.GetString("LID_CANCELLED_TRANSACTION_TITLE"), dialog.Title.nonLocalizedText);
+			Assert.Equal(1, _rules.HardCurrency);
+			Assert.Null(Object.FindObjectOfType<DialogWait>());
+		}
+
+		[Fact]
+		public void AnItemPackGrantsItsContents()
+		{
+			var plate = OpenTile<StoreScreen>("Packs").ItemsGrid.GetComponentsInChildren<ItemPackContentPlate>().Single(p => p.Item.id == "pack_offer_sniper");
+
+			BuyOn(plate);
+
+			Assert.Equal(0, _rules.HardCurrency);
+			Assert.True(_rules.gameState.Inventory.HasWeapon("weapon_sniper_02"));
+			Assert.Equal(3, _rules.GetAmount("knife"));
+			Assert.IsType<StoryDialog>(ModalDialog.Top);
+		}
+
+		[Fact]
+		public void AMysteryBoxListsWhatItMayDropAndBuyingItGrantsOneOfThem()
+		{
+			var panel = OpenTile<StoreScreen>("Boxes").Contents.OfType<StoreScreenContentMysteryBox>().Single();
+
+			Assert.Equal(new[] { "item_knife_small_pack", "item_medkit_small_pack", "item_sniper_02" }, panel.ItemsGrid.GetComponentsInChildren<MysteryBoxContentItemPlate>().Select(p => p.Item.id));
+
+			BuyOn(panel);
+
+			Assert.Equal(10, _rules.HardCurrency);
+			int drops = _rules.GetAmount("knife") / 3 + _rules.GetAmount("medkit") / 3 + (_rules.gameState.Inventory.HasWeapon("weapon_sniper_02") ? 1 : 0);
+			Assert.Equal(1, drops);
+			Assert.Null(Object.FindObjectOfType<DialogWait>());
+		}
+
+		[Fact]
+		public void AnOwnedWeaponsUpgradeButtonOpensItsUpgradesWhereOneIsBought()
+		{
+			var panel = Weapon("item_sniper_01");
+
+			Tap(panel.UpgradeButton);
+			var upgrades = Assert.IsType<UpgradesScreen>(_screens.GetCurrentScreen());
+			BuyOn(upgrades.UpgradesGrid.GetComponentsInChildren<UpgradePlate>().First());
+
+			Assert.Equal(300, _rules.SoftCurrency);
+			Assert.NotNull(Env.watchdog.GetItem("item_upgrade_sniper_01_scope"));
+		}
+
+		[Fact]
+		public void TheTopBoardsEnergyButtonSellsARefillThatIsThenUsed()
+		{
+			Apply(new Cheat { clearEnergy = true });
+
+			Tap(_screens.TopBoard.transform.Find("EnergyButton").gameObject);
+			var plate = Top<EnergyDialog>().GetComponentsInChildren<EnergyItemPlate>().Single(p => !p.Full);
+			BuyOn(plate);
+
+			Assert.Equal(15, _rules.HardCurrency);
+			Assert.Equal("1", plate.Amount.nonLocalizedText);
+
+			Tap(plate.ButtonUse);
+
+			Assert.Equal(1, _rules.GetEnergy());
+			Assert.Equal(0, _rules.GetAmount("energy"));
+			Assert.True(plate.ButtonBuy.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ALockedTabIgnoresTapsAndHidesItsBadge()
+		{
+			var board = _screens.BottomBoard;
+			TutorialProps.StoreLocked = true;
+			try
+			{
+				_screens.SwitchTo<LandingScreen>(true);
+				Tap(board.StoreButton.gameObject);
+
+				Assert.IsType<LandingScreen>(_screens.GetCurrentScreen());
+				Assert.True(board.StoreButton.GetComponent<LockableButton>().Lock.activeSelf);
+				Assert.False(board.StoreBadge.activeSelf);
+			}
+			finally
+			{
+				TutorialProps.StoreLocked = false;
+			}
+
+			_screens.SwitchTo<LandingScreen>(true);
+			Assert.True(board.StoreBadge.activeSelf);
+			Assert.Equal("NEW", board.StoreBadgeLabel.nonLocalizedText);
+			Tap(board.StoreButton.gameObject);
+			var tile = Assert.IsType<StoreCategoriesScreen>(_screens.GetCurrentScreen()).EquipmentPlate;
+			Assert.True(tile.BadgeLabel.gameObject.activeSelf);
+			Assert.Equal("NEW", tile.BadgeLabel.nonLocalizedText);
+		}
+
+		[Fact]
+		public void ALimitedTimeOfferCountsDownAndBuyingAPackClosesIt()
+		{
+			PlayerPrefs.DeleteKey("last_lto_announced");
+			_rules.AddWatchdogItem("offer_limited_level_2", Env.serverTime.UtcNow.AddHours(48));
+
+			Env.offers.TryShowLimitedTimeOfferPopup();
+			var dialog = Top<LimitedTimeOfferDialog>();
+			Runner.Run(1.5f);
+			var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
+
+			Assert.Equal(new[] { "pack_offer_sniper", "pack_offer_assault" }, plates.Select(p => p.Item.id));
+			Assert.StartsWith(Strings.GetStringFormat("LID_TIME_LEFT", "47"), dialog.TimeLeft.nonLocalizedText);
+
+			BuyOn(plates[0]);
+
+			Assert.True(dialog == null);
+			Assert.True(_rules.gameState.Inventory.HasWeapon("weapon_sniper_02"));
+			Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+		}
+
+		[Fact]
+		public void AOneTimePackOfferAfterALostMissionShowsOnce()
+		{
+			PlayerPrefs.DeleteKey("offer_starter_after_loss");
+			_rules.gameState.LastPlayedMissionID = "mission_1_02";
+
+			Env.play.TryToShowOneTimeOffer();
+			var dialog = Top<OneTimeOfferDialogPack>();
+			Assert.Equal("pack_starter", dialog.GetComponentInChildren<ItemPackContentPlate>().Item.id);
+			Tap(dialog.transform.Find("CloseButton").gameObject);
+			Env.play.TryToShowOneTimeOffer();
+
+			Assert.Null(ModalDialog.Top);
 		}
 	}
 }

@@ -25,7 +25,16 @@ namespace Zenmetor.Actor
 			get { return destructible.hp > 0; }
 		}
 
-		void OnDamaged(IWeapon weapon, DamageDescription damage, Hitable hitable)
+		/// <summary>
+		/// Restores full hit points and reports the change, as a hit does.
+		/// </summary>
+		public void Heal()
+		{
+			destructible.Heal();
+			GameMessenger.Get<MessageUnitHealthChanged>().Send(this);
+		}
+
+		protected virtual void OnDamaged(IWeapon weapon, DamageDescription damage, Hitable hitable)
 		{
 			GameMessenger.Get<MessageUnitHealthChanged>().Send(this);
 			if (destructible.hp <= 0)

@@ -4,13 +4,15 @@ using Zenmetor.ContractKiller3.Model;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// The thrown weapon (knife, grenade) the player has taken, if any: the knife button takes the
-	/// knife, the next tap on the screen throws it at the aimed actor.
+	/// The thrown or fired weapon the player has taken, if any: the knife button takes the knife,
+	/// the next tap on the screen throws it at the aimed actor; the rocket button takes the LAW
+	/// rocket, which the next fire launches.
 	/// </summary>
 	public class ConsumableWeaponController : MonoBehaviour, Message.ISubscriber, MessageHUDState.ISubscriber, MessageTouch.ISubscriber
 	{
 		public PlayerWeapon CurrentWeapon;
 		public PlayerWeapon Knife;
+		public PlayerWeapon LawRocket;
 
 		void Awake()
 		{
@@ -35,19 +37,40 @@ namespace Zenmetor.ContractKiller3
 
 		public void OnHUDStateChanged(HUDState state)
 		{
-			CurrentWeapon = state == HUDState.KnifeThrowing ? Knife : null;
+			CurrentWeapon = state == HUDState.KnifeThrowing ? Knife : state == HUDState.LawRocketShooting ? LawRocket : null;
 		}
 
 		public void OnTouch(MessageTouch.Type type, Vector2 position)
 		{
-			if (type == MessageTouch.Type.Clicked && CurrentWeapon != null && GameplayController.isGameplayActive)
+			if (type == MessageTouch.Type.Clicked && CurrentWeapon != null && CurrentWeapon == Knife && GameplayController.isGameplayActive)
 			{
-				var weapon = CurrentWeapon;
-				CurrentWeapon = null;
-				GameplayController.ConsumeItem(CountableItem.id(CountableItem.Type.knife));
-				weapon.StartFiring();
-				weapon.StopFiring();
+				Use(CountableItem.id(CountableItem.Type.knife));
 			}
+		}
+
+		/// <summary>
+		/// Fire launches the taken rocket instead of the firearm, if the player has one; the HUD
+		/// then returns to normal play.
+		/// </summary>
+		public bool TryFireRocket()
+		{
+			string rocket = CountableItem.id(CountableItem.Type.law_rocket);
+			if (CurrentWeapon == null || CurrentWeapon != LawRocket || !GameplayController.isGameplayActive || Env.play.rules.GetAmount(rocket) == 0)
+			{
+				return false;
+			}
+			Use(rocket);
+			GameMessenger.Get<MessageHUDState>().Send(HUDState.Normal);
+			return true;
+		}
+
+		void Use(string itemId)
+		{
+			var weapon = CurrentWeapon;
+			CurrentWeapon = null;
+			GameplayController.ConsumeItem(itemId);
+			weapon.StartFiring();
+			weapon.StopFiring();
 		}
 	}
 }

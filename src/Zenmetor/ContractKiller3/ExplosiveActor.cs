@@ -24,12 +24,21 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
+		/// The last hit's weapon is known before its health change is reported, so the
+		/// destroy-object objective can end with the bullet camera.
+		/// </summary>
+		protected override void OnDamaged(IWeapon weapon, DamageDescription damage, Hitable hitable)
+		{
+			killedWithPlayerBullet = weapon is PlayerWeapon;
+			base.OnDamaged(weapon, damage, hitable);
+		}
+
+		/// <summary>
 		/// The destroy-object objective decides when a target explodes; under other objectives
 		/// it explodes at once.
 		/// </summary>
 		protected override void OnZeroHP(IWeapon weapon, DamageDescription damage, Hitable hitable)
 		{
-			killedWithPlayerBullet = weapon is PlayerWeapon;
 			GameMessenger.Get<MessageTargetExplosionOccured>().Send(this);
 			if (!(GameplayController.ObjectiveController.Objective is ObjectiveDestroyObject))
 			{

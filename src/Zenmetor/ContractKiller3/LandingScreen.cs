@@ -12,7 +12,7 @@ namespace Zenmetor.ContractKiller3
 		public LabelLocalization SupplyLabel;
 		public GameObject SupplyFull;
 
-		private Action _oneTimeCollectAction;
+		private static Action _oneTimeCollectAction;
 
 		public override string TopPanelTitle { get { return "LID_LANDING_SCREEN_TITLE"; } }
 		public override BottomBoard.Category BottomBoardCategory { get { return BottomBoard.Category.Home; } }
@@ -23,7 +23,7 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
-		/// The next tap on Collect runs action too, once.
+		/// The next tap on Collect runs action too, once, on this screen or a later one.
 		/// </summary>
 		public void SetOneTimeCollectAction(Action action)
 		{

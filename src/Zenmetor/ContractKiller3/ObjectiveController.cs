@@ -49,6 +49,8 @@ namespace Zenmetor.ContractKiller3
                     return gameObject.AddComponent<ObjectivePlantBomb>();
                 case ObjectiveType.DestroyObject:
                     return gameObject.AddComponent<ObjectiveDestroyObject>();
+                case ObjectiveType.InfiltrateExit:
+                    return gameObject.AddComponent<ObjectiveInfiltrate>();
             }
 
             // An unlisted type fails the assertion but still falls back to kill-all, so the

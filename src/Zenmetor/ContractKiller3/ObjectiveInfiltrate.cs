@@ -62,6 +62,7 @@ namespace Zenmetor.ContractKiller3
             if (IsTimeToStartFinalSequence())
             {
                 MissionTag.Destroy(_tagExit);
+                SetFinalSequence(EndSequence.Create());
                 // The result is set on every update once close enough; the base class is assumed
                 // to handle repeated calls.
                 this.SetObjectiveResult(ObjectiveResult.LastNodeReached);

@@ -51,6 +51,10 @@ namespace Zenmetor.ContractKiller3
 			}
 			if (pressed)
 			{
+				if (ConsumableWeaponController.TryFireRocket())
+				{
+					return;
+				}
 				WeaponController.CurrentWeapon.StartFiring();
 			}
 			else

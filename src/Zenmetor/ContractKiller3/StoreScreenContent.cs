@@ -89,7 +89,7 @@ namespace Zenmetor.ContractKiller3
 
 		private DLC.AssetBundlePack.Status GetBundleStatus()
 		{
-			return DLCDownloadManager.GetItemPackStatus(Env.play.reference.Get<EntityRef>(_storeItem.Get_item_id()) as IPackRef);
+			return DLCDownloadManager.GetItemPackStatus(Env.play.reference.Get<EntityRef>(_storeItem.Get_item_id()));
 		}
 	}
 }

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// Disables every enabled button but the tutorial elements, so only what a step points at can
-	/// be tapped; Restore enables them again.
+	/// Disables every enabled button but the tutorial elements and the open dialogs, so only what a
+	/// step points at can be tapped; Restore enables them again.
 	/// </summary>
 	public static class TutorialColliders
 	{
@@ -14,7 +14,7 @@ namespace Zenmetor.ContractKiller3
 			var disabled = new List<UIButton>();
 			foreach (UIButton button in Object.FindObjectsOfType(typeof(UIButton)))
 			{
-				if (button.isEnabled && button.GetComponent<TutorialElement>() == null)
+				if (button.isEnabled && button.GetComponent<TutorialElement>() == null && button.GetComponentInParent<ModalDialogContent>() == null)
 				{
 					button.isEnabled = false;
 					disabled.Add(button);

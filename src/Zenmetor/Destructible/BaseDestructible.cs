@@ -37,6 +37,14 @@ namespace Zenmetor.Destructible
 		}
 
 		/// <summary>
+		/// Restores the hit points to maxHP.
+		/// </summary>
+		public void Heal()
+		{
+			hp = maxHP;
+		}
+
+		/// <summary>
 		/// Returns the part of the damage that reaches the hit points.
 		/// </summary>
 		protected virtual float Absorb(float damage)

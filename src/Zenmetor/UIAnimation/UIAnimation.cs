@@ -5,7 +5,8 @@ namespace Zenmetor.UIAnimation
 {
 	/// <summary>
 	/// A tween on its object: after skipFramesAfterStart frames and delayAfterStart seconds it runs
-	/// for duration seconds, then calls onFinish once.
+	/// for duration seconds, then calls onFinish once. It runs on real time, so it also plays while
+	/// the game is paused.
 	/// </summary>
 	public abstract class UIAnimation : MonoBehaviour
 	{
@@ -77,7 +78,7 @@ namespace Zenmetor.UIAnimation
 				--_framesToSkip;
 				return;
 			}
-			_time += Time.deltaTime;
+			_time += Env.realTime.Delta;
 			if (_time < delayAfterStart)
 			{
 				return;

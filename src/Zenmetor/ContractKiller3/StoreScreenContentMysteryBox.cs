@@ -1,0 +1,53 @@
+using Zenmetor.ContractKiller3.Model;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// Detail panel of a mystery box: the items it may drop and its buy buttons. Buying opens the
+	/// box at once and grants what dropped.
+	/// </summary>
+	public class StoreScreenContentMysteryBox : StoreScreenContent
+	{
+		public UIGrid ItemsGrid;
+
+		public override bool IsForStoreItem(StoreItemRef storeItem)
+		{
+			return storeItem is MysteryBoxRef;
+		}
+
+		protected override void OnActivate()
+		{
+			base.OnActivate();
+			foreach (var item in (_storeItem as MysteryBoxRef).items)
+			{
+				var plate = MysteryBoxContentItemPlate.Create();
+				Utils.PlaceUnderAndApplyLayer(plate.gameObject, ItemsGrid.transform);
+				plate.Init(Env.play.reference.Get<StoreItemRef>(item.storeItemId), false);
+			}
+			ItemsGrid.Reposition();
+			GenerateBuyButtons();
+		}
+
+		protected override void OnDeactivate()
+		{
+			base.OnDeactivate();
+			ItemsGrid.transform.DestroyChilds();
+		}
+
+		protected override void OnBuy(CountableItem.Type currency, int price)
+		{
+			Env.play.TryToBuy(_storeItem, currency, price, true, Buy);
+		}
+
+		private void Buy(StoreItemRef storeItem, CountableItem.Type currency, int price, bool withConversion)
+		{
+			Env.play.BuyAndOpenMysteryBox(storeItem, currency, price, withConversion, drops =>
+			{
+				drops.ForEach(d => d.Value());
+				UIButtonSound.PlaySound(UIButtonSound.ButtonSound.Buy);
+				GameMessenger.Get<MessageItemBought>().Send(storeItem.id, CountableItem.id(currency));
+				OnRefreshInvoked();
+			});
+		}
+	}
+}

@@ -1,0 +1,275 @@
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
+using Tests.Model;
+using Tests.UI;
+
+namespace Tests.Missions
+{
+	/// <summary>
+	/// Campaign missions played in the gameplay scene, from the campaign map to the result dialog
+	/// and back to the menu.
+	/// </summary>
+	[Collection("Engine")]
+	public class MissionTests : IClassFixture<MenuFixture>
+	{
+		private static GameState State { get { return Env.play.rules.gameState; } }
+		private static ObjectiveController Controller { get { return GameplayController.ObjectiveController; } }
+
+		/// <summary>A test that failed in a mission leaves the next one in the menu.</summary>
+		public MissionTests()
+		{
+			if (GameplayController.Present)
+			{
+				Env.playTime.ResetTimeScale();
+				LevelLoader.LoadMenu();
+				Assert.True(Runner.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen, 30f));
+			}
+		}
+
+		private static PVECampaignScreen OpenCampaign()
+		{
+			ScreensManager.Instance.BottomBoard.PlayButton.SendMessage("OnClick");
+			Runner.Step();
+			return (PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen();
+		}
+
+		private static MissionRef Start(string id)
+		{
+			var mission = Env.play.reference.Get<MissionRef>(id);
+			OpenCampaign().StartMission(mission);
+			Assert.True(Runner.RunUntil(() => GameplayController.isGameplayActive, 30f));
+			Runner.Run(1f);
+			return mission;
+		}
+
+		private static void Press(string button)
+		{
+			GameObject.Find(button).SendMessage("OnPress", true);
+			GameObject.Find(button).SendMessage("OnPress", false);
+		}
+
+		private static void Fire(bool pressed)
+		{
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, pressed);
+		}
+
+		private static string Finish()
+		{
+			return Finish<LandingScreen>();
+		}
+
+		/// <summary>Waits for the result dialog, closes it (and a level-up) and returns its title.</summary>
+		private static string Finish<TScreen>() where TScreen : BaseScreen
+		{
+			Assert.True(Runner.RunUntil(() => Object.FindObjectOfType<ResultDialog>() != null, 60f));
+			var result = Object.FindObjectOfType<ResultDialog>();
+			string title = result.Title.nonLocalizedText;
+			result.OnNextTapped();
+			Runner.Run(1f);
+			var levelUp = Object.FindObjectOfType<LevelUpDialog>();
+			if (levelUp != null)
+			{
+				levelUp.OnOKTapped();
+			}
+			Assert.True(Runner.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is TScreen, 30f));
+			Assert.Equal(1f, Time.timeScale);
+			return title;
+		}
+
+		private static RewardRef Reward(string id)
+		{
+			return Env.play.reference.Get<RewardRef>(id);
+		}
+
+		[Fact]
+		public void AMissionTappedOnTheMapIsWonWithTheBulletCameraRewardedAndLeftForTheMenu()
+		{
+			int errors = Runner.Errors.Count;
+			int sc = State.Inventory.SoftCurrency;
+			int xp = State.PlayerData.Experience;
+			OpenCampaign().MissionsGrid.GetComponentInChildren<PVECampaignMissionPlate>().SendMessage("OnClick");
+			Assert.True(Runner.RunUntil(() => GameplayController.isGameplayActive, 30f));
+			var mission = Env.play.reference.Get<MissionRef>(State.LastPlayedMissionID);
+			Assert.Equal(ObjectiveType.KillAll, mission.objective);
+
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
+			Assert.Equal(ObjectiveResult.AllEnemiesKilled, Controller.Objective.Result);
+			Assert.IsType<BulletCamera>(Controller.FinalSequence);
+			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish());
+
+			var reward = Reward(mission.reward_id_win);
+			Assert.Equal(sc + reward.sc, State.Inventory.SoftCurrency);
+			Assert.Equal(xp + reward.xp, State.PlayerData.Experience);
+			Assert.True(Env.play.rules.IsMissionCompleted(mission.id));
+			Assert.Contains(ModelFixture.Saved().PlayerData.CompletedMissions_02, m => m.Id == mission.id);
+			Assert.Equal(errors, Runner.Errors.Count);
+		}
+
+		[Theory]
+		[InlineData("mission_1_02", ObjectiveResult.BossKilled)]
+		[InlineData("mission_1_07", ObjectiveResult.AllBombsPlanted)]
+		[InlineData("mission_1_08", ObjectiveResult.ObjectsDestroyedWithTotalPrice)]
+		[InlineData("mission_1_09", ObjectiveResult.LastNodeReached)]
+		public void EachObjectiveIsWonItsOwnWay(string id, ObjectiveResult expected)
+		{
+			var mission = Start(id);
+			switch (mission.objective)
+			{
+				case ObjectiveType.PlantBomb:
+					Fire(true);
+					Assert.True(Runner.RunUntil(() => GameplayController.CurrentRoom.name == "Room2", 30f));
+					Fire(false);
+					Press("TouchInput");
+					Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 10f));
+					Assert.Equal(mission.secondary_time, Controller.GetComponent<MissionTimer>().TimeLeft());
+					Assert.True(Object.FindObjectOfType<PlantingBombIndicator>()._bar.value > 0.9f);
+					break;
+				case ObjectiveType.DestroyObject:
+					var barrel = GameplayController.CurrentRoom.UnitController.Explosives[0];
+					GameObject.Find("TouchInput").SendMessage("OnDrag", new Vector2(230f, 0));
+					Fire(true);
+					Assert.True(Runner.RunUntil(() => barrel.Exploded, 10f));
+					break;
+				case ObjectiveType.InfiltrateExit:
+					Press("ForwardArrow");
+					Runner.Run(1f);
+					Press("ForwardArrow");
+					break;
+				default:
+					Fire(true);
+					break;
+			}
+
+			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish());
+			Assert.True(Env.play.rules.IsMissionCompleted(id));
+		}
+
+		[Theory]
+		[InlineData("mission_1_03", true, ObjectiveResult.WrongTargetKilled)]
+		[InlineData("mission_1_01", false, ObjectiveResult.PlayerDied)]
+		[InlineData("mission_1_09", false, ObjectiveResult.TimerExpired)]
+		public void ALostMissionEndsWithTheFailSequenceAndTheLoseReward(string id, bool fire, ObjectiveResult expected)
+		{
+			int xp = State.PlayerData.Experience;
+			int completed = State.PlayerData.CompletedMissions_02.Count;
+			var mission = Start(id);
+			var story = Object.FindObjectOfType<StoryDialog>();
+			if (story != null)
+			{
+				story.OnOKTapped();
+			}
+			Fire(fire);
+			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
+
+			Assert.Equal(expected, Controller.Objective.Result);
+			var fail = Assert.IsType<PlayerFailSequence>(Controller.FinalSequence);
+			Assert.Equal(expected == ObjectiveResult.PlayerDied, fail.PlayerDied);
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+			Assert.Equal(xp + Reward(mission.reward_id_lose).xp, State.PlayerData.Experience);
+			Assert.Equal(completed, State.PlayerData.CompletedMissions_02.Count);
+		}
+
+		[Fact]
+		public void TheStartStoryHoldsTheObjectiveAndCountdownWhichPauseFreezes()
+		{
+			Start("mission_1_01");
+			var story = Object.FindObjectOfType<StoryDialog>();
+			Assert.True(story.IsVisible());
+			Assert.Null(Controller.GetComponent<MissionTimer>());
+
+			story.OnOKTapped();
+			Runner.Run(1f);
+			var timer = Controller.GetComponent<MissionTimer>();
+			int left = timer.TimeLeft();
+			Assert.Equal(Strings.GetString("LID_OBJECTIVE_KILLALL_START"), Object.FindObjectOfType<Zenmetor.ContractKiller3.HUD.GUIMessage>().Label.text);
+			Assert.InRange(left, 118, 120);
+			var scope = GameplayController.PlayerController.WeaponController.CurrentWeapon.HudScope;
+			Assert.True(scope.activeSelf);
+			Assert.Equal("Scopes", scope.transform.parent.name);
+
+			Press("PauseButton");
+			Runner.Run(5f);
+			var pause = Object.FindObjectOfType<PauseDialog>();
+			Assert.Equal(Strings.GetString("LID_OBJECTIVE_KILLALL_PAUSE"), pause.ObjectiveLabel.nonLocalizedText);
+			Assert.Equal(left, timer.TimeLeft());
+			pause.OnResumeClicked();
+			Runner.Run(3f);
+			Assert.InRange(timer.TimeLeft(), left - 4, left - 2);
+
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+		}
+
+		[Theory]
+		[InlineData("item_knife_small_pack", CountableItem.Type.sc, 100, "KnifeButton", "TouchInput")]
+		[InlineData("item_law_rocket_small_pack", CountableItem.Type.hc, 5, "LawRocketButton", "FireButton")]
+		public void ATakenKnifeOrRocketKillsTheAimedGuardAndIsTakenFromTheSavedInventory(string pack, CountableItem.Type currency, int price, string button, string trigger)
+		{
+			var storeItem = Env.play.reference.Get<StoreItemRef>(pack);
+			string item = storeItem.Get_item_id();
+			Env.play.BuyCountable(storeItem, currency, price, false);
+			Runner.Run(1f);
+			int count = State.Inventory.GetCountableItemCount(item);
+			Start("mission_1_03");
+			var guard = GameplayController.CurrentRoom.UnitController.Units[0];
+
+			GameObject.Find(button).SendMessage("OnClick");
+			Press(trigger);
+			Runner.Run(1f);
+			Assert.True(guard == null);
+			Assert.Equal(count - 1, State.Inventory.GetCountableItemCount(item));
+
+			Finish();
+			Assert.Equal(count - 1, ModelFixture.Saved().Inventory.GetCountableItemCount(item));
+		}
+
+		[Fact]
+		public void AMedkitRestoresThePlayersHealthAndEndsItsHint()
+		{
+			string medkit = CountableItem.id(CountableItem.Type.medkit);
+			Env.play.BuyCountable(Env.play.reference.Get<StoreItemRef>("item_medkit_small_pack"), CountableItem.Type.sc, 150, false);
+			Runner.Run(1f);
+			int medkits = State.Inventory.GetCountableItemCount(medkit);
+			Start("mission_1_03");
+			var protagonist = GameplayController.PlayerController.Protagonist;
+			Assert.IsType<ContextualTutorialStep_Medkit>(Env.contextualTutorial.GetActiveTutorial());
+			Assert.True(Runner.RunUntil(() => protagonist.destructible.hp < protagonist.destructible.maxHP, 10f));
+
+			GameObject.Find("MedkitButton").SendMessage("OnClick");
+			Runner.Step();
+			Assert.Equal(protagonist.destructible.maxHP, protagonist.destructible.hp);
+			Assert.Equal(medkits - 1, State.Inventory.GetCountableItemCount(medkit));
+			Assert.Null(Env.contextualTutorial.GetActiveTutorial());
+
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+			Finish();
+		}
+
+		[Fact]
+		public void AFightWithABotIsWonWithoutTheBulletCameraAndGivesItsVictoryPoints()
+		{
+			var bot = Env.play.rules.GetCurrentWalledGardenBot();
+			int vp = State.pvpWinPoints;
+			Cmd_findOpponent.Response found = null;
+			Env.play.FindOpponent(bot.id, CountableItem.Type.sc, 0, false, r => found = r);
+			Assert.True(Runner.RunUntil(() => found != null, 5f));
+			ScreensManager.Instance.SwitchTo<PVPMatchupScreen>(s => ((PVPMatchupScreen)s).Setup(found));
+			Runner.Step();
+			((PVPMatchupScreen)ScreensManager.Instance.GetCurrentScreen()).OnAttack();
+			Assert.True(Runner.RunUntil(() => GameplayController.isGameplayActive, 30f));
+			Assert.True(PrototypeGame.Mission.IsWalledGarden);
+
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
+			Assert.Equal(ObjectiveResult.AllEnemiesKilled, Controller.Objective.Result);
+			Assert.IsType<EndSequence>(Controller.FinalSequence);
+			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish<PVPLandingScreen>());
+			Assert.Equal(vp + Reward(bot.reward_id_win).vp, State.pvpWinPoints);
+		}
+	}
+}

@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Analytics;
+using Services;
+using Tests.UI;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.JSON;
+using Zenmetor.Localization;
+using zenmetor.Telbeto;
+
+namespace Tests.Services
+{
+	/// <summary>
+	/// The services' jobs on a game booted to the menu: mail, leaderboard sync, logins, purchases,
+	/// reminders, ads, the multi-login conflict, the exit cloud save and override changes.
+	/// </summary>
+	[Collection("Engine")]
+	public class JobsTests : IClassFixture<MenuFixture>, MessageMailReceived.ISubscriber, MessageLeaderboardsUpdated.ISubscriber, MessageOverrideChanged.ISubscriber
+	{
+		private readonly List<string> _heard = new List<string>();
+
+		public JobsTests()
+		{
+			while (ModalDialog.Top != null)
+			{
+				ModalDialog.Top.Destroy();
+			}
+		}
+
+		public void OnMailReceived(IEnumerable<MailMessage> messages)
+		{
+			_heard.Add("mail " + messages.Count());
+		}
+
+		public void OnLeaderboardsUpdated()
+		{
+			_heard.Add("leaderboards");
+		}
+
+		public void OnOverrideChanged()
+		{
+			_heard.Add("override");
+		}
+
+		private T Listen<T>() where T : Zenmetor.Message, new()
+		{
+			T message = GameMessenger.Get<T>();
+			message.Subscribe(this);
+			return message;
+		}
+
+		[Fact]
+		public void InboxPollSendsTheMailAndReportsEachLostDefenseOnce()
+		{
+			var message = Listen<MessageMailReceived>();
+			try
+			{
+				Env.mailDispatcher.Poll();
+				Runner.Run(1f);
+			}
+			finally
+			{
+				message.Unsubscribe(this);
+			}
+
+			Assert.Equal(new[] { "mail " + Env.mailDispatcher.LastReceivedMailMessages.Count() }, _heard);
+			var defenses = Env.mailDispatcher.LastReceivedMailMessages.Where(m => m.subject == "Defense").ToList();
+			Assert.Equal(4, defenses.Count);
+			Assert.All(defenses, m => Assert.True(Calculator.IsKontagentAlreadyRegisterMail(m.id)));
+		}
+
+		[Fact]
+		public void OfflineInboxMarksMailReadAndDeletesIt()
+		{
+			MailOffline.TestReceiveMessage();
+			Runner.Run(1f);
+			List<MailMessage> inbox = null;
+			Env.mail.GetMail(l => inbox = l, null);
+			Runner.Run(1f);
+			var added = inbox.Where(m => m.fromPlayerInfo.nickName == "trololosha").Select(m => m.id).ToList();
+			Assert.Equal(2, added.Count);
+			bool read = false;
+
+			Env.mail.MarkAsReadTelbeTo(added[0], () => read = true);
+			Runner.Run(1f);
+			Assert.True(read);
+			Assert.True(inbox.Single(m => m.id == added[0]).isRead);
+			added.ForEach(id => Env.mail.DeleteMailTelbeTo(id));
+			Runner.Run(1f);
+			Env.mail.GetMail(l => inbox = l, null);
+			Runner.Run(1f);
+
+			Assert.DoesNotContain(inbox, m => added.Contains(m.id));
+		}
+
+		[Fact]
+		public void BackEndMailIsPushedListedMarkedReadAndDeleted()
+		{
+			Telbeto.Instance.Login(ok => { });
+			var mail = new Mail();
+			mail.StartUp();
+			try
+			{
+				int losses = Env.play.rules.gameState.PlayerData.Loses;
+				string body = JSONCodec.Encode(new DefenseBody { hadWin = false, vp = -2 }, false);
+				string id = Telbeto.SendMail(Telbeto.Instance.playerInfo.playerId, new PlayerInfo("uid_x", "X"), "Defense", body).id;
+				Assert.Equal(1, mail.UnreadMailCount);
+				Assert.Equal(losses + 1, Env.play.rules.gameState.PlayerData.Loses);
+
+				List<MailMessage> listed = null;
+				mail.GetMail(l => listed = l, null, true);
+				Runner.Step();
+				Assert.Equal(id, Assert.Single(listed).id);
+
+				bool read = false, deleted = false;
+				mail.MarkAsReadTelbeTo(id, () => read = true);
+				Runner.Step();
+				Assert.True(read);
+				Assert.Equal(0, mail.UnreadMailCount);
+				mail.GetMail(l => listed = l, null, true);
+				Runner.Step();
+				Assert.Empty(listed);
+
+				mail.DeleteMailTelbeTo(id, () => deleted = true);
+				Runner.Step();
+				Assert.True(deleted);
+				mail.GetMail(l => listed = l, null, false);
+				Runner.Step();
+				Assert.DoesNotContain(listed, m => m.id == id);
+			}
+			finally
+			{
+				mail.ShutDown();
+			}
+		}
+
+		[Fact]
+		public void SyncMailLeaderboardsForcesASyncThenWaitsAMinute()
+		{
+			var message = Listen<MessageLeaderboardsUpdated>();
+			try
+			{
+				Env.play.rules.gameState.PlayerData.LastLeaderboardSync = DateTime.UtcNow.AddMinutes(-5);
+				Env.SyncMailLeaderboards(() => _heard.Add("done"));
+				Assert.Empty(_heard);
+				Runner.Run(1f);
+				Assert.Equal(new[] { "leaderboards", "done" }, _heard);
+
+				Env.SyncMailLeaderboards(() => _heard.Add("done again"));
+				Assert.Equal("done again", _heard.Last());
+				Runner.Run(1f);
+				Assert.Equal(3, _heard.Count);
+			}
+			finally
+			{
+				message.Unsubscribe(this);
+			}
+		}
+
+		[Fact]
+		public void LoggingInElsewhereShowsTheConflictSignsOutAndReconnects()
+		{
+			TelbeTo offline = Env.telbeto;
+			var telbeto = new TelbeTo();
+			Env.telbeto = telbeto;
+			try
+			{
+				telbeto.Initialize(Env.ids.cgsCode, Env.ids.gameCode);
+				Assert.True(AndroidSignedIn());
+
+				TelbetoClient.Instance.DropConnection("Player is already logged in. Closing");
+
+				var dialog = Assert.IsType<StandardDialog>(ModalDialog.Top);
+				Assert.Equal("User Already Signed In", dialog.Title.nonLocalizedText);
+				dialog.OnOKTapped();
+				Assert.False(AndroidSignedIn());
+				Assert.True(Runner.RunUntil(telbeto.IsConnectionEstablished, 3f));
+			}
+			finally
+			{
+				Env.telbeto = offline;
+				CustomAndroidUtils.networkSignInErrorPopupShowing = false;
+				Zenmetor.Plugins.ASocial.PlayGameServices.SignIn();
+			}
+		}
+
+		private static bool AndroidSignedIn()
+		{
+			return ASocial_Wrapper.Instance.AndroidGameServices.IsSignedIn;
+		}
+
+		[Fact]
+		public void EmailAccountRegistersThenLogsInOnlyWithItsPassword()
+		{
+			string email = Guid.NewGuid().ToString("N") + "@example.com";
+			var flow = new LoginEmailFlow();
+			var results = new List<bool>();
+
+			flow.RegisterEmailPlayer(email, "secret", results.Add);
+			string player = Telbeto.Instance.playerInfo.playerId;
+			flow.LoginEmailPlayer(email, "wrong", results.Add);
+			Assert.StartsWith("AuthenticateEmailPlayer error", Telbeto.Instance.loginErrorDescription);
+			flow.LoginEmailPlayer(email, "secret", results.Add);
+
+			Assert.Equal(new[] { true, false, true }, results);
+			Assert.Equal(player, Telbeto.Instance.playerInfo.playerId);
+			Assert.Equal(LoginType.EMAIL, Telbeto.Instance.loginType);
+			Assert.Equal("Email", PlayerPrefs.GetString("LastLoginType"));
+			Assert.Equal(Telbeto.Instance.session, PlayerPrefs.GetString("Session"));
+		}
+
+		[Fact]
+		public void FacebookLoginNeedsARegisteredAccount()
+		{
+			var flow = new LoginFacebookFlow();
+			flow.FacebookLogout();
+			var results = new List<bool>();
+
+			flow.LoginFacebookPlayer(results.Add);
+			flow.RegisterFacebookPlayer(results.Add);
+			string player = Telbeto.Instance.playerInfo.playerId;
+			flow.LoginFacebookPlayer(results.Add);
+
+			Assert.Equal(new[] { false, true, true }, results);
+			Assert.Equal(player, Telbeto.Instance.playerInfo.playerId);
+			Assert.Equal(LoginType.FACEBOOK, Telbeto.Instance.loginType);
+			Assert.Equal("Local Player", flow.GetFacebookName());
+			Assert.True(flow.FacebookLogout());
+			Assert.False(flow.FacebookLogout());
+		}
+
+		[Fact]
+		public void BuyingTheSameProductAgainIsGrantedAgainAndEndsTheWait()
+		{
+			IAPRef iap = Env.play.reference.Get<IAPRef>("iap_hc_small");
+			int hc = Env.play.rules.HardCurrency;
+
+			for (int i = 0; i < 2; i++)
+			{
+				Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.AnswerNextPurchaseWithReceipt("{\"orderId\":\"" + i + "\"}");
+				Env.play.PurchaseIAP(iap, false);
+				Runner.Run(3f);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DialogWait>());
+			}
+
+			Assert.Equal(hc + 200, Env.play.rules.HardCurrency);
+			Assert.Equal(hc + 200, Tests.Model.ModelFixture.Saved().Inventory.HardCurrency);
+		}
+
+		[Fact]
+		public void PauseSchedulesTheRemindersOnlyOnceTheyAreOn()
+		{
+			ANotificationManager.ClearScheduledNotifications();
+			ANM_Wrapper.Instance.Enable = true;
+			Env.notifications.OnApplicationPause(true);
+			Assert.Empty(ANotificationManager.Scheduled);
+
+			Env.notifications.anyNotificationsEnabled = true;
+			ANotificationManager.ClearScheduledNotifications();
+			Env.notifications.OnApplicationPause(true);
+
+			var days = ANotificationManager.Scheduled.Select(n => (int)Math.Round((n.fireTimeUtc - DateTime.UtcNow).TotalDays)).ToList();
+			foreach (int day in new[] { 3, 7, 14, 21 })
+			{
+				Assert.Contains(day, days);
+			}
+			string energyFull = Strings.GetParticularString("Local notification", "LID_ENERGY_IS_FULL");
+			Assert.Equal(Env.energy.Full ? 0 : 1, ANotificationManager.Scheduled.Count(n => n.message == energyFull));
+			ANotificationManager.ClearScheduledNotifications();
+		}
+
+		[Fact]
+		public void VideoAdsAndOfferWallMuteSoundOnlyWhileShowing()
+		{
+			var sound = Zenmetor.SoundManager.SoundManager.Instance;
+			sound.VolumeMusic = 1f;
+			Env.videoAds = Env.StartupService<VideoAds>();
+			Env.trialPay = Env.StartupService<TrialPay>();
+			try
+			{
+				Assert.False(Env.videoAds.IsVideosAvailable());
+				Env.videoAds.Open();
+				Assert.Equal(1f, sound.VolumeMusic);
+
+				Zenmetor.VideoAds.VideoAds.isAvailable = true;
+				Env.videoAds.Open();
+				Assert.Equal(0f, sound.VolumeMusic);
+				Runner.Step();
+				Assert.Equal(1f, sound.VolumeMusic);
+
+				Env.trialPay.Open();
+				Assert.Equal(0f, sound.VolumeMusic);
+				Assert.IsType<DialogWait>(ModalDialog.Top);
+				Runner.Run(0.5f);
+				Assert.Equal(1f, sound.VolumeMusic);
+				Assert.Null(ModalDialog.Top);
+			}
+			finally
+			{
+				Zenmetor.VideoAds.VideoAds.isAvailable = false;
+				Env.ShutdownService(Env.videoAds);
+				Env.ShutdownService(Env.trialPay);
+				Env.videoAds = null;
+				Env.trialPay = null;
+			}
+		}
+
+		[Fact]
+		public void ExitSavesTheAccountIdToTheCloudAndTheNextStartReadsItBack()
+		{
+			var services = ASocial_Wrapper.Instance.AndroidGameServices;
+			services.mTelbeToID = "account-7";
+
+			EnvComponent.Instance.SendMessage("OnDestroy");
+			services.mTelbeToID = string.Empty;
+			bool loaded = CustomAndroidUtils.isGameLoaded;
+			CustomAndroidUtils.isGameLoaded = false;
+			services.onCloudLoadSuccess(null, new Zenmetor.Plugins.ASocial.CloudDataLoadedEventArgs(Zenmetor.Plugins.ASocial.LocalPlayerData.cloudData));
+			CustomAndroidUtils.isGameLoaded = loaded;
+
+			Assert.Equal("account-7", services.mTelbeToID);
+			Assert.StartsWith("Lv: " + Env.play.rules.GetPlayerLevel(), Zenmetor.Plugins.ASocial.LocalPlayerData.cloudDescription);
+		}
+
+		[Fact]
+		public void FullRestartFromTheMenuDropsUnsavedStateAndReturnsToTheMenu()
+		{
+			int hc = Env.play.rules.HardCurrency;
+			Env.play.rules.gameState.Inventory.HardCurrency += 1000;
+
+			Env.Restart();
+
+			Assert.False(Env.flags.Has(EnvFlags.PlayStateLoaded));
+			Assert.True(Runner.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted) && ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen, 60f));
+			Assert.Equal(hc, Env.play.rules.HardCurrency);
+			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void ScheduledOverrideChangesTheReferenceAndTellsSubscribersWhenItStarts()
+		{
+			DateTime now = Env.serverTime.UtcNow;
+			string schedule = "{\"patches\":[{\"changes\":[{\"id\":\"item_armor_light\",\"property\":\"new_price_SC\",\"value\":150}]," +
+				"\"timings\":[{\"start\":\"" + now.AddSeconds(2).ToString("o") + "\",\"end\":\"" + now.AddHours(1).ToString("o") + "\"}]}]}";
+			StoreItemRef armor = Env.play.reference.Get<StoreItemRef>("item_armor_light");
+			var message = Listen<MessageOverrideChanged>();
+			try
+			{
+				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes(schedule), Env.OnOverrideChanged);
+				Runner.Run(1f);
+				Assert.Empty(_heard);
+				Assert.NotEqual(150, armor.Get_new_price_SC());
+
+				Runner.Run(3f);
+				Assert.Equal(new[] { "override" }, _heard);
+				Assert.Equal(150, armor.Get_new_price_SC());
+			}
+			finally
+			{
+				message.Unsubscribe(this);
+				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes("{}"), Env.OnOverrideChanged);
+				Env.play.RefreshAllReferences();
+			}
+		}
+	}
+}
