@@ -271,5 +271,24 @@ namespace Tests.Missions
 			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish<PVPLandingScreen>());
 			Assert.Equal(vp + Reward(bot.reward_id_win).vp, State.pvpWinPoints);
 		}
+
+		[Fact]
+		public void AGrenadeFromAUnitsPlateKillsItAndEndsTheGrenadeHint()
+		{
+			string grenade = CountableItem.id(CountableItem.Type.sticky_grenade);
+			Env.play.BuyCountable(Env.play.reference.Get<StoreItemRef>("item_s_grenade_small_pack"), CountableItem.Type.hc, 3, false);
+			Runner.Run(1f);
+			int grenades = State.Inventory.GetCountableItemCount(grenade);
+			Start("mission_1_03");
+			var guard = GameplayController.CurrentRoom.UnitController.Units[0];
+			Assert.IsType<ContextualTutorialStep_Grenade>(Env.contextualTutorial.GetActiveTutorial());
+
+			GameObject.Find("UnitPlate(Clone)/Actions/Buttons/FragGrenade").SendMessage("OnClick");
+			Runner.Run(1f);
+			Assert.True(guard == null);
+			Assert.Equal(grenades - 1, State.Inventory.GetCountableItemCount(grenade));
+			Assert.Null(Env.contextualTutorial.GetActiveTutorial());
+			Finish();
+		}
 	}
 }

@@ -60,8 +60,9 @@ namespace Tests.Services
 			var message = Listen<MessageMailReceived>();
 			try
 			{
+				Assert.True(Runner.RunUntil(Env.mail.IsReadyToGetMail, 5f));
 				Env.mailDispatcher.Poll();
-				Runner.Run(1f);
+				Assert.True(Runner.RunUntil(() => _heard.Count > 0, 5f));
 			}
 			finally
 			{

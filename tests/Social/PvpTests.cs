@@ -27,7 +27,8 @@ namespace Tests.Social
 		public void HubFindAttackPauseForfeitAndResultReturnToTheHub()
 		{
 			int errors = Runner.Errors.Count;
-			_screens.SwitchTo<PVPLandingScreen>(true);
+			_screens.SwitchTo<LandingScreen>(true);
+			_screens.BottomBoard.PVPButton.SendMessage("OnClick");
 			Runner.Run(2f);
 			var nickname = Object.FindObjectOfType<NicknameDialog>();
 			nickname.Input.value = "Hunter";

@@ -16,7 +16,8 @@ namespace Tests.Social
 
 		private SocialScreen OpenSocial()
 		{
-			_screens.SwitchTo<SocialScreen>(true);
+			_screens.SwitchTo<LandingScreen>(true);
+			_screens.BottomBoard.SocialButton.SendMessage("OnClick");
 			Runner.Run(2f);
 			return Assert.IsType<SocialScreen>(_screens.GetCurrentScreen());
 		}

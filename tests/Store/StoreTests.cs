@@ -302,5 +302,35 @@ namespace Tests.Store
 
 			Assert.Null(ModalDialog.Top);
 		}
+
+		[Fact]
+		public void AVideoOffersWaitDialogHoldsItsRewardMailUntilClosed()
+		{
+			var wait = CVAOfferDialog.Create(null, CVAOfferDialog.DialogType.WAIT);
+			Assert.Same(wait, CVAOfferDialog.Create(null, CVAOfferDialog.DialogType.WAIT));
+			var mail = new zenmetor.Telbeto.MailMessage { id = "cva-1", subject = "CVAOffer", body = "{\"offersIds\": [\"cva_pve_win\"]}" };
+
+			Env.play.AddRewardFrom(new[] { mail });
+			Assert.Equal(0, _rules.GetAmount("knife"));
+			Tap(wait.transform.Find("CloseButton").gameObject);
+
+			Assert.Equal(3, _rules.GetAmount("knife"));
+			Assert.Equal(CVAOfferDialog.DialogType.REWARD, Top<CVAOfferDialog>().cvaDialogType);
+			Assert.Null(CVAOfferDialog.GetActiveWaitDialog());
+		}
+
+		[Fact]
+		public void AfterAWonMissionTheRatePromptShowsOnceAndRatingIsRecorded()
+		{
+			Env.staticData.LastMissionCompleted = true;
+			Env.staticData.RateMeShowed = false;
+			Runner.Step();
+
+			Tap(Top<RateMeDialog>().transform.Find("RateButton").gameObject);
+			Runner.Run(1f);
+
+			Assert.True(_rules.gameState.RatedOrDenied);
+			Assert.Null(ModalDialog.Top);
+		}
 	}
 }

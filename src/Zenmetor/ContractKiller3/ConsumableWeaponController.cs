@@ -6,18 +6,21 @@ namespace Zenmetor.ContractKiller3
 	/// <summary>
 	/// The thrown or fired weapon the player has taken, if any: the knife button takes the knife,
 	/// the next tap on the screen throws it at the aimed actor; the rocket button takes the LAW
-	/// rocket, which the next fire launches.
+	/// rocket, which the next fire launches; a plate's grenade button throws a sticky grenade.
 	/// </summary>
-	public class ConsumableWeaponController : MonoBehaviour, Message.ISubscriber, MessageHUDState.ISubscriber, MessageTouch.ISubscriber
+	public class ConsumableWeaponController : MonoBehaviour, Message.ISubscriber, MessageHUDState.ISubscriber, MessageTouch.ISubscriber, MessageUsableWeaponPressed.ISubscriber
 	{
 		public PlayerWeapon CurrentWeapon;
 		public PlayerWeapon Knife;
 		public PlayerWeapon LawRocket;
+		public PlayerWeapon Grenade;
+		public float GrenadeRadius = 3f;
 
 		void Awake()
 		{
 			GameMessenger.Get<MessageHUDState>().Subscribe(this);
 			GameMessenger.Get<MessageTouch>().Subscribe(this);
+			GameMessenger.Get<MessageUsableWeaponPressed>().Subscribe(this);
 		}
 
 		void OnDestroy()
@@ -62,6 +65,27 @@ namespace Zenmetor.ContractKiller3
 			Use(rocket);
 			GameMessenger.Get<MessageHUDState>().Send(HUDState.Normal);
 			return true;
+		}
+
+		/// <summary>
+		/// The grenade button of a unit's plate throws a sticky grenade at that unit; it hurts
+		/// every unit of the room within GrenadeRadius.
+		/// </summary>
+		public void OnUsableWeaponPressed(Unit unit)
+		{
+			string grenade = CountableItem.id(CountableItem.Type.sticky_grenade);
+			if (!GameplayController.isGameplayActive || Env.play.rules.GetAmount(grenade) == 0)
+			{
+				return;
+			}
+			GameplayController.ConsumeItem(grenade);
+			foreach (var other in unit.roomBehaviour.CurrentRoom.UnitController.Units.ToArray())
+			{
+				if (other.IsAlive && (other.transform.position - unit.transform.position).magnitude <= GrenadeRadius)
+				{
+					other.destructible.Hit(Grenade);
+				}
+			}
 		}
 
 		void Use(string itemId)
