@@ -25,13 +25,6 @@ namespace zenmetor.Telbeto
 		static int players;
 		static int mails;
 
-		public static void Reset()
-		{
-			accounts.Clear();
-			sessions.Clear();
-			leaderboards.Clear();
-		}
-
 		public static Account ByPlayer(string playerId)
 		{
 			return accounts.FirstOrDefault(a => a.playerId == playerId);

@@ -38,14 +38,6 @@ namespace zenmetor.Telbeto
 		readonly List<Action<MailMessageNotification>> mailCallbacks = new List<Action<MailMessageNotification>>();
 
 		/// <summary>
-		/// Test hook: forgets every account, session and leaderboard of the server.
-		/// </summary>
-		public static void ResetServer()
-		{
-			Server.Reset();
-		}
-
-		/// <summary>
 		/// Test hook: the server puts a mail in the player's inbox and pushes it to the callbacks
 		/// when that player is the one logged in.
 		/// </summary>

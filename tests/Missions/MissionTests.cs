@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -100,6 +101,12 @@ namespace Tests.Missions
 			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
 			Assert.Equal(ObjectiveResult.AllEnemiesKilled, Controller.Objective.Result);
 			Assert.IsType<BulletCamera>(Controller.FinalSequence);
+			Runner.Step();
+			Assert.True(Time.timeScale < 1f);
+			Assert.True(Runner.RunUntil(() => Object.FindObjectOfType<ResultDialog>() != null, 60f));
+			Runner.Run(4f);
+			string killed = ((ObjectiveKillAll)Controller.Objective).EnemiesKilled.ToString();
+			Assert.Equal(killed, Object.FindObjectOfType<ResultDialog>().ValueKilled.nonLocalizedText);
 			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish());
 
 			var reward = Reward(mission.reward_id_win);
@@ -138,10 +145,12 @@ namespace Tests.Missions
 				case ObjectiveType.InfiltrateExit:
 					Press("ForwardArrow");
 					Runner.Run(1f);
+					Assert.Equal("4 m", Object.FindObjectOfType<MissionTag>().Distance.nonLocalizedText);
 					Press("ForwardArrow");
 					break;
 				default:
 					Fire(true);
+					Assert.True(Runner.RunUntil(() => Object.FindObjectsOfType<Zenmetor.ContractKiller3.HUD.UnitPlate>().Any(p => p.TargetPart.activeSelf), 30f));
 					break;
 			}
 
@@ -200,6 +209,7 @@ namespace Tests.Missions
 			pause.OnResumeClicked();
 			Runner.Run(3f);
 			Assert.InRange(timer.TimeLeft(), left - 4, left - 2);
+			Assert.Equal(UIUtil.ToStringStyle1(System.TimeSpan.FromSeconds(timer.TimeLeft())), Object.FindObjectOfType<UITimerLabel>().Label.nonLocalizedText);
 
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());

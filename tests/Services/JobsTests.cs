@@ -16,11 +16,12 @@ using zenmetor.Telbeto;
 namespace Tests.Services
 {
 	/// <summary>
-	/// The services' jobs on a game booted to the menu: mail, leaderboard sync, logins, purchases,
-	/// reminders, ads, the multi-login conflict, the exit cloud save and override changes.
+	/// The services' jobs on a game booted to the menu: mail, PvP event results, leaderboard sync,
+	/// energy, logins, purchases, reminders, ads, achievements, the session log, the multi-login
+	/// and cloud conflicts, the exit cloud save and override changes.
 	/// </summary>
 	[Collection("Engine")]
-	public class JobsTests : IClassFixture<MenuFixture>, MessageMailReceived.ISubscriber, MessageLeaderboardsUpdated.ISubscriber, MessageOverrideChanged.ISubscriber
+	public class JobsTests : IClassFixture<MenuFixture>, IDisposable, MessageMailReceived.ISubscriber, MessageLeaderboardsUpdated.ISubscriber, MessageOverrideChanged.ISubscriber
 	{
 		private readonly List<string> _heard = new List<string>();
 
@@ -30,6 +31,11 @@ namespace Tests.Services
 			{
 				ModalDialog.Top.Destroy();
 			}
+		}
+
+		public void Dispose()
+		{
+			GameMessenger.UnsubscribeFromAll(this);
 		}
 
 		public void OnMailReceived(IEnumerable<MailMessage> messages)
@@ -47,27 +53,18 @@ namespace Tests.Services
 			_heard.Add("override");
 		}
 
-		private T Listen<T>() where T : Zenmetor.Message, new()
+		private void Listen<T>() where T : Zenmetor.Message, new()
 		{
-			T message = GameMessenger.Get<T>();
-			message.Subscribe(this);
-			return message;
+			GameMessenger.Get<T>().Subscribe(this);
 		}
 
 		[Fact]
-		public void InboxPollSendsTheMailAndReportsEachLostDefenseOnce()
+		public void InboxPollSendsTheMailAndRegistersItsDefenses()
 		{
-			var message = Listen<MessageMailReceived>();
-			try
-			{
-				Assert.True(Runner.RunUntil(Env.mail.IsReadyToGetMail, 5f));
-				Env.mailDispatcher.Poll();
-				Assert.True(Runner.RunUntil(() => _heard.Count > 0, 5f));
-			}
-			finally
-			{
-				message.Unsubscribe(this);
-			}
+			Listen<MessageMailReceived>();
+			Assert.True(Runner.RunUntil(Env.mail.IsReadyToGetMail, 5f));
+			Env.mailDispatcher.Poll();
+			Assert.True(Runner.RunUntil(() => _heard.Count > 0, 5f));
 
 			Assert.Equal(new[] { "mail " + Env.mailDispatcher.LastReceivedMailMessages.Count() }, _heard);
 			var defenses = Env.mailDispatcher.LastReceivedMailMessages.Where(m => m.subject == "Defense").ToList();
@@ -78,6 +75,7 @@ namespace Tests.Services
 		[Fact]
 		public void OfflineInboxMarksMailReadAndDeletesIt()
 		{
+			Assert.True(Runner.RunUntil(Env.telbeto.IsConnectionEstablished, 3f));
 			MailOffline.TestReceiveMessage();
 			Runner.Run(1f);
 			List<MailMessage> inbox = null;
@@ -102,6 +100,7 @@ namespace Tests.Services
 		[Fact]
 		public void BackEndMailIsPushedListedMarkedReadAndDeleted()
 		{
+			Assert.True(Runner.RunUntil(Env.telbeto.IsConnectionEstablished, 3f));
 			Telbeto.Instance.Login(ok => { });
 			var mail = new Mail();
 			mail.StartUp();
@@ -143,24 +142,77 @@ namespace Tests.Services
 		[Fact]
 		public void SyncMailLeaderboardsForcesASyncThenWaitsAMinute()
 		{
-			var message = Listen<MessageLeaderboardsUpdated>();
-			try
-			{
-				Env.play.rules.gameState.PlayerData.LastLeaderboardSync = DateTime.UtcNow.AddMinutes(-5);
-				Env.SyncMailLeaderboards(() => _heard.Add("done"));
-				Assert.Empty(_heard);
-				Runner.Run(1f);
-				Assert.Equal(new[] { "leaderboards", "done" }, _heard);
+			Listen<MessageLeaderboardsUpdated>();
+			Env.play.rules.gameState.PlayerData.LastLeaderboardSync = DateTime.UtcNow.AddMinutes(-5);
+			Env.SyncMailLeaderboards(() => _heard.Add("done"));
+			Assert.Empty(_heard);
+			Runner.Run(1f);
+			Assert.Equal(new[] { "leaderboards", "done" }, _heard);
+			Assert.Equal(Env.play.rules.gameState.pvpWinPoints, Zenmetor.Plugins.ASocial.LocalPlayerData.scores["CONTRACTKILLER3_BOARD_LIFETIME"]);
 
-				Env.SyncMailLeaderboards(() => _heard.Add("done again"));
-				Assert.Equal("done again", _heard.Last());
-				Runner.Run(1f);
-				Assert.Equal(3, _heard.Count);
-			}
-			finally
+			Env.SyncMailLeaderboards(() => _heard.Add("done again"));
+			Assert.Equal("done again", _heard.Last());
+			Runner.Run(1f);
+			Assert.Equal(3, _heard.Count);
+		}
+
+		[Fact]
+		public void OnlyTheEarliestPvPEventResultIsRewardedTheLaterOneIsMarkedRead()
+		{
+			int hc = Env.play.rules.HardCurrency;
+			Func<string, long, int, MailMessage> result = (id, rank, hoursAgo) => new MailMessage
 			{
-				message.Unsubscribe(this);
-			}
+				id = id,
+				subject = "PVPEventFinished",
+				body = JSONCodec.Encode(new PVPEventFinishedBody { leaderboardRank = rank, leaderboard = "TopScoreAP_event" }, false),
+				createDate = DateTime.UtcNow.AddHours(-hoursAgo)
+			};
+
+			GameMessenger.Get<MessageMailReceived>().Send(new[] { result("first place", 1, 1), result("second place", 2, 2) });
+			Runner.Run(1f);
+
+			Assert.Equal(hc + 20, Env.play.rules.HardCurrency);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<PVPEventRewardDialog>());
+		}
+
+		[Fact]
+		public void FlushedAchievementReportsItsProgressToGameServices()
+		{
+			Env.achievements.Process(AchievementRef.Type.WinPVP);
+			Env.achievements.Flush();
+
+			int count = Env.play.rules.gameState.PlayerData.Achievements["achievement_winpvp"];
+			Assert.Equal(100f * count / 10, Zenmetor.Plugins.ASocial.LocalPlayerData.achievements["achievement_winpvp"]);
+		}
+
+		[Fact]
+		public void EachCommandIsAppendedToTheDaysSessionLog()
+		{
+			Env.sessionWriter.ClearSessionLog();
+
+			Env.play.SyncLeaderboards(null);
+			Env.play.SyncLeaderboards(null);
+
+			Assert.Equal(new[] { "Cmd_leaderboardsSync", "Cmd_leaderboardsSync" }, System.IO.File.ReadAllLines(Env.sessionWriter.FileName));
+		}
+
+		[Fact]
+		public void EnergyBarComesBackWhenItsRestoreTimeIsDue()
+		{
+			PlayerData data = Env.play.rules.gameState.PlayerData;
+			int max = RefUtils.GetInt(Env.play.reference, "energy_max_bars");
+			int restore = RefUtils.GetInt(Env.play.reference, "energy_restore_time");
+			data.EnergyBars = max - 2;
+			data.LastEnergyWaistOrRestore = Env.serverTime.UtcNow.AddSeconds(2 - restore);
+			GameMessenger.Get<MessageEnergyChanged>().Send(data.EnergyBars);
+
+			Runner.Run(1f);
+			Assert.Equal(max - 2, data.EnergyBars);
+			Assert.InRange(Env.energy.SecondsBeforeRestoring, 0, 2);
+
+			Runner.Run(2f);
+			Assert.Equal(max - 1, data.EnergyBars);
+			Assert.InRange(Env.energy.SecondsBeforeRestoring, restore - 2, restore);
 		}
 
 		[Fact]
@@ -240,6 +292,7 @@ namespace Tests.Services
 		{
 			IAPRef iap = Env.play.reference.Get<IAPRef>("iap_hc_small");
 			int hc = Env.play.rules.HardCurrency;
+			int saved = Tests.Model.ModelFixture.Saved().Inventory.HardCurrency;
 
 			for (int i = 0; i < 2; i++)
 			{
@@ -250,7 +303,7 @@ namespace Tests.Services
 			}
 
 			Assert.Equal(hc + 200, Env.play.rules.HardCurrency);
-			Assert.Equal(hc + 200, Tests.Model.ModelFixture.Saved().Inventory.HardCurrency);
+			Assert.Equal(saved + 200, Tests.Model.ModelFixture.Saved().Inventory.HardCurrency);
 		}
 
 		[Fact]
@@ -329,13 +382,17 @@ namespace Tests.Services
 		}
 
 		[Fact]
-		public void FullRestartFromTheMenuDropsUnsavedStateAndReturnsToTheMenu()
+		public void TakingTheCloudAccountInAConflictRestartsTheGameFromItsSave()
 		{
-			int hc = Env.play.rules.HardCurrency;
-			Env.play.rules.gameState.Inventory.HardCurrency += 1000;
+			var services = ASocial_Wrapper.Instance.AndroidGameServices;
+			services.mTelbeToID = "local-id";
+			int hc = Tests.Model.ModelFixture.Saved().Inventory.HardCurrency;
+			Env.play.rules.gameState.Inventory.HardCurrency = hc + 1000;
 
-			Env.Restart();
+			services.onCloudLoadSuccess(null, new Zenmetor.Plugins.ASocial.CloudDataLoadedEventArgs(System.Text.Encoding.UTF8.GetBytes("Lv: 99, Lv Progress: 0%;cloud-id")));
+			Assert.IsType<StandardDialog>(ModalDialog.Top).OnYesTapped();
 
+			Assert.Equal("cloud-id", services.mTelbeToID);
 			Assert.False(Env.flags.Has(EnvFlags.PlayStateLoaded));
 			Assert.True(Runner.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted) && ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen, 60f));
 			Assert.Equal(hc, Env.play.rules.HardCurrency);
@@ -349,7 +406,7 @@ namespace Tests.Services
 			string schedule = "{\"patches\":[{\"changes\":[{\"id\":\"item_armor_light\",\"property\":\"new_price_SC\",\"value\":150}]," +
 				"\"timings\":[{\"start\":\"" + now.AddSeconds(2).ToString("o") + "\",\"end\":\"" + now.AddHours(1).ToString("o") + "\"}]}]}";
 			StoreItemRef armor = Env.play.reference.Get<StoreItemRef>("item_armor_light");
-			var message = Listen<MessageOverrideChanged>();
+			Listen<MessageOverrideChanged>();
 			try
 			{
 				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes(schedule), Env.OnOverrideChanged);
@@ -363,7 +420,6 @@ namespace Tests.Services
 			}
 			finally
 			{
-				message.Unsubscribe(this);
 				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes("{}"), Env.OnOverrideChanged);
 				Env.play.RefreshAllReferences();
 			}

@@ -37,6 +37,15 @@ namespace Tests.Social
 			var landing = Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
 			Assert.Equal("Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
 
+			// With no energy, find offers energy instead of a match.
+			var data = Env.play.rules.gameState.PlayerData;
+			int energy = data.EnergyBars;
+			data.EnergyBars = 0;
+			Click(landing.CommonPanel.FindButton.transform.Find("ButtonBuy").gameObject);
+			data.EnergyBars = energy;
+			Object.FindObjectOfType<EnergyDialog>().Destroy();
+			Assert.Same(landing, _screens.GetCurrentScreen());
+
 			Click(landing.CommonPanel.FindButton.transform.Find("ButtonBuy").gameObject);
 			var matchup = Assert.IsType<PVPMatchupScreen>(_screens.GetCurrentScreen());
 			Assert.Equal(Env.staticData.OpponentName, matchup.EnemyName.nonLocalizedText);

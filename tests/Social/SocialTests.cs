@@ -31,8 +31,10 @@ namespace Tests.Social
 		[Fact]
 		public void BattleLogShowsTheMailAndOffersRevengeOnlyForAPlainLoss()
 		{
+			int errors = Runner.Errors.Count;
 			var social = OpenSocial();
 
+			Assert.Equal(errors, Runner.Errors.Count);
 			Assert.Equal(2, social.UIGrid.GetComponentsInChildren<AttackLogPlate>().Length);
 			var defenses = social.UIGrid.GetComponentsInChildren<DefenseLogPlate>();
 			Assert.Equal(4, defenses.Length);
@@ -66,6 +68,7 @@ namespace Tests.Social
 		[Fact]
 		public void LeaderboardTabReplacesTheLogWithRanksAndTintsThePlayer()
 		{
+			int errors = Runner.Errors.Count;
 			// The offline build never logs in to the back end; the test does, and posts a score.
 			zenmetor.Telbeto.Telbeto.Instance.Login(ok => { });
 			Env.telbeto.SetLeaderboardPlayerEntry(Env.play.GetLeaderboardName(), 77, null);
@@ -80,6 +83,7 @@ namespace Tests.Social
 			Assert.Equal("77", row.Score.nonLocalizedText);
 			Assert.Equal(row.PlayerColor, row.Border.color);
 			Assert.Equal("LeaderboardSocial", social.GetScreenName());
+			Assert.Equal(errors, Runner.Errors.Count);
 		}
 
 		[Fact]
@@ -123,6 +127,27 @@ namespace Tests.Social
 			Assert.Equal(1, closed);
 			Assert.True(result == null);
 			Assert.True(Env.play.rules.gameState.BragData.IsEmpty());
+		}
+	}
+
+	/// <summary>Its own menu: the test fills the offline inbox past the limit.</summary>
+	[Collection("Engine")]
+	public class BattleLogLimitTests : IClassFixture<MenuFixture>
+	{
+		[Fact]
+		public void BattleLogKeepsOnlyTheNewestRowsUpToTheLimit()
+		{
+			int max = RefUtils.GetInt(Env.play.reference, "max_battlelog_messages_count");
+			// Each call delivers one attack and one defense report.
+			for (int i = 0; i < max / 2 + 1; i++)
+			{
+				global::Services.MailOffline.TestReceiveMessage();
+			}
+			ScreensManager.Instance.SwitchTo<SocialScreen>(true);
+			Runner.Run(2f);
+			var social = (SocialScreen)ScreensManager.Instance.GetCurrentScreen();
+
+			Assert.Equal(max, social.UIGrid.GetComponentsInChildren<BaseLogPlate>().Length);
 		}
 	}
 }

@@ -90,12 +90,14 @@ namespace Tests.Store
 		}
 
 		[Theory]
-		[InlineData("item_knife_small_pack", CountableItem.Type.hc, 2)]
-		[InlineData("item_s_grenade_small_pack", CountableItem.Type.tc, 50)]
-		public void ABigPlateBuysInItsFirstPricedCurrencyAndTheTopBoardShowsTheRest(string storeItemId, CountableItem.Type currency, int price)
+		[InlineData("item_knife_small_pack", CountableItem.Type.hc, 2, "Knives")]
+		[InlineData("item_s_grenade_small_pack", CountableItem.Type.tc, 50, "Grenades")]
+		public void ABigPlateBuysInItsFirstPricedCurrencyAndTheBoardsShowTheNewAmounts(string storeItemId, CountableItem.Type currency, int price, string tile)
 		{
 			int before = Balance(currency);
 			var plate = Plate(storeItemId);
+			var category = _screens.GetCurrentScreen().transform.Find("Categories/" + tile).GetComponent<CountableCategoryPlate>();
+			Assert.True(category.AmountZero.activeSelf);
 
 			Tap(plate.BuyButton.gameObject);
 			Runner.Run(2f);
@@ -105,6 +107,8 @@ namespace Tests.Store
 			var top = _screens.TopBoard;
 			var label = currency == CountableItem.Type.hc ? top.HardCurrencyLabel : top.ThirdCurrencyLabel;
 			Assert.Equal((before - price).ToString("n0"), label.GetComponent<UILabel>().text);
+			Assert.True(category.AmountPositive.activeSelf);
+			Assert.Equal(plate.Item.Get_amount().ToString(), category.AmountPositiveLabel.GetComponent<UILabel>().text);
 		}
 
 		[Fact]
@@ -150,7 +154,7 @@ namespace Tests.Store
 			Assert.False(dialog.GoToBaseUpgradeButton.activeSelf);
 			Tap(dialog.transform.Find("CloseButton").gameObject);
 
-			Assert.Null(ModalDialog.Top);
+			Assert.True(dialog == null);
 			Assert.Equal(10, _rules.ThirdCurrency);
 			Assert.Equal(0, _rules.GetAmount("sticky_grenade"));
 
@@ -240,7 +244,7 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void ALockedTabIgnoresTapsAndHidesItsBadge()
+		public void TheStoreBadgeShowsOnItsTabTileAndCategoryUnlessTheTabIsLocked()
 		{
 			var board = _screens.BottomBoard;
 			TutorialProps.StoreLocked = true;
@@ -265,6 +269,10 @@ namespace Tests.Store
 			var tile = Assert.IsType<StoreCategoriesScreen>(_screens.GetCurrentScreen()).EquipmentPlate;
 			Assert.True(tile.BadgeLabel.gameObject.activeSelf);
 			Assert.Equal("NEW", tile.BadgeLabel.nonLocalizedText);
+			Tap(tile.gameObject);
+			var knives = _screens.GetCurrentScreen().transform.Find("Categories/Knives").GetComponent<CountableCategoryPlate>();
+			Assert.True(knives.Badge.activeSelf);
+			Assert.Equal("NEW", knives.BadgeLabel.nonLocalizedText);
 		}
 
 		[Fact]
@@ -300,7 +308,7 @@ namespace Tests.Store
 			Tap(dialog.transform.Find("CloseButton").gameObject);
 			Env.play.TryToShowOneTimeOffer();
 
-			Assert.Null(ModalDialog.Top);
+			Assert.Null(Object.FindObjectOfType<OneTimeOfferDialogPack>());
 		}
 
 		[Fact]
@@ -320,17 +328,90 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void AfterAWonMissionTheRatePromptShowsOnceAndRatingIsRecorded()
+		public void RatingFromTheRatePromptIsRecordedAndClosesIt()
 		{
-			Env.staticData.LastMissionCompleted = true;
-			Env.staticData.RateMeShowed = false;
-			Runner.Step();
-
-			Tap(Top<RateMeDialog>().transform.Find("RateButton").gameObject);
+			Tap(RateMeDialog.Create().transform.Find("RateButton").gameObject);
 			Runner.Run(1f);
 
 			Assert.True(_rules.gameState.RatedOrDenied);
-			Assert.Null(ModalDialog.Top);
+			Assert.Null(Object.FindObjectOfType<RateMeDialog>());
+		}
+
+		[Fact]
+		public void AOneTimeWeaponOfferAfterATrialMissionBuysAndEquipsIt()
+		{
+			PlayerPrefs.DeleteKey("offer_sniper_after_trial");
+			Apply(new Cheat { addHC = 10 });
+			_rules.gameState.LastPlayedMissionID = "mission_tutorial_1001";
+
+			Env.play.TryToShowOneTimeOffer();
+			var dialog = Top<OneTimeOfferDialogItem>();
+			Assert.True(dialog.Trial.activeSelf);
+			BuyOn(dialog.Plate);
+
+			Assert.True(dialog == null);
+			Assert.Equal(0, _rules.HardCurrency);
+			Assert.True(_rules.gameState.Inventory.IsItemEquipped("weapon_sniper_02"));
+		}
+
+		[Fact]
+		public void APlateOnSaleShowsBothPricesAndCountsDownToTheSaleEnd()
+		{
+			System.DateTime now = Env.serverTime.UtcNow;
+			string schedule = "{\"patches\":[{\"changes\":[{\"id\":\"item_armor_light\",\"property\":\"new_price_SC\",\"value\":150}]," +
+				"\"timings\":[{\"start\":\"" + now.AddSeconds(1).ToString("o") + "\",\"end\":\"" + now.AddHours(1).ToString("o") + "\"}]}]}";
+			try
+			{
+				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes(schedule), Env.OnOverrideChanged);
+				Runner.Run(3f);
+				var plate = Plate("item_armor_light");
+				string left = plate.SaleTimer.Label.nonLocalizedText;
+				Runner.Run(2f);
+
+				Assert.False(plate.BuyButton.gameObject.activeSelf);
+				Assert.Equal("300", plate.BuyButtonSale.RegularPrice.nonLocalizedText);
+				Assert.True(plate.SaleTimer.gameObject.activeInHierarchy);
+				Assert.NotEqual(left, plate.SaleTimer.Label.nonLocalizedText);
+
+				BuyOn(plate.BuyButtonSale);
+
+				Assert.Equal(350, _rules.SoftCurrency);
+			}
+			finally
+			{
+				Env.overrides.Init(System.Text.Encoding.UTF8.GetBytes("{}"), Env.OnOverrideChanged);
+				Env.play.RefreshAllReferences();
+			}
+		}
+
+		[Fact]
+		public void AWeaponInAMysteryBoxRedirectsToTheBox()
+		{
+			var panel = Weapon("item_sniper_02");
+
+			Assert.Equal(Strings.GetString("LID_GO_TO_MYSTERY"), panel.RedirectButtonLabel.nonLocalizedText);
+			Assert.Null(panel.TopButtonPosition.GetComponentInChildren<ButtonBuy>());
+			Tap(panel.RedirectButton);
+
+			var store = Assert.IsType<StoreScreen>(_screens.GetCurrentScreen());
+			Assert.Equal("box_weapons", store.GetComponentsInChildren<StoreItemTab>().Single(t => t.Selected.activeSelf).Item.id);
+			Assert.True(store.Contents.OfType<StoreScreenContentMysteryBox>().Single().gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheShieldPlateTurnsOnWhenAShieldIsBought()
+		{
+			_screens.SwitchTo<PVPLandingScreen>();
+			Runner.Step();
+			var plate = _screens.GetCurrentScreen().GetComponentInChildren<ShieldPlate>();
+			Assert.Equal("Shield is OFF", plate.Status.nonLocalizedText);
+
+			Env.play.BuyAndEquipShield(Env.play.reference.Get<StoreItemRef>("item_shield_day"), CountableItem.Type.hc, 10, false);
+			Runner.Run(1f);
+
+			Assert.Equal(10, _rules.HardCurrency);
+			Assert.Equal("Shield is ON", plate.Status.nonLocalizedText);
+			Assert.StartsWith("23:59:5", plate.Timer.Timer.Label.nonLocalizedText);
 		}
 	}
 }

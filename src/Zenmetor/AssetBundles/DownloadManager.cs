@@ -22,9 +22,9 @@ namespace Zenmetor.AssetBundles
 
 		/// <summary>
 		/// A coroutine that prefetches url into the temporary cache under fileName, then hands the
-		/// finished prefetch to onDone.
+		/// finished prefetch to onDone; onStart, if given, gets the prefetch once it starts.
 		/// </summary>
-		public static IEnumerator Fetch(string url, string fileName, Action<PrefetchedFile> onDone)
+		public static IEnumerator Fetch(string url, string fileName, Action<PrefetchedFile> onDone, Action<PrefetchedFile> onStart = null)
 		{
 			while (_running >= ThreadCount)
 			{
@@ -33,6 +33,10 @@ namespace Zenmetor.AssetBundles
 			_running++;
 			var file = new PrefetchedFile(url, TIMEOUT_MS, fileName);
 			file.Prefetch();
+			if (onStart != null)
+			{
+				onStart(file);
+			}
 			while (file.result == PrefetchedFile.Result.Prefetching || file.result == PrefetchedFile.Result.Checking)
 			{
 				yield return null;

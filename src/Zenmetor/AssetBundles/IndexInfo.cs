@@ -304,7 +304,7 @@ namespace Zenmetor.AssetBundles
 				{
 					onError(file.result == PrefetchedFile.Result.NoFreeSpace ? Error.DiskOutOfFreeSpace : Error.BundleNotFound);
 				}
-			});
+			}, bundle.downloadInfo.Track);
 			while (coroutine.MoveNext())
 			{
 				bundle.downloadInfo.Update();

@@ -117,9 +117,8 @@ namespace Zenmetor.ContractKiller3
 				int messagesCount = 0;
 				foreach (var m in allMessages)
 				{
-					// Messages past the limit are deleted on the server; because the check is
-					// strict, one more than the limit is kept.
-					if (messagesCount > _maxMessagesCount)
+					// Messages past the limit are deleted on the server.
+					if (messagesCount >= _maxMessagesCount)
 					{
 						Env.mail.DeleteMailTelbeTo(m.id);
 						continue;

@@ -42,7 +42,7 @@ namespace Zenmetor.ContractKiller3
 			if(storeItem != null)
 			{
 				Badge.SetActive( true );
-				BadgeLabel.nonLocalizedText =  storeItem.Get_lid_category_badge_text();
+				BadgeLabel.nonLocalizedText =  Strings.GetString( storeItem.Get_lid_category_badge_text() );
  				string color = storeItem.Get_category_badge_color();
  				// An empty color string falls back to the prefab color captured in Awake. Anything
  				// else is parsed by NGUIText.ParseColor.

@@ -5,8 +5,8 @@ namespace Zenmetor.SoundManager
 {
 	/// <summary>
 	/// Loads sound clips from Resources by name and keeps the playing instances, the volumes and
-	/// which groups are paused. A sound is heard only if the sound volume is above zero and sounds
-	/// are not paused.
+	/// the instances that a paused group holds. A sound is heard only if the sound volume is above
+	/// zero.
 	/// </summary>
 	public class SoundManager
 	{
@@ -47,7 +47,7 @@ namespace Zenmetor.SoundManager
 		private static SoundManager _instance;
 
 		private readonly List<Effect> _playing = new List<Effect>();
-		private readonly HashSet<AudioType> _paused = new HashSet<AudioType>();
+		private readonly Dictionary<AudioType, List<Effect>> _paused = new Dictionary<AudioType, List<Effect>>();
 
 		public static SoundManager Instance
 		{
@@ -75,14 +75,23 @@ namespace Zenmetor.SoundManager
 			return new Effect(name, true);
 		}
 
+		/// <summary>
+		/// Holds the instances playing now until the group resumes; sounds started later play.
+		/// </summary>
 		public void PauseSoundSystem(float fadeTime, AudioType type)
 		{
-			_paused.Add(type);
+			_paused[type] = new List<Effect>(_playing);
+			_playing.Clear();
 		}
 
 		public void ResumeSoundSystem(float fadeTime, AudioType type)
 		{
-			_paused.Remove(type);
+			List<Effect> held;
+			if (_paused.TryGetValue(type, out held))
+			{
+				_paused.Remove(type);
+				_playing.AddRange(held);
+			}
 		}
 
 		/// <summary>
@@ -94,7 +103,7 @@ namespace Zenmetor.SoundManager
 			{
 				_playing.Add(effect);
 			}
-			if (VolumeSounds > 0f && !_paused.Contains(AudioType.NonDialogue))
+			if (VolumeSounds > 0f)
 			{
 				Debug.Log("Sound: " + effect.Name);
 			}

@@ -5,7 +5,8 @@ namespace Zenmetor.ContractKiller3.HUD
 {
 	/// <summary>
 	/// Puts a plate over each unit born in the mission; its grenade button shows while the player
-	/// has sticky grenades.
+	/// has sticky grenades. It lives in the gameplay scene, so a plate exists before the objective
+	/// marks its unit.
 	/// </summary>
 	public class UnitPlates : MonoBehaviour, Zenmetor.Message.ISubscriber, MessageUnitBorn.ISubscriber
 	{
