@@ -326,7 +326,7 @@ public class AndroidGameServicesManager
 
 	/// <summary>
 	/// Builds the text the parsers below read back. Example: level 12 at 0.375 progress gives "Lv:
-	/// 12, Lv Progress: 37%". Before GameServicesStarted the level is -1 and progress 0.
+	/// 12, Lv Progress: 37%". Before the play state is loaded the level is -1 and progress 0.
 	/// </summary>
 	public string GetSaveDescriptor()
 	{

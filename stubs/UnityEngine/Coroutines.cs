@@ -15,8 +15,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	/// <summary>Done when isDone turns true; the engine finishes it on a later frame.</summary>
 	public class AsyncOperation : YieldInstruction
 	{

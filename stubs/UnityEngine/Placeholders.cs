@@ -50,10 +50,6 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 	}
 
-	public class AudioClip : Object { }
-
-	public class Mesh : Object { }
-
 	public class Renderer : Component
 	{
 		Material mMaterial;
@@ -69,8 +65,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public bool orthographic;
-		public float orthographicSize = 1f;
 		public float aspect = (float)Screen.width / Screen.height;
 		public int cullingMask = -1;
 
@@ -89,7 +83,7 @@ namespace UnityEngine
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
 			Vector3 v = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			float h = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			if (h == 0f) return new Vector3(0.5f, 0.5f, v.z);
 			return new Vector3(v.x / (h * aspect) * 0.5f + 0.5f, v.y / h * 0.5f + 0.5f, v.z);
 		}
@@ -97,7 +91,7 @@ namespace UnityEngine
 		/// <summary>The inverse of WorldToViewportPoint.</summary>
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
-			float h = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			Vector3 local = new Vector3((v.x - 0.5f) * 2f * h * aspect, (v.y - 0.5f) * 2f * h, v.z);
 			return transform.position + transform.rotation * local;
 		}

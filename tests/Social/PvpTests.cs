@@ -27,15 +27,21 @@ namespace Tests.Social
 		public void HubFindAttackPauseForfeitAndResultReturnToTheHub()
 		{
 			int errors = Runner.Errors.Count;
+			// The menu's state is shared between classes: the nickname may have been chosen.
+			bool named = Env.play.rules.gameState.nicknameChanged;
 			_screens.SwitchTo<LandingScreen>(true);
 			_screens.BottomBoard.PVPButton.SendMessage("OnClick");
 			Runner.Run(2f);
 			var nickname = Object.FindObjectOfType<NicknameDialog>();
-			nickname.Input.value = "Hunter";
-			nickname.OnOKTapped();
-			Runner.Run(2f);
+			Assert.Equal(named, nickname == null);
+			if (nickname != null)
+			{
+				nickname.Input.value = "Hunter";
+				nickname.OnOKTapped();
+				Runner.Run(2f);
+			}
 			var landing = Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
-			Assert.Equal("Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
+			Assert.Equal(named ? Env.play.rules.gameState.nickname : "Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
 
 			// With no energy, find offers energy instead of a match.
 			var data = Env.play.rules.gameState.PlayerData;

@@ -42,6 +42,7 @@ namespace Tests.Social
 			Assert.Equal(2, saved.SensivityLevel);
 			Assert.True(saved.NotificationsEnabled);
 			Assert.True(Env.notifications.anyNotificationsEnabled);
+			Tap(screen, "Settings/Sound/Option1");
 		}
 
 		[Fact]

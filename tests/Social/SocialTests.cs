@@ -1,11 +1,15 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.JSON;
 using Zenmetor.Localization;
+using zenmetor.Telbeto;
 using Tests.UI;
+using Object = UnityEngine.Object;
 
 namespace Tests.Social
 {
@@ -51,6 +55,27 @@ namespace Tests.Social
 		}
 
 		[Fact]
+		public void BattleLogKeepsOnlyTheNewestRowsUpToTheLimit()
+		{
+			int max = RefUtils.GetInt(Env.play.reference, "max_battlelog_messages_count");
+			var social = OpenSocial();
+			social.UIGrid.transform.DestroyChilds();
+			Runner.Step();
+			string body = JSONCodec.Encode(new AttackBody { data = new RewardData() }, true);
+			var mail = Enumerable.Range(0, max + 2).Select(i => new MailMessage
+			{
+				id = "log" + i, subject = "Attack", body = body, isRead = true,
+				fromPlayerInfo = new PlayerInfo("p" + i, "P" + i), createDate = DateTime.UtcNow.AddMinutes(i)
+			});
+
+			social.BattleLog.OnMailReceived(mail);
+
+			var rows = social.UIGrid.GetComponentsInChildren<AttackLogPlate>();
+			Assert.Equal(max, rows.Length);
+			Assert.Equal("P" + (max + 1), rows[0].Name.nonLocalizedText);
+		}
+
+		[Fact]
 		public void RevengeOnAPlayerTheServerCannotFindSaysSo()
 		{
 			var social = OpenSocial();
@@ -83,6 +108,24 @@ namespace Tests.Social
 			Assert.Equal("77", row.Score.nonLocalizedText);
 			Assert.Equal(row.PlayerColor, row.Border.color);
 			Assert.Equal("LeaderboardSocial", social.GetScreenName());
+
+			// Ranked past the row after the list, the player gets the pinned plate instead.
+			int max = Env.staticData.MaxPlayersInLeaderboard;
+			var sdk = zenmetor.Telbeto.Telbeto.Instance;
+			string me = sdk.udid;
+			for (int i = 0; i <= max + 1; i++)
+			{
+				sdk.session = null;
+				sdk.udid = i <= max ? "rival" + i : me;
+				sdk.Login(ok => { });
+				Env.telbeto.SetLeaderboardPlayerEntry(Env.play.GetLeaderboardName(), i <= max ? 100 + i : 77, null);
+			}
+			Tap(social, "Tabs/1. BattleLogButton");
+			Tap(social, "Tabs/2. LeaderboardsButton");
+
+			Assert.Equal(max, social.UIGrid.GetComponentsInChildren<LeaderboardPlate>().Length);
+			Assert.True(social.Leaderboards.PlayerLowPlate.gameObject.activeSelf);
+			Assert.Equal((max + 2).ToString(), social.Leaderboards.PlayerLowPlate.Position.nonLocalizedText);
 			Assert.Equal(errors, Runner.Errors.Count);
 		}
 
@@ -127,27 +170,6 @@ namespace Tests.Social
 			Assert.Equal(1, closed);
 			Assert.True(result == null);
 			Assert.True(Env.play.rules.gameState.BragData.IsEmpty());
-		}
-	}
-
-	/// <summary>Its own menu: the test fills the offline inbox past the limit.</summary>
-	[Collection("Engine")]
-	public class BattleLogLimitTests : IClassFixture<MenuFixture>
-	{
-		[Fact]
-		public void BattleLogKeepsOnlyTheNewestRowsUpToTheLimit()
-		{
-			int max = RefUtils.GetInt(Env.play.reference, "max_battlelog_messages_count");
-			// Each call delivers one attack and one defense report.
-			for (int i = 0; i < max / 2 + 1; i++)
-			{
-				global::Services.MailOffline.TestReceiveMessage();
-			}
-			ScreensManager.Instance.SwitchTo<SocialScreen>(true);
-			Runner.Run(2f);
-			var social = (SocialScreen)ScreensManager.Instance.GetCurrentScreen();
-
-			Assert.Equal(max, social.UIGrid.GetComponentsInChildren<BaseLogPlate>().Length);
 		}
 	}
 }

@@ -14,9 +14,25 @@ namespace Tests.Social
 		[Fact]
 		public void VIPEventScreenListsTheTiersFadesObtainedOnesAndShowsWeaponDetails()
 		{
-			// The event starts as a win of its mission starts it.
+			// The event starts as a win of its mission starts it; the menu's state is shared, so
+			// the event ends with the test.
+			var data = Env.play.rules.gameState.PlayerData;
 			PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules, Env.play.reference.Get<MissionRef>("mission_1_03"), Env.serverTime.UtcNow);
-			Env.play.rules.gameState.PlayerData.GivenVIPEventRewards.Add("vip_reward_1");
+			data.GivenVIPEventRewards.Add("vip_reward_1");
+			try
+			{
+				ShowTiers();
+			}
+			finally
+			{
+				Env.play.rules.RemoveWatchdogItems(data.CurrentVIPEventId);
+				data.CurrentVIPEventId = null;
+				data.GivenVIPEventRewards.Clear();
+			}
+		}
+
+		private static void ShowTiers()
+		{
 			ScreensManager.Instance.SwitchTo<VIPEventScreen>(true);
 			Runner.Run(1f);
 			var grid = Assert.IsType<VIPEventScreen>(ScreensManager.Instance.GetCurrentScreen()).RewardsGrid;

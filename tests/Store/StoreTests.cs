@@ -413,5 +413,34 @@ namespace Tests.Store
 			Assert.Equal("Shield is ON", plate.Status.nonLocalizedText);
 			Assert.StartsWith("23:59:5", plate.Timer.Timer.Label.nonLocalizedText);
 		}
+
+		[Fact]
+		public void TheTopBoardTitlesAStoreAndItsBackButtonReturnsToTheCategories()
+		{
+			OpenTile<EquipmentStoreScreen>("Equipment");
+			var top = _screens.TopBoard;
+
+			Assert.Equal(Strings.GetString("LID_CATEGORY_EQUIPMENT"), top.Title.nonLocalizedText);
+			Tap(top.BackButton);
+
+			Assert.IsType<StoreCategoriesScreen>(_screens.GetCurrentScreen());
+			Assert.Equal(Strings.GetString("LID_STORE_CATEGORIES_SCREEN_TITLE"), top.Title.nonLocalizedText);
+			Assert.False(top.BackButton.activeSelf);
+		}
+
+		[Fact]
+		public void ATwoButtonDialogLabelsItsButtonsAndRunsTheTappedChoice()
+		{
+			int yes = 0, no = 0;
+			var dialog = StandardDialog.CreateTwoButton("T", "M", () => yes++, () => no++, "BUY", "LATER");
+
+			Assert.True(dialog.YesNoGroup.activeSelf);
+			Assert.Equal("BUY", dialog.transform.Find("YesNoGroup/ButtonYes/Label").GetComponent<UILabel>().text);
+			Assert.Equal("LATER", dialog.transform.Find("YesNoGroup/ButtonNo/Label").GetComponent<UILabel>().text);
+			Tap(dialog.transform.Find("YesNoGroup/ButtonNo").gameObject);
+
+			Assert.Equal((0, 1), (yes, no));
+			Assert.True(dialog == null);
+		}
 	}
 }

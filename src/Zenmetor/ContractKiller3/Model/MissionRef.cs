@@ -20,8 +20,7 @@ namespace Zenmetor.ContractKiller3.Model
 		KillBossWithHeadshot,
 		PlantBomb,
 		DestroyObject,
-		InfiltrateExit,
-		Intel
+		InfiltrateExit
 	}
 
 	/// <summary>

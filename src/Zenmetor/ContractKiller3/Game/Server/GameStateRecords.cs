@@ -159,7 +159,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 	}
 
 	/// <summary>
-	/// Changes a test or an ad reward asks the server for.
+	/// Changes to the player's state that PlayRules.Cheat applies, e.g. an ad reward.
 	/// </summary>
 	public class Cheat
 	{
