@@ -9,7 +9,6 @@ public class IDs
 {
 	public enum EndPoint
 	{
-		TEST2,
 		TEST3,
 		LIVE
 	}

@@ -7,7 +7,7 @@ namespace Services
 	/// <summary>
 	/// Follows the third-currency supply that the equipped base accrues (tc_generation_per_hour, up
 	/// to supply_cap) and sends MessageSupplyChanged when its fill or fullness changes. It stands
-	/// still while a collect is on its way to the server.
+	/// still while a collect is on its way to the server. A new base descriptor sends MessageBaseUpgraded.
 	/// </summary>
 	public class SupplyCollector : Service
 	{
@@ -38,6 +38,7 @@ namespace Services
 			int tier = RefUtils.GetInitBaseTier(Env.play.reference, upgrades);
 			maxVaultForSupply = (int)RefUtils.GetInitBaseParameter(Env.play.reference, BaseUpgradeRef.Type.vault_cap, tier, upgrades);
 			Refresh();
+			GameMessenger.Get<MessageBaseUpgraded>().Send();
 		}
 
 		public void PauseServiceOnWaitingCollect()

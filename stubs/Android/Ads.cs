@@ -98,7 +98,6 @@ namespace Zenmetor.Plugins.AAds
 		public string Source { get; private set; }
 		public string Type { get; private set; }
 		public int Amount { get; private set; }
-		public bool Confirmed { get; private set; }
 
 		public Reward(string source, string type, int amount)
 		{
@@ -109,7 +108,7 @@ namespace Zenmetor.Plugins.AAds
 
 		public void Confirm()
 		{
-			Confirmed = true;
+			global::AStats.Log(Source, "reward " + Amount + " " + Type + " confirmed");
 		}
 	}
 

@@ -1,6 +1,7 @@
 // Stands in for the billing SDKs: the AInAppPurchase bridge to the store and the Zenmetor.IAP
-// product validation. Products validate; every purchase request answers cancelled (unpaid) on a
-// later frame, unless a test called AInAppPurchase.AnswerNextPurchaseWithReceipt first.
+// product validation. Store items and prices come from the game's IAP reference rows; products
+// validate; every purchase request answers cancelled (unpaid) on a later frame, unless a test
+// called AInAppPurchase.AnswerNextPurchaseWithReceipt first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,11 +44,9 @@ namespace Zenmetor.Plugins.AInAppPurchase
 		public string Token { get; internal set; }
 		public string Data { get; internal set; }
 		public ItemType Type { get; internal set; }
-		public bool Confirmed { get; private set; }
 
 		public void Confirm()
 		{
-			Confirmed = true;
 			global::AStats.Log("AInAppPurchase", "receipt " + Token + " confirmed");
 		}
 	}
@@ -187,11 +186,32 @@ namespace Zenmetor
 			public decimal price;
 		}
 
+		static Dictionary<string, decimal> prices;
+
 		/// <summary>
-		/// The prices the store lists, by product id; a test or host fills it. A product with no
-		/// listed price validates at 0.
+		/// The prices the store lists, by product id: the default prices of the game's IAP reference
+		/// rows (Resources/Reference, tables.IAPRef). A product with no row validates at 0.
 		/// </summary>
-		public static readonly Dictionary<string, decimal> storePrices = new Dictionary<string, decimal>();
+		public static Dictionary<string, decimal> storePrices
+		{
+			get
+			{
+				if (prices == null)
+				{
+					prices = new Dictionary<string, decimal>();
+					var reference = UnityEngine.Resources.Load<UnityEngine.TextAsset>("Reference");
+					System.Text.Json.JsonElement rows;
+					if (reference != null && System.Text.Json.JsonDocument.Parse(reference.text).RootElement.GetProperty("tables").TryGetProperty("IAPRef", out rows))
+					{
+						foreach (var row in rows.EnumerateArray())
+						{
+							prices[row.GetProperty("product_id").GetString()] = row.GetProperty("default_price").GetDecimal();
+						}
+					}
+				}
+				return prices;
+			}
+		}
 
 		public static event Action<bool> onProductsValidated;
 		public static List<Product> validatedProducts = new List<Product>();

@@ -96,8 +96,7 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		public enum Placement
 		{
-			MissionStart,
-			MissionEnd
+			MissionStart
 		}
 
 		public string mission;
