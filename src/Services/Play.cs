@@ -333,6 +333,7 @@ namespace Services
                             }
 
                             rules.GiveVIPEventReward(rewardID);
+                            GameMessenger.Get<MessageExperienceChanged>().Send(rules.gameState.PlayerData.Experience);
                             
                             VIPEventRef vipEvent = rules.GetCurrentVIPEvent();
                             if (vipEvent != null)

@@ -135,8 +135,11 @@ namespace Services
 			{
 				Env.play.SetTutorialStep(step.Chapter);
 			}
+			// The chapter this step plays in; the saved one may be ahead (a PvP win saves Complete).
+			TutorialData.Step chapter = _steps[_steps.FindLastIndex(index, s => s.HasChapter)].Chapter;
 			SetProps(true, Env.play.rules.gameState.TutorialData.step <= TutorialData.Step.Mission_1001,
-				_steps.FindIndex(index + 1, s => s is TutorialStep_Mission) >= 0);
+				_steps.FindIndex(index + 1, s => s is TutorialStep_Mission) >= 0,
+				chapter > TutorialData.Step.Mission_1001 && chapter < TutorialData.Step.Complete, chapter == TutorialData.Step.PVP);
 			step.Prepare();
 			step.Start();
 		}
@@ -144,9 +147,10 @@ namespace Services
 		/// <summary>
 		/// Sets the switches the game reads while the tutorial runs. Its missions take no items,
 		/// never time out and cannot be forfeited; one followed by another mission is left by the
-		/// tutorial, not by a return to the menu.
+		/// tutorial, not by a return to the menu. In its menu chapters only the tab it points at is
+		/// open: PvP in the PvP chapter, then Home.
 		/// </summary>
-		private static void SetProps(bool inProgress, bool mission, bool missionFollows)
+		private static void SetProps(bool inProgress, bool mission, bool missionFollows, bool menu = false, bool pvp = false)
 		{
 			TutorialProps.InProgress = inProgress;
 			TutorialProps.PVPIsFree = inProgress;
@@ -155,6 +159,9 @@ namespace Services
 			TutorialProps.SkipMissionObjectiveAtStart = mission;
 			TutorialProps.HideForfeitInPause = mission;
 			TutorialProps.MissionFinishedByTutorial = missionFollows;
+			TutorialProps.PvPLocked = menu && !pvp;
+			TutorialProps.HomeLocked = menu && pvp;
+			TutorialProps.StoreLocked = TutorialProps.BaseUpgradeLocked = TutorialProps.SocialLocked = TutorialProps.CampaignLocked = menu;
 		}
 
 		private void StopCurrent()

@@ -7,6 +7,8 @@ namespace Zenmetor.ContractKiller3
 	/// </summary>
 	public class AmmoWeapon : PlayerWeapon
 	{
+		public float Dispersion = 0.05f;
+
 		public static float DispersionToSpreadAngle(float dispersion)
 		{
 			return 2f * Mathf.Atan(dispersion) * Mathf.Rad2Deg;

@@ -6,7 +6,8 @@ namespace Zenmetor.ContractKiller3
 	/// <summary>
 	/// The thrown or fired weapon the player has taken, if any: the knife button takes the knife,
 	/// the next tap on the screen throws it at the aimed actor; the rocket button takes the LAW
-	/// rocket, which the next fire launches; a plate's grenade button throws a sticky grenade.
+	/// rocket, which the next fire launches; either use returns the HUD to normal play. A plate's
+	/// grenade button throws a sticky grenade.
 	/// </summary>
 	public class ConsumableWeaponController : MonoBehaviour, Message.ISubscriber, MessageHUDState.ISubscriber, MessageTouch.ISubscriber, MessageUsableWeaponPressed.ISubscriber
 	{
@@ -41,6 +42,8 @@ namespace Zenmetor.ContractKiller3
 		public void OnHUDStateChanged(HUDState state)
 		{
 			CurrentWeapon = state == HUDState.KnifeThrowing ? Knife : state == HUDState.LawRocketShooting ? LawRocket : null;
+			// The firing crosshair shows only while the firearm is in hand.
+			GameMessenger.Get<MessageCrosshairVisibility>().Send(state == HUDState.Normal);
 		}
 
 		public void OnTouch(MessageTouch.Type type, Vector2 position)
@@ -52,8 +55,7 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
-		/// Fire launches the taken rocket instead of the firearm, if the player has one; the HUD
-		/// then returns to normal play.
+		/// Fire launches the taken rocket instead of the firearm, if the player has one.
 		/// </summary>
 		public bool TryFireRocket()
 		{
@@ -63,7 +65,6 @@ namespace Zenmetor.ContractKiller3
 				return false;
 			}
 			Use(rocket);
-			GameMessenger.Get<MessageHUDState>().Send(HUDState.Normal);
 			return true;
 		}
 
@@ -95,6 +96,7 @@ namespace Zenmetor.ContractKiller3
 			GameplayController.ConsumeItem(itemId);
 			weapon.StartFiring();
 			weapon.StopFiring();
+			GameMessenger.Get<MessageHUDState>().Send(HUDState.Normal);
 		}
 	}
 }

@@ -113,6 +113,7 @@ namespace Zenmetor.ContractKiller3
 			Left,
 			Forward,
 			Right,
+			Zoom,
 		}
 
 		public interface ISubscriber : Message.ISubscriber

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// A HUD button (fire, pause, movement arrows): pressing and releasing it sends its input.
+	/// A HUD button (fire, pause, zoom, movement arrows): pressing and releasing it sends its input.
 	/// </summary>
 	public class HUDInputButton : MonoBehaviour
 	{

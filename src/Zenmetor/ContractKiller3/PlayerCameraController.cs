@@ -5,12 +5,14 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// The first-person camera: drags turn it while the player has control, and the actor
-	/// nearest to its line of sight within AimAngle degrees is the aimed one.
+	/// nearest to its line of sight within AimAngle degrees is the aimed one. The zoom button
+	/// puts the weapon in zoom mode and narrows the view by ZoomFactor, or takes it back.
 	/// </summary>
-	public class PlayerCameraController : CameraController, Message.ISubscriber, MessageDrag.ISubscriber
+	public class PlayerCameraController : CameraController, Message.ISubscriber, MessageDrag.ISubscriber, MessageInput.ISubscriber
 	{
 		public Camera Camera;
 		public float AimAngle = 10f;
+		public float ZoomFactor = 2f;
 
 		bool _control = true;
 		float _yaw;
@@ -25,6 +27,12 @@ namespace Zenmetor.ContractKiller3
 		void Awake()
 		{
 			GameMessenger.Get<MessageDrag>().Subscribe(this);
+			GameMessenger.Get<MessageInput>().Subscribe(this);
+		}
+
+		void Start()
+		{
+			GameMessenger.Get<MessageViewChangeImmediately>().Send(ViewType.FirstPerson);
 		}
 
 		void OnDestroy()
@@ -35,6 +43,18 @@ namespace Zenmetor.ContractKiller3
 		public void SetControl(bool control)
 		{
 			_control = control;
+		}
+
+		public void OnInput(MessageInput.Type inputType, bool pressed)
+		{
+			if (inputType != MessageInput.Type.Zoom || !pressed)
+			{
+				return;
+			}
+			var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
+			weapon.zoomMode = !weapon.zoomMode;
+			Camera.fieldOfView = weapon.zoomMode ? CameraFOV.Value / ZoomFactor : CameraFOV.Value;
+			GameMessenger.Get<MessageViewChangeStarted>().Send(weapon.zoomMode ? ViewType.Zoom : ViewType.FirstPerson);
 		}
 
 		public void OnDrag(Vector2 delta)

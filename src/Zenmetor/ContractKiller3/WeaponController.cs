@@ -23,6 +23,11 @@ namespace Zenmetor.ContractKiller3
 		void Start()
 		{
 			GameMessenger.Get<MessagePlayerWeaponChangeStarted>().Send(CurrentWeapon);
+			var ammoWeapon = CurrentWeapon as AmmoWeapon;
+			if (ammoWeapon != null)
+			{
+				GameMessenger.Get<MessagePlayerAccuracyChanged>().Send(ammoWeapon.Dispersion);
+			}
 		}
 	}
 }
