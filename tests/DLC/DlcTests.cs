@@ -8,6 +8,7 @@ using System.Threading;
 using DLC;
 using Services;
 using Tests.Model;
+using Tests.Start;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -23,7 +24,7 @@ namespace Tests.DLC
 	/// content server on 127.0.0.1 that each test starts and stops.
 	/// </summary>
 	[Collection("Engine")]
-	public class DlcTests : IDisposable
+	public class DlcTests : Game, IDisposable
 	{
 		/// <summary>Serves Files (path → text; absent = 404) and logs the paths asked for.</summary>
 		private sealed class ContentServer : IDisposable
@@ -76,9 +77,6 @@ namespace Tests.DLC
 		}
 
 		private readonly ContentServer _server = new ContentServer();
-		private readonly GameProperties _props = Env.props;
-		private readonly TelbeTo _telbeto = Env.telbeto;
-		private readonly DLCFlow _dlc = Env.dlc;
 
 		public DlcTests()
 		{
@@ -101,9 +99,6 @@ namespace Tests.DLC
 		public void Dispose()
 		{
 			DynamicContent.ABTestingResolution.Data.Clear();
-			Env.props = _props;
-			Env.telbeto = _telbeto;
-			Env.dlc = _dlc;
 			Strings.Locale = "en";
 			_server.Dispose();
 		}

@@ -1,17 +1,13 @@
 using System.Collections.Generic;
+using Tests.Start;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Foundations
 {
 	[Collection("Engine")]
-	public class ActionSequenceTests
+	public class ActionSequenceTests : Game
 	{
-		public ActionSequenceTests()
-		{
-			Runner.Reset();
-		}
-
 		[Fact]
 		public void StepsRunOverFramesInOrder()
 		{

@@ -4,6 +4,7 @@ using Zenmetor;
 
 namespace Tests.Foundations
 {
+	[Collection("Engine")]
 	public class MessengerTests
 	{
 		public class MessagePing : Message

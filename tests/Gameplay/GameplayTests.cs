@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DLC;
 using Services;
+using Tests.Model;
+using Tests.Start;
 using UnityEngine;
 using Zenmetor;
 using Zenmetor.ContractKiller3;
@@ -12,13 +13,11 @@ using Xunit;
 namespace Tests.Gameplay
 {
 	[Collection("Engine")]
-	public class GameplayTests
+	public class GameplayTests : Game
 	{
 		public GameplayTests()
 		{
-			Runner.Reset();
-			Runner.DataPath = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N"));
-			Env.kontagent = new Kontagent();
+			ModelFixture.StartUp();
 		}
 
 		class Rifle : IWeapon
@@ -104,9 +103,6 @@ namespace Tests.Gameplay
 		[Fact]
 		public void DlcStartUpFindsTheLocalizationPackInStreamingAssets()
 		{
-			Env.props = new GameProperties();
-			Env.play = new Play();
-			Env.play.AssignReference(Resources.Load<TextAsset>("Reference").bytes);
 			var flow = new DLCFlow();
 			bool done = false;
 			flow.StartGame(true, () => done = true);

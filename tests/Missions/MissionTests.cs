@@ -15,21 +15,10 @@ namespace Tests.Missions
 	/// and back to the menu.
 	/// </summary>
 	[Collection("Engine")]
-	public class MissionTests : IClassFixture<MenuFixture>
+	public class MissionTests : InMenu
 	{
 		private static GameState State { get { return Env.play.rules.gameState; } }
 		private static ObjectiveController Controller { get { return GameplayController.ObjectiveController; } }
-
-		/// <summary>A test that failed in a mission leaves the next one in the menu.</summary>
-		public MissionTests()
-		{
-			if (GameplayController.Present)
-			{
-				Env.playTime.ResetTimeScale();
-				LevelLoader.LoadMenu();
-				Assert.True(Runner.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen, 30f));
-			}
-		}
 
 		private static PVECampaignScreen OpenCampaign()
 		{
@@ -89,7 +78,6 @@ namespace Tests.Missions
 		[Fact]
 		public void AMissionTappedOnTheMapIsWonWithTheBulletCameraRewardedAndLeftForTheMenu()
 		{
-			int errors = Runner.Errors.Count;
 			int sc = State.Inventory.SoftCurrency;
 			int xp = State.PlayerData.Experience;
 			OpenCampaign().MissionsGrid.GetComponentInChildren<PVECampaignMissionPlate>().SendMessage("OnClick");
@@ -114,7 +102,7 @@ namespace Tests.Missions
 			Assert.Equal(xp + reward.xp, State.PlayerData.Experience);
 			Assert.True(Env.play.rules.IsMissionCompleted(mission.id));
 			Assert.Contains(ModelFixture.Saved().PlayerData.CompletedMissions_02, m => m.Id == mission.id);
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 		}
 
 		[Theory]
@@ -155,6 +143,7 @@ namespace Tests.Missions
 			}
 
 			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish());
+			Assert.Equal(expected, (ObjectiveResult)PlayerPrefs.GetInt("LastMissionObjectiveResult"));
 			Assert.True(Env.play.rules.IsMissionCompleted(id));
 		}
 

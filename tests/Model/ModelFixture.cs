@@ -9,15 +9,15 @@ using Xunit;
 namespace Tests.Model
 {
 	/// <summary>
-	/// Starts what the offline back end needs, as Env does: the reference from Resources (as
-	/// DCPUpdate loads it), server time, analytics and the session log, in a fresh data folder.
+	/// Starts what the offline back end needs, as Env does: the properties, the reference from
+	/// Resources (as DCPUpdate loads it), server time, analytics and the session log, in the Env of a
+	/// test based on Tests.Start.Game.
 	/// </summary>
 	public static class ModelFixture
 	{
 		public static void StartUp()
 		{
-			Runner.Reset();
-			Runner.DataPath = Path.Combine(Path.GetTempPath(), "model-tests-" + Guid.NewGuid().ToString("N"));
+			Env.props = GameProperties.Load();
 			Env.serverTime = new ServerTime();
 			Env.kontagent = new Kontagent();
 			Env.sessionWriter = new Assets.Scripts.Services.Network.SessionWriter();

@@ -1,4 +1,5 @@
 using Services;
+using Tests.Start;
 using Xunit;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
@@ -6,7 +7,7 @@ using Zenmetor.ContractKiller3.Model;
 namespace Tests.Model
 {
 	[Collection("Engine")]
-	public class OfflineServerTests
+	public class OfflineServerTests : Game
 	{
 		private readonly CGSOffline _cgs;
 		private readonly GameState _start;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Services;
+using Tests.Start;
 using Xunit;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
@@ -8,7 +9,7 @@ using Zenmetor.Localization;
 namespace Tests.Model
 {
 	[Collection("Engine")]
-	public class ReferenceTests
+	public class ReferenceTests : Game
 	{
 		[Fact]
 		public void ShippedDataParsesAndTheStartUpLookupsResolve()

@@ -20,7 +20,7 @@ namespace Tests.Rules
 	/// equal the client's state, times aside (each side reads its own clock).
 	/// </summary>
 	[Collection("Engine")]
-	public class RulesTests : IClassFixture<MenuFixture>, IDisposable
+	public class RulesTests : InMenu
 	{
 		private static Play Play { get { return Env.play; } }
 
@@ -55,15 +55,8 @@ namespace Tests.Rules
 			Assert.True(JToken.DeepEquals(client, saved), "client " + client + "\nsaved " + saved);
 		}
 
-		/// <summary>
-		/// Each test starts, and leaves the game shared with later classes, with a well-off new player.
-		/// </summary>
+		/// <summary>Each test starts with a well-off new player.</summary>
 		public RulesTests()
-		{
-			Dispose();
-		}
-
-		public void Dispose()
 		{
 			Load(s =>
 			{

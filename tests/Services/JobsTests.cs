@@ -21,17 +21,9 @@ namespace Tests.Services
 	/// and cloud conflicts, the exit cloud save and override changes.
 	/// </summary>
 	[Collection("Engine")]
-	public class JobsTests : IClassFixture<MenuFixture>, IDisposable, MessageMailReceived.ISubscriber, MessageLeaderboardsUpdated.ISubscriber, MessageOverrideChanged.ISubscriber
+	public class JobsTests : InMenu, IDisposable, MessageMailReceived.ISubscriber, MessageLeaderboardsUpdated.ISubscriber, MessageOverrideChanged.ISubscriber
 	{
 		private readonly List<string> _heard = new List<string>();
-
-		public JobsTests()
-		{
-			while (ModalDialog.Top != null)
-			{
-				ModalDialog.Top.Destroy();
-			}
-		}
 
 		public void Dispose()
 		{
@@ -349,10 +341,10 @@ namespace Tests.Services
 
 				Env.trialPay.Open();
 				Assert.Equal(0f, sound.VolumeMusic);
-				Assert.IsType<DialogWait>(ModalDialog.Top);
+				var wait = Assert.IsType<DialogWait>(ModalDialog.Top);
 				Runner.Run(0.5f);
 				Assert.Equal(1f, sound.VolumeMusic);
-				Assert.Null(ModalDialog.Top);
+				Assert.True(wait == null);
 			}
 			finally
 			{

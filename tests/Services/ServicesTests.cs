@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Services;
+using Tests.Start;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -11,26 +10,14 @@ using Zenmetor.ContractKiller3.Game.Server;
 namespace Tests.Services
 {
 	[Collection("Engine")]
-	public class ServicesTests : MessageWatchdogItemExpired.ISubscriber, IDisposable
+	public class ServicesTests : Game, MessageWatchdogItemExpired.ISubscriber
 	{
 		private readonly List<string> _expired = new List<string>();
-		/// <summary>The services of a booted game these tests replace, given back afterwards.</summary>
-		private readonly Dictionary<FieldInfo, object> _env = typeof(Env).GetFields(BindingFlags.Public | BindingFlags.Static)
-			.Where(f => typeof(Service).IsAssignableFrom(f.FieldType)).ToDictionary(f => f, f => f.GetValue(null));
 
 		public ServicesTests()
 		{
-			Runner.Reset();
 			Env.realTime = new RealTime();
 			Env.realTime.StartUp();
-		}
-
-		public void Dispose()
-		{
-			foreach (var field in _env)
-			{
-				field.Key.SetValue(null, field.Value);
-			}
 		}
 
 		public void OnWatchdogItemExpired(string itemId)
@@ -169,7 +156,6 @@ namespace Tests.Services
 			Env.cgs = cgs;
 			Env.play.AssignGameState(Tests.Model.ModelFixture.Answer<Cmd_startSession.Response>(cb => cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), cb)).data);
 			Env.serverTime.UpdateServerTime(DateTime.UtcNow);
-			bool wasLoaded = Env.flags.Has(EnvFlags.PlayStateLoaded);
 			Env.flags.Set(EnvFlags.PlayStateLoaded);
 			Env.play.rules.AddWatchdogItem("shield_test", Env.serverTime.UtcNow.AddSeconds(1));
 			Watchdog watchdog = new Watchdog();
@@ -188,7 +174,6 @@ namespace Tests.Services
 			finally
 			{
 				GameMessenger.Get<MessageWatchdogItemExpired>().Unsubscribe(this);
-				Env.flags.Set(EnvFlags.PlayStateLoaded, wasLoaded);
 			}
 		}
 
@@ -208,22 +193,13 @@ namespace Tests.Services
 			Env.adx = new AdX();
 			Env.netflow = new Netflow();
 			Env.UpdateTutorialService();
-			try
-			{
-				Assert.NotNull(Env.tutorial);
-				Env.tutorial.Continue();
-				Env.tutorial.Update();
 
-				Assert.Equal(TutorialData.Step.Completed, Env.play.rules.gameState.TutorialData.step);
-				Assert.Null(Env.tutorial);
-			}
-			finally
-			{
-				if (Env.tutorial != null)
-				{
-					Env.ShutdownTutorial();
-				}
-			}
+			Assert.NotNull(Env.tutorial);
+			Env.tutorial.Continue();
+			Env.tutorial.Update();
+
+			Assert.Equal(TutorialData.Step.Completed, Env.play.rules.gameState.TutorialData.step);
+			Assert.Null(Env.tutorial);
 		}
 
 		[Fact]

@@ -12,7 +12,7 @@ using Tests.UI;
 namespace Tests.Social
 {
 	[Collection("Engine")]
-	public class PvpTests : IClassFixture<MenuFixture>
+	public class PvpTests : InMenu
 	{
 		// Read on each use: a mission reloads the menu and its manager.
 		private static ScreensManager _screens { get { return ScreensManager.Instance; } }
@@ -26,22 +26,15 @@ namespace Tests.Social
 		[Fact]
 		public void HubFindAttackPauseForfeitAndResultReturnToTheHub()
 		{
-			int errors = Runner.Errors.Count;
-			// The menu's state is shared between classes: the nickname may have been chosen.
-			bool named = Env.play.rules.gameState.nicknameChanged;
 			_screens.SwitchTo<LandingScreen>(true);
 			_screens.BottomBoard.PVPButton.SendMessage("OnClick");
 			Runner.Run(2f);
 			var nickname = Object.FindObjectOfType<NicknameDialog>();
-			Assert.Equal(named, nickname == null);
-			if (nickname != null)
-			{
-				nickname.Input.value = "Hunter";
-				nickname.OnOKTapped();
-				Runner.Run(2f);
-			}
+			nickname.Input.value = "Hunter";
+			nickname.OnOKTapped();
+			Runner.Run(2f);
 			var landing = Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
-			Assert.Equal(named ? Env.play.rules.gameState.nickname : "Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
+			Assert.Equal("Hunter", landing.CommonPanel.Nickname.nonLocalizedText);
 
 			// With no energy, find offers energy instead of a match.
 			var data = Env.play.rules.gameState.PlayerData;
@@ -91,13 +84,12 @@ namespace Tests.Social
 			result.OnNextTapped();
 			Runner.Run(5f);
 			Assert.IsType<PVPLandingScreen>(_screens.GetCurrentScreen());
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 		}
 
 		[Fact]
 		public void ShortRangeMatchupWithNoShortRangeWeaponShowsAHardFightThenExpires()
 		{
-			int errors = Runner.Errors.Count;
 			Cmd_findOpponent.Response found = null;
 			Env.play.FindOpponent("bot_2", CountableItem.Type.sc, 0, false, r => found = r);
 			Runner.Run(1f);
@@ -105,7 +97,7 @@ namespace Tests.Social
 			Runner.Run(1f);
 			var matchup = Assert.IsType<PVPMatchupScreen>(_screens.GetCurrentScreen());
 
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 			Assert.Equal(Strings.GetString("LID_SHORT_RANGE_ASSAULT"), matchup.RangeTitle.nonLocalizedText);
 			Assert.Equal("0", matchup.PlayerAttackPower.nonLocalizedText);
 			Assert.True(matchup.RedBorder.activeSelf);
@@ -121,7 +113,6 @@ namespace Tests.Social
 		[Fact]
 		public void ForfeitedCampaignMissionShowsADefeatWithItsObjectiveThenReturnsToTheMenu()
 		{
-			int errors = Runner.Errors.Count;
 			var mission = Env.play.reference.Get<MissionRef>("mission_1_01");
 			_screens.SwitchTo<PVECampaignScreen>(true);
 			((PVECampaignScreen)_screens.GetCurrentScreen()).StartMission(mission);
@@ -138,7 +129,7 @@ namespace Tests.Social
 			result.OnNextTapped();
 			Runner.Run(5f);
 			Assert.NotNull(_screens.GetCurrentScreen());
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 		}
 	}
 }

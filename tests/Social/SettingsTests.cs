@@ -10,7 +10,7 @@ using Tests.UI;
 namespace Tests.Social
 {
 	[Collection("Engine")]
-	public class SettingsTests : IClassFixture<MenuFixture>
+	public class SettingsTests : InMenu
 	{
 		private static SettingsScreen Open()
 		{
@@ -42,7 +42,6 @@ namespace Tests.Social
 			Assert.Equal(2, saved.SensivityLevel);
 			Assert.True(saved.NotificationsEnabled);
 			Assert.True(Env.notifications.anyNotificationsEnabled);
-			Tap(screen, "Settings/Sound/Option1");
 		}
 
 		[Fact]

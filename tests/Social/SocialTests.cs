@@ -14,9 +14,14 @@ using Object = UnityEngine.Object;
 namespace Tests.Social
 {
 	[Collection("Engine")]
-	public class SocialTests : IClassFixture<MenuFixture>
+	public class SocialTests : InMenu
 	{
-		private readonly ScreensManager _screens = ScreensManager.Instance;
+		private readonly ScreensManager _screens;
+
+		public SocialTests()
+		{
+			_screens = ScreensManager.Instance;
+		}
 
 		private SocialScreen OpenSocial()
 		{
@@ -35,10 +40,9 @@ namespace Tests.Social
 		[Fact]
 		public void BattleLogShowsTheMailAndOffersRevengeOnlyForAPlainLoss()
 		{
-			int errors = Runner.Errors.Count;
 			var social = OpenSocial();
 
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 			Assert.Equal(2, social.UIGrid.GetComponentsInChildren<AttackLogPlate>().Length);
 			var defenses = social.UIGrid.GetComponentsInChildren<DefenseLogPlate>();
 			Assert.Equal(4, defenses.Length);
@@ -87,13 +91,11 @@ namespace Tests.Social
 			var dialog = Object.FindObjectOfType<StandardDialog>();
 			Assert.Equal(Strings.GetString("LID_CANNOT_REVENGE_TITLE"), dialog.Title.nonLocalizedText);
 			Assert.Same(social, _screens.GetCurrentScreen());
-			dialog.Destroy();
 		}
 
 		[Fact]
 		public void LeaderboardTabReplacesTheLogWithRanksAndTintsThePlayer()
 		{
-			int errors = Runner.Errors.Count;
 			// The offline build never logs in to the back end; the test does, and posts a score.
 			zenmetor.Telbeto.Telbeto.Instance.Login(ok => { });
 			Env.telbeto.SetLeaderboardPlayerEntry(Env.play.GetLeaderboardName(), 77, null);
@@ -126,7 +128,7 @@ namespace Tests.Social
 			Assert.Equal(max, social.UIGrid.GetComponentsInChildren<LeaderboardPlate>().Length);
 			Assert.True(social.Leaderboards.PlayerLowPlate.gameObject.activeSelf);
 			Assert.Equal((max + 2).ToString(), social.Leaderboards.PlayerLowPlate.Position.nonLocalizedText);
-			Assert.Equal(errors, Runner.Errors.Count);
+			Assert.Empty(Runner.Errors);
 		}
 
 		[Fact]

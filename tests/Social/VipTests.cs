@@ -9,30 +9,15 @@ using Tests.UI;
 namespace Tests.Social
 {
 	[Collection("Engine")]
-	public class VipTests : IClassFixture<MenuFixture>
+	public class VipTests : InMenu
 	{
 		[Fact]
 		public void VIPEventScreenListsTheTiersFadesObtainedOnesAndShowsWeaponDetails()
 		{
-			// The event starts as a win of its mission starts it; the menu's state is shared, so
-			// the event ends with the test.
-			var data = Env.play.rules.gameState.PlayerData;
+			// The event starts as a win of its mission starts it.
 			PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules, Env.play.reference.Get<MissionRef>("mission_1_03"), Env.serverTime.UtcNow);
-			data.GivenVIPEventRewards.Add("vip_reward_1");
-			try
-			{
-				ShowTiers();
-			}
-			finally
-			{
-				Env.play.rules.RemoveWatchdogItems(data.CurrentVIPEventId);
-				data.CurrentVIPEventId = null;
-				data.GivenVIPEventRewards.Clear();
-			}
-		}
+			Env.play.rules.gameState.PlayerData.GivenVIPEventRewards.Add("vip_reward_1");
 
-		private static void ShowTiers()
-		{
 			ScreensManager.Instance.SwitchTo<VIPEventScreen>(true);
 			Runner.Run(1f);
 			var grid = Assert.IsType<VIPEventScreen>(ScreensManager.Instance.GetCurrentScreen()).RewardsGrid;

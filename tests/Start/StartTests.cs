@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -16,43 +14,16 @@ namespace Tests.Start
 	[Collection("Engine")]
 	public class StartTests
 	{
-		/// <summary>
-		/// Creates the boot object on a fresh engine over the data folder. Env outlives the engine in
-		/// one process, so a later start goes through the game's own full restart.
-		/// </summary>
-		private static void Boot(string data)
-		{
-			Runner.Reset();
-			Runner.DataPath = data;
-			bool running = Env.flags.Has(EnvFlags.EnvRunning);
-			new GameObject("Boot").AddComponent<Boot>();
-			if (running)
-			{
-				Runner.Step();
-				Env.Restart();
-			}
-		}
-
-		private static string NewFolder()
-		{
-			return Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-		}
-
 		private static bool FirstTutorialMissionStarted()
 		{
 			return Env.flags.Has(EnvFlags.GameStarted) && Env.tutorial != null
 				&& Env.play.rules.gameState.ActiveMissionID == RefUtils.GetString(Env.play.reference, "tutorial_mission_001");
 		}
 
-		private static bool OnLandingScreen()
-		{
-			return Env.flags.Has(EnvFlags.GameStarted) && ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen;
-		}
-
 		[Fact]
 		public void NewDataFolderStartsTheFirstTutorialStep()
 		{
-			Boot(NewFolder());
+			Game.Boot(Game.NewFolder());
 
 			Assert.True(Runner.RunUntil(FirstTutorialMissionStarted, 60f));
 			Assert.Equal(TutorialData.Step.Mission_001, Env.play.rules.gameState.TutorialData.step);
@@ -64,15 +35,15 @@ namespace Tests.Start
 		/// </summary>
 		private static void StartOnTheLandingScreen()
 		{
-			string data = NewFolder();
-			Boot(data);
+			string data = Game.NewFolder();
+			Game.Boot(data);
 			Assert.True(Runner.RunUntil(FirstTutorialMissionStarted, 60f));
 			Env.play.SetTutorialStep(TutorialData.Step.Completed);
 			Runner.Run(1f);
 
-			Boot(data);
+			Game.Boot(data);
 
-			Assert.True(Runner.RunUntil(OnLandingScreen, 60f));
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
 			Runner.Run(2f);
 		}
 
@@ -116,7 +87,7 @@ namespace Tests.Start
 			Runner.Pause(false);
 
 			Assert.False(Env.flags.Has(EnvFlags.GameStarted));
-			Assert.True(Runner.RunUntil(OnLandingScreen, 30f));
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 30f));
 			Assert.True(landing == null);
 			Assert.Empty(Runner.Errors);
 		}
@@ -135,7 +106,7 @@ namespace Tests.Start
 				dialog.transform.Find("Button").gameObject.SendMessage("OnClick");
 
 				Assert.False(Env.flags.Has(EnvFlags.GameStarted));
-				Assert.True(Runner.RunUntil(OnLandingScreen, 30f));
+				Assert.True(Runner.RunUntil(Game.OnLandingScreen, 30f));
 				Assert.Empty(Runner.Errors);
 			}
 			finally

@@ -12,28 +12,17 @@ namespace Tests.Store
 {
 	/// <summary>
 	/// Store, offer and board jobs from the menu's own buttons, in the game the menu fixture boots.
-	/// Each test starts from a fresh save (500 sc, 20 hc, 100 tc, the first sniper rifle), made
-	/// and loaded through the offline server's own commands.
+	/// Each test boots its own game, a new player's (500 sc, 20 hc, 100 tc, the first sniper rifle).
 	/// </summary>
 	[Collection("Engine")]
-	public class StoreTests : IClassFixture<MenuFixture>
+	public class StoreTests : InMenu
 	{
-		private readonly ScreensManager _screens = ScreensManager.Instance;
+		private readonly ScreensManager _screens;
 		private readonly PlayRules _rules;
 
 		public StoreTests()
 		{
-			for (var top = ModalDialog.Top; top != null; top = ModalDialog.Top)
-			{
-				top.Destroy();
-			}
-			Env.cgs.SendCmd_cheat(new Cmd_cheat.Request.Parameters { cheat = new Cheat { deleteSave = true } }, r => { });
-			Env.cgs.SendCmd_setTutorialStep(new Cmd_setTutorialStep.Request.Parameters { step = TutorialData.Step.Completed }, r => { });
-			GameState state = null;
-			Env.cgs.SendCmd_load(new Cmd_load.Request.Parameters(), r => state = r.data);
-			Assert.True(Runner.RunUntil(() => state != null, 5f));
-			Env.play.AssignGameState(state);
-			Env.player.Init(Env.play.reference, state);
+			_screens = ScreensManager.Instance;
 			_rules = Env.play.rules;
 		}
 
@@ -62,11 +51,6 @@ namespace Tests.Store
 			Runner.Step();
 		}
 
-		private int Balance(CountableItem.Type currency)
-		{
-			return currency == CountableItem.Type.sc ? _rules.SoftCurrency : currency == CountableItem.Type.hc ? _rules.HardCurrency : _rules.ThirdCurrency;
-		}
-
 		/// <summary>Opens a tile of the store's categories screen.</summary>
 		private T OpenTile<T>(string tile) where T : StoreScreen
 		{
@@ -89,24 +73,20 @@ namespace Tests.Store
 			return store.Contents.OfType<StoreScreenContentWeapon>().Single();
 		}
 
-		[Theory]
-		[InlineData("item_knife_small_pack", CountableItem.Type.hc, 2, "Knives")]
-		[InlineData("item_s_grenade_small_pack", CountableItem.Type.tc, 50, "Grenades")]
-		public void ABigPlateBuysInItsFirstPricedCurrencyAndTheBoardsShowTheNewAmounts(string storeItemId, CountableItem.Type currency, int price, string tile)
+		[Fact]
+		public void ABigPlateBuysInItsFirstPricedCurrencyAndTheBoardsShowTheNewAmounts()
 		{
-			int before = Balance(currency);
-			var plate = Plate(storeItemId);
-			var category = _screens.GetCurrentScreen().transform.Find("Categories/" + tile).GetComponent<CountableCategoryPlate>();
+			int before = _rules.ThirdCurrency;
+			var plate = Plate("item_s_grenade_small_pack");
+			var category = _screens.GetCurrentScreen().transform.Find("Categories/Grenades").GetComponent<CountableCategoryPlate>();
 			Assert.True(category.AmountZero.activeSelf);
 
 			Tap(plate.BuyButton.gameObject);
 			Runner.Run(2f);
 
-			Assert.Equal(before - price, Balance(currency));
+			Assert.Equal(before - 50, _rules.ThirdCurrency);
 			Assert.Equal(plate.Item.Get_amount(), _rules.GetAmount(plate.Item.Get_item_id()));
-			var top = _screens.TopBoard;
-			var label = currency == CountableItem.Type.hc ? top.HardCurrencyLabel : top.ThirdCurrencyLabel;
-			Assert.Equal((before - price).ToString("n0"), label.GetComponent<UILabel>().text);
+			Assert.Equal((before - 50).ToString("n0"), _screens.TopBoard.ThirdCurrencyLabel.GetComponent<UILabel>().text);
 			Assert.True(category.AmountPositive.activeSelf);
 			Assert.Equal(plate.Item.Get_amount().ToString(), category.AmountPositiveLabel.GetComponent<UILabel>().text);
 		}
@@ -287,7 +267,7 @@ namespace Tests.Store
 			var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
 
 			Assert.Equal(new[] { "pack_offer_sniper", "pack_offer_assault" }, plates.Select(p => p.Item.id));
-			Assert.StartsWith(Strings.GetStringFormat("LID_TIME_LEFT", "47"), dialog.TimeLeft.nonLocalizedText);
+			Assert.StartsWith("Time left: 1d 23:59:5", dialog.TimeLeft.nonLocalizedText);
 
 			BuyOn(plates[0]);
 

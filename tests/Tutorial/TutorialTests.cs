@@ -1,9 +1,8 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Tests.Start;
 
 namespace Tests.Tutorial
 {
@@ -13,23 +12,6 @@ namespace Tests.Tutorial
 	[Collection("Engine")]
 	public class TutorialTests
 	{
-		/// <summary>
-		/// Creates the boot object on a fresh engine; Env outlives the engine in one process, so a
-		/// later start goes through the game's own full restart.
-		/// </summary>
-		private static void Boot(string data)
-		{
-			Runner.Reset();
-			Runner.DataPath = data;
-			bool running = Env.flags.Has(EnvFlags.EnvRunning);
-			new GameObject("Boot").AddComponent<Boot>();
-			if (running)
-			{
-				Runner.Step();
-				Env.Restart();
-			}
-		}
-
 		/// <summary>Waits for the object and a second more, as a player looks before tapping.</summary>
 		private static GameObject Find(string path)
 		{
@@ -63,16 +45,11 @@ namespace Tests.Tutorial
 			}
 		}
 
-		private static bool OnLandingScreen()
-		{
-			return Env.flags.Has(EnvFlags.GameStarted) && ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen;
-		}
-
 		[Fact]
 		public void NewPlayerPlaysTheTutorialThroughToTheMenuAndKeepsItDone()
 		{
-			string data = Path.Combine(Path.GetTempPath(), "tutorial-tests-" + Guid.NewGuid().ToString("N"));
-			Boot(data);
+			string data = Game.NewFolder();
+			Game.Boot(data);
 			Assert.True(Runner.RunUntil(() => Env.tutorial != null && GameplayController.isGameplayActive, 60f));
 			FinishMission();
 			FinishMission();
@@ -114,14 +91,14 @@ namespace Tests.Tutorial
 			Tap("ScreensManager/BottomBoard/Home");
 			Tap("LandingScreen(Clone)/CollectButton");
 			Runner.Run(1f);
-			Assert.True(OnLandingScreen());
+			Assert.True(Game.OnLandingScreen());
 			Assert.Null(Env.tutorial);
 			Assert.False(TutorialProps.InProgress);
 			Assert.Equal(TutorialData.Step.Completed, Env.play.rules.gameState.TutorialData.step);
 			Assert.Empty(Runner.Errors);
 
-			Boot(data);
-			Assert.True(Runner.RunUntil(OnLandingScreen, 60f));
+			Game.Boot(data);
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
 			Assert.Null(Env.tutorial);
 			Assert.Empty(Runner.Errors);
 		}

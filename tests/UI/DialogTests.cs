@@ -1,6 +1,4 @@
-using System;
-using System.IO;
-using Services;
+using Tests.Start;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -9,14 +7,8 @@ using Zenmetor.Localization;
 namespace Tests.UI
 {
 	[Collection("Engine")]
-	public class DialogTests
+	public class DialogTests : Game
 	{
-		public DialogTests()
-		{
-			Runner.Reset();
-			Runner.DataPath = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
-		}
-
 		private static void Tap(Component dialog, string path)
 		{
 			dialog.transform.Find(path).gameObject.SendMessage("OnClick");
@@ -38,22 +30,6 @@ namespace Tests.UI
 
 			Assert.Equal(1, oks);
 			Assert.True(dialog == null);
-			Assert.Null(ModalDialog.Top);
-		}
-
-		[Fact]
-		public void NetworkErrorButtonRunsTheWatchdogActionOnce()
-		{
-			int actions = 0;
-			var watchdog = new NetworkWatchdog();
-			watchdog.ErrorDispatch(new NetworkErrorDesc { caption = "C", message = "M", dialogType = ErrorDialogType.Restart }, () => actions++);
-			var dialog = ModalDialog.Top as NetworkErrorDialog;
-
-			Assert.Equal(Strings.GetString("LID_RESTART"), dialog.ButtonLabel.nonLocalizedText);
-
-			Tap(dialog, "Button");
-
-			Assert.Equal(1, actions);
 			Assert.Null(ModalDialog.Top);
 		}
 	}

@@ -1,51 +1,36 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using Services;
+using Tests.Start;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.JSON;
 
 namespace Tests.UI
 {
 	/// <summary>
-	/// Boots the game once, from a save whose tutorial is done, until the menu shows its landing
-	/// screen.
+	/// Each test boots a fresh game, from a new player's save with the tutorial done, until the menu
+	/// shows its landing screen and the start's own pop-ups (the battle log) have come.
 	/// </summary>
-	public class MenuFixture
+	public abstract class InMenu
 	{
-		public MenuFixture()
+		protected InMenu()
 		{
-			Runner.Reset();
-			Runner.DataPath = Path.Combine(Path.GetTempPath(), "ui-menu-" + Guid.NewGuid().ToString("N"));
-			var play = new Play();
-			play.AssignReference(Resources.Load<TextAsset>("Reference").bytes);
-			var state = GameStateFactory.CreateInitial(play.reference);
-			state.TutorialData.step = TutorialData.Step.Completed;
-			File.WriteAllText(CGSOffline.SavePath, JSONCodec.Encode(state, true));
-
-			new GameObject("Boot").AddComponent<Boot>();
-			Assert.True(Runner.RunUntil(() => Env.flags.Has(EnvFlags.PlayStateLoaded), 60f));
-			// The menu is loaded by the start flow; if the flow is still busy, it is loaded here.
-			if (!Runner.RunUntil(InMenu, 30f))
-			{
-				LevelLoader.LoadMenu();
-			}
-			Assert.True(Runner.RunUntil(InMenu, 10f));
-		}
-
-		private static bool InMenu()
-		{
-			return ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is LandingScreen;
+			Game.Boot(Game.NewFolder(s => s.TutorialData.step = TutorialData.Step.Completed));
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
+			Runner.Run(2f);
 		}
 	}
 
 	[Collection("Engine")]
-	public class MenuTests : IClassFixture<MenuFixture>
+	public class MenuTests : InMenu
 	{
-		private readonly ScreensManager _screens = ScreensManager.Instance;
+		private readonly ScreensManager _screens;
+
+		public MenuTests()
+		{
+			_screens = ScreensManager.Instance;
+		}
 
 		[Fact]
 		public void SwitchToThenGoBackReturnsToThePreviousScreen()
