@@ -88,7 +88,7 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void ShortRangeMatchupWithNoShortRangeWeaponShowsAHardFightThenExpires()
+		public void ShortRangeMatchupWeighsTheHandgunAndShowsAHardFightThenExpires()
 		{
 			Cmd_findOpponent.Response found = null;
 			Env.play.FindOpponent("bot_2", CountableItem.Type.sc, 0, false, r => found = r);
@@ -99,7 +99,7 @@ namespace Tests.Social
 
 			Assert.Empty(Runner.Errors);
 			Assert.Equal(Strings.GetString("LID_SHORT_RANGE_ASSAULT"), matchup.RangeTitle.nonLocalizedText);
-			Assert.Equal("0", matchup.PlayerAttackPower.nonLocalizedText);
+			Assert.Equal(Env.play.GetPower(Env.play.rules.GetEquippedWeaponByType(WeaponType.Hgun)).ToString(), matchup.PlayerAttackPower.nonLocalizedText);
 			Assert.True(matchup.RedBorder.activeSelf);
 			Assert.False(matchup.FindNewTargetButton.gameObject.activeSelf);
 

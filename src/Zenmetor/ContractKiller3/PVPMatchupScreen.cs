@@ -354,9 +354,9 @@ namespace Zenmetor.ContractKiller3 {
 			
 			// Picks the stronger of the two range-matching slots, falling back to slot 1 when slot
 			// 2 is empty.
-			PlayerWeaponRef playerWeapon = slot2Weapon == null || (slot1Weapon != null && Env.play.GetPower(slot1Weapon) > Env.play.GetPower(slot2Weapon)) ? slot1Weapon : slot2Weapon;
+			PlayerWeaponRef playerWeapon = slot2Weapon == null || (Env.play.GetPower(slot1Weapon) > Env.play.GetPower(slot2Weapon)) ? slot1Weapon : slot2Weapon;
 
-			int playerPower = playerWeapon != null ? Env.play.GetPower(playerWeapon) : 0;
+			int playerPower = Env.play.GetPower(playerWeapon);
 
 			PlayerAttackPower.nonLocalizedText = playerPower.ToString();
 			PlayerStarsPlate.SetCount(playerWeapon);
