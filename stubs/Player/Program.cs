@@ -104,12 +104,35 @@ static class Program
 
 	static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
-	/// <summary>An active object by name or path of names.</summary>
+	/// <summary>An active object by name or path of names; NAME[N] is the N-th active one of that name under its parent, as the screen lists it.</summary>
 	static GameObject Target(string path)
 	{
-		GameObject go = GameObject.Find(path);
-		if (go == null) throw new ArgumentException("no active object " + path);
-		return go;
+		string[] parts = path.Split('/');
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>())
+		{
+			Transform t = go.transform;
+			int i = parts.Length - 1;
+			while (i >= 0 && t != null && Named(t) == parts[i] && t.gameObject.activeInHierarchy)
+			{
+				t = t.parent;
+				i--;
+			}
+			if (i < 0) return go;
+		}
+		throw new ArgumentException("no active object " + path);
+	}
+
+	/// <summary>The object's name, with [N] when it is the N-th (N > 1) active object of that name under its parent.</summary>
+	static string Named(Transform t)
+	{
+		if (t.parent == null) return t.name;
+		int n = 0;
+		foreach (Transform sibling in t.parent)
+		{
+			if (sibling.name == t.name && sibling.gameObject.activeSelf) n++;
+			if (sibling == t) break;
+		}
+		return n > 1 ? t.name + "[" + n + "]" : t.name;
 	}
 
 	/// <summary>Sets the first input's value under the object and submits it.</summary>
@@ -141,7 +164,7 @@ static class Program
 
 	static void Print(Transform t, string path)
 	{
-		path = path.Length == 0 ? t.name : path + "/" + t.name;
+		path = path.Length == 0 ? t.name : path + "/" + Named(t);
 		StringBuilder sb = new StringBuilder();
 		foreach (Component c in t.GetComponents<MonoBehaviour>())
 		{

@@ -90,6 +90,12 @@ namespace UnityEngine
 			time += deltaTime;
 		}
 
+		/// <summary>The application is in the background: only the real clock moves.</summary>
+		internal static void PassInBackground(float seconds)
+		{
+			realtimeSinceStartup += seconds;
+		}
+
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;

@@ -30,6 +30,9 @@ namespace UnityEngine
 		/// <summary>Virtual seconds one frame lasts.</summary>
 		public static float StepSeconds = 1f / 30f;
 
+		/// <summary>Set by Pause(true): the application is in the background, where no frame runs and only the clock moves.</summary>
+		public static bool Paused { get; private set; }
+
 		/// <summary>Set by Application.Quit (or Quit()); the host ends its run when it sees it.</summary>
 		public static bool QuitRequested { get; private set; }
 
@@ -55,6 +58,11 @@ namespace UnityEngine
 		public static void Step()
 		{
 			if (QuitRequested) return;
+			if (Paused)
+			{
+				Time.PassInBackground(StepSeconds);
+				return;
+			}
 			Time.Advance(StepSeconds);
 			RunStarts();
 			foreach (MonoBehaviour mb in live.ToArray())
@@ -134,12 +142,16 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 			SceneLoaded = null;
 			QuitRequested = false;
+			Paused = false;
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every component of the active objects.</summary>
+		/// <summary>Sends OnApplicationPause(paused) to every component of the active objects; from a pause to its resume no frame runs.</summary>
 		public static void Pause(bool paused)
 		{
+			if (Paused == paused) return;
+			if (!paused) Paused = false;
 			Broadcast("OnApplicationPause", paused);
+			Paused = paused;
 		}
 
 		/// <summary>Sends OnApplicationQuit, saves PlayerPrefs and sets QuitRequested.</summary>

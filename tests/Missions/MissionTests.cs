@@ -204,6 +204,25 @@ namespace Tests.Missions
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
 		}
 
+		[Fact]
+		public void AnApplicationPauseHoldsTheMissionAndResumesOnThePauseDialog()
+		{
+			Start("mission_1_01");
+			Object.FindObjectOfType<StoryDialog>().OnOKTapped();
+			Runner.Run(3f);
+			int left = Controller.GetComponent<MissionTimer>().TimeLeft();
+			float health = GameObject.Find("HUD/PlayerHealth").GetComponent<UISlider>().value;
+
+			Runner.Pause(true);
+			Runner.Run(30f);
+			Runner.Pause(false);
+			Runner.Run(1f);
+
+			Assert.NotNull(Object.FindObjectOfType<PauseDialog>());
+			Assert.Equal(left, Controller.GetComponent<MissionTimer>().TimeLeft());
+			Assert.Equal(health, GameObject.Find("HUD/PlayerHealth").GetComponent<UISlider>().value);
+		}
+
 		[Theory]
 		[InlineData("item_knife_small_pack", CountableItem.Type.sc, 100, "KnifeButton", "TouchInput")]
 		[InlineData("item_law_rocket_small_pack", CountableItem.Type.hc, 5, "LawRocketButton", "FireButton")]
