@@ -1,10 +1,10 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Tests.Model;
+using Tests.Start;
 using Tests.UI;
 
 namespace Tests.Social
@@ -14,8 +14,7 @@ namespace Tests.Social
 	{
 		private static SettingsScreen Open()
 		{
-			ScreensManager.Instance.SwitchTo<SettingsScreen>();
-			Runner.Run(1f);
+			Tap(ScreensManager.Instance.GetCurrentScreen(), "SettingsButton");
 			return Assert.IsType<SettingsScreen>(ScreensManager.Instance.GetCurrentScreen());
 		}
 
@@ -41,6 +40,14 @@ namespace Tests.Social
 			Assert.False(saved.SoundsEnabled);
 			Assert.Equal(2, saved.SensivityLevel);
 			Assert.True(saved.NotificationsEnabled);
+			Assert.True(Env.notifications.anyNotificationsEnabled);
+
+			Runner.Quit();
+			Game.Boot(Runner.DataPath);
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
+			screen = Open();
+			Assert.True(screen.transform.Find("Settings/Sound/Option0/On").gameObject.activeSelf);
+			Assert.True(screen.transform.Find("Settings/Sensitivity/Option2/On").gameObject.activeSelf);
 			Assert.True(Env.notifications.anyNotificationsEnabled);
 		}
 
@@ -69,19 +76,12 @@ namespace Tests.Social
 			Assert.Equal(Zenmetor.Localization.Strings.GetString(Env.ids.SecretInfoText), secret.Message.nonLocalizedText);
 			secret.OnOKTapped();
 
-			var log = new StringWriter();
-			var stdout = Console.Out;
-			Console.SetOut(log);
-			try
+			string log = Logged(() =>
 			{
 				Tap(screen, "LicensesButton");
 				Tap(screen, "SupportButton");
-			}
-			finally
-			{
-				Console.SetOut(stdout);
-			}
-			Assert.Contains("OpenURL: https://www.example.com/licenses#contractkiller3" + Environment.NewLine + "OpenURL: https://www.example.com/support" + Environment.NewLine, log.ToString());
+			});
+			Assert.Contains("OpenURL: https://www.example.com/licenses#contractkiller3" + Environment.NewLine + "OpenURL: https://www.example.com/support" + Environment.NewLine, log);
 		}
 	}
 }

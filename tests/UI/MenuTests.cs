@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Tests.Start;
 using UnityEngine;
 using Xunit;
@@ -19,6 +21,25 @@ namespace Tests.UI
 			Game.Boot(Game.NewFolder(s => s.TutorialData.step = TutorialData.Step.Completed));
 			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
 			Runner.Run(2f);
+		}
+
+		/// <summary>
+		/// What the game and the device print while action runs.
+		/// </summary>
+		protected static string Logged(Action action)
+		{
+			var log = new StringWriter();
+			var stdout = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			return log.ToString();
 		}
 	}
 
@@ -77,6 +98,23 @@ namespace Tests.UI
 			Assert.False(campaign.IsReorganizing);
 			Assert.NotEmpty(campaign.MissionsGrid.GetComponentsInChildren<PVECampaignMissionPlate>());
 			Assert.False(_screens.BottomBoard.PlayButton.activeSelf);
+		}
+
+		[Fact]
+		public void TheLandingScreensGameServicesAndMoreGamesButtonsAnswer()
+		{
+			var landing = _screens.GetCurrentScreen().transform;
+			Assert.False(landing.Find("GPGS_SignIn_Button(Clone)").gameObject.activeSelf);
+
+			string log = Logged(() =>
+			{
+				foreach (string button in new[] { "GPGS_Achievement_Button(Clone)", "GPGS_Leaderboard_Button(Clone)", "GPGS_Controller_Button(Clone)", "MoreGamesButton" })
+				{
+					landing.Find(button).gameObject.SendMessage("OnClick");
+				}
+			});
+			var answers = log.Split(Environment.NewLine).Where(l => l.StartsWith("[ASocial]") || l.StartsWith("[Marketplace]")).Select(l => l.Split(':')[0]);
+			Assert.Equal(new[] { "[ASocial] achievements", "[ASocial] leaderboards", "[ASocial] leaderboards", "[Marketplace] LaunchGetMoreGames" }, answers);
 		}
 
 		[Fact]

@@ -45,6 +45,22 @@ namespace Zenmetor.ContractKiller3
 			Env.play.CollectSupply(count => RefreshSupply());
 		}
 
+		/// <summary>
+		/// Called from the Settings button.
+		/// </summary>
+		public void OnSettingsTapped()
+		{
+			ScreensManager.Instance.SwitchTo<SettingsScreen>();
+		}
+
+		/// <summary>
+		/// Called from the More Games button.
+		/// </summary>
+		public void OnMoreGamesTapped()
+		{
+			AIAP_Wrapper.Instance.LauchGetMoreGames();
+		}
+
 		public void OnSupplyChanged()
 		{
 			RefreshSupply();
@@ -59,6 +75,17 @@ namespace Zenmetor.ContractKiller3
 		protected override void OnDeactivate()
 		{
 			GameMessenger.UnsubscribeFromAll(this);
+		}
+
+		/// <summary>
+		/// Adds the game-services buttons beside the Settings button, showing those of the
+		/// player's sign-in state. Start runs once the screen this one replaced is destroyed, with
+		/// the buttons it held.
+		/// </summary>
+		void Start()
+		{
+			ASocial_Wrapper.Instance.AndroidGameServices.InitASocialButtons();
+			ASocial_Wrapper.Instance.AndroidGameServices.CheckASocialButtonStates();
 		}
 
 		void OnDestroy()
