@@ -198,6 +198,8 @@ namespace Services
 		
 		public void ClearAllDeviceLocalNotifications()
 		{
+			ANM_Wrapper.Instance.ClearActive();
+			ANM_Wrapper.Instance.ClearScheduled();
 		}
 		
 		public void ClearNotificationsCount()

@@ -27,7 +27,14 @@ namespace zenmetor.Telbeto
 		public static Func<string, string> CustomGameServerHandler;
 
 		public LoginType loginType;
-		public string udid;
+		/// <summary>
+		/// The login id, kept in the player's prefs under "udid" as the SDK keeps it across launches.
+		/// </summary>
+		public string udid
+		{
+			get { return UnityEngine.PlayerPrefs.GetString("udid", string.Empty); }
+			set { UnityEngine.PlayerPrefs.SetString("udid", value); }
+		}
 		public string session;
 		public string gameId;
 		public PlayerInfo playerInfo = new PlayerInfo();
@@ -76,10 +83,6 @@ namespace zenmetor.Telbeto
 				return LoginState.ALREADY_LOGGED_IN;
 			}
 			TelbetoClient.Instance.Connect();
-			if (string.IsNullOrEmpty(udid))
-			{
-				udid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
-			}
 			var response = new LoginResponse();
 			Server.LogIn(Server.DeviceAccount(udid), response);
 			session = response.session;
@@ -278,8 +281,15 @@ namespace zenmetor.Telbeto
 			return connected;
 		}
 
+		/// <summary>
+		/// Connects as the device's login id; a device with none yet takes its unique identifier.
+		/// </summary>
 		public void Connect()
 		{
+			if (string.IsNullOrEmpty(Telbeto.Instance.udid))
+			{
+				Telbeto.Instance.udid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+			}
 			connected = true;
 			LogMessage("connected", LogLevel.LOG_LEVEL_INFO);
 		}

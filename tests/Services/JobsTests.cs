@@ -225,6 +225,17 @@ namespace Tests.Services
 				dialog.OnOKTapped();
 				Assert.False(AndroidSignedIn());
 				Assert.True(Runner.RunUntil(telbeto.IsConnectionEstablished, 3f));
+
+				// Back on the landing screen its sign-in button shows and signs in again.
+				ScreensManager.Instance.GetCurrentScreen().transform.Find("SettingsButton").SendMessage("OnClick");
+				Runner.Step();
+				ScreensManager.Instance.TopBoard.BackButton.SendMessage("OnClick");
+				Runner.Step();
+				var landing = ScreensManager.Instance.GetCurrentScreen().transform;
+				Assert.False(landing.Find("GPGS_Achievement_Button(Clone)").gameObject.activeSelf);
+				landing.Find("GPGS_SignIn_Button(Clone)").SendMessage("OnClick");
+				Runner.Step();
+				Assert.True(AndroidSignedIn());
 			}
 			finally
 			{
@@ -321,6 +332,29 @@ namespace Tests.Services
 		}
 
 		[Fact]
+		public void AfterAListedMissionTheMenuOffersRemindersAndAPauseThenQuitSchedulesOneSet()
+		{
+			var mission = Env.play.reference.Get<MissionRef>(RefUtils.GetListOfString(Env.play.reference, "push_popup_after_missions")[0]);
+			ScreensManager.Instance.BottomBoard.PlayButton.SendMessage("OnClick");
+			Runner.Step();
+			((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).StartMission(mission);
+			Assert.True(Runner.RunUntil(() => GameplayController.isGameplayActive, 30f));
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+			Assert.True(Runner.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultDialog>() != null, 60f));
+			UnityEngine.Object.FindObjectOfType<ResultDialog>().OnNextTapped();
+			Assert.True(Runner.RunUntil(() => GameObject.Find("StandardDialog(Clone)/YesNoGroup/ButtonYes") != null, 30f));
+
+			GameObject.Find("StandardDialog(Clone)/YesNoGroup/ButtonYes").SendMessage("OnClick");
+			Runner.Pause(true);
+			Runner.Quit();
+
+			foreach (string id in new[] { "LID_STREETS_ARE_UNSAFE", "LID_YOU_HAVE_MISSIONS", "LID_HELP_US", "LID_WHERE_DID_YOU_GO" })
+			{
+				Assert.Single(ANotificationManager.Scheduled, n => n.message == Strings.GetParticularString("Local notification", id));
+			}
+		}
+
+		[Fact]
 		public void VideoAdsAndOfferWallMuteSoundOnlyWhileShowing()
 		{
 			var sound = Zenmetor.SoundManager.SoundManager.Instance;
@@ -360,16 +394,18 @@ namespace Tests.Services
 		public void ExitSavesTheAccountIdToTheCloudAndTheNextStartReadsItBack()
 		{
 			var services = ASocial_Wrapper.Instance.AndroidGameServices;
-			services.mTelbeToID = "account-7";
+			string account = Telbeto.Instance.udid;
+			Assert.NotEmpty(account);
 
 			EnvComponent.Instance.SendMessage("OnDestroy");
+			Assert.Equal(account, System.Text.Encoding.ASCII.GetString(Zenmetor.Plugins.ASocial.LocalPlayerData.cloudData));
 			services.mTelbeToID = string.Empty;
 			bool loaded = CustomAndroidUtils.isGameLoaded;
 			CustomAndroidUtils.isGameLoaded = false;
 			services.onCloudLoadSuccess(null, new Zenmetor.Plugins.ASocial.CloudDataLoadedEventArgs(Zenmetor.Plugins.ASocial.LocalPlayerData.cloudData));
 			CustomAndroidUtils.isGameLoaded = loaded;
 
-			Assert.Equal("account-7", services.mTelbeToID);
+			Assert.Equal(account, services.mTelbeToID);
 			Assert.StartsWith("Lv: " + Env.play.rules.GetPlayerLevel(), Zenmetor.Plugins.ASocial.LocalPlayerData.cloudDescription);
 		}
 

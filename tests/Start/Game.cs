@@ -61,6 +61,9 @@ namespace Tests.Start
 					}
 				}
 			}
+			// Nor is its back-end client connected or logged in yet.
+			zenmetor.Telbeto.TelbetoClient.Instance.Disconnect();
+			zenmetor.Telbeto.Telbeto.Instance.session = null;
 		}
 
 		public static string NewFolder()

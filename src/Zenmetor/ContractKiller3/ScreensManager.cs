@@ -166,6 +166,8 @@ namespace Zenmetor.ContractKiller3
 			Open(new Entry { type = _startScreen });
 			_startScreen = typeof(LandingScreen);
 			LoadingScreen.HideImmediately();
+			// Back in the menu after a mission, the reminders may be offered.
+			Env.notifications.TryShowEnableAnyNotificationsPopup();
 		}
 
 		private void OnDestroy()
