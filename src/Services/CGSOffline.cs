@@ -44,10 +44,16 @@ namespace Services
 
 		protected override void Execute(Cmd cmd)
 		{
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Env.serverTime.UtcNow;
 			if (_rules == null || cmd is Cmd_startSession)
 			{
 				Load();
+			}
+			// The game's clock, which starts again from the device's after a restart, never turns
+			// the saved time back; the session's answer sets the game's clock to it.
+			if (now < _rules.gameState.lastRequestTime)
+			{
+				now = _rules.gameState.lastRequestTime;
 			}
 			_rules.SetLastRequestTime(now);
 			// Energy regained, supply accrued and timers run out since the last command count first.
