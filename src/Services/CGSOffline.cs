@@ -22,6 +22,8 @@ namespace Services
 		private PlayRules _rules;
 		private readonly List<ActionSequence> _answers = new List<ActionSequence>();
 		private readonly System.Random _random = new System.Random();
+		/// <summary>Analytics never started, so they send nothing.</summary>
+		private static readonly Kontagent Silent = new Kontagent();
 
 		public static string SavePath
 		{
@@ -55,12 +57,23 @@ namespace Services
 			{
 				now = _rules.gameState.lastRequestTime;
 			}
-			_rules.SetLastRequestTime(now);
-			// Energy regained, supply accrued and timers run out since the last command count first.
-			_rules.GetEnergyParamsByTime(now);
-			_rules.GetAvailableSupply(now);
-			_rules.gameState.WatchdogItems.FindAll(item => item.ExpirationTime <= now).ForEach(_rules.FinishWatchdogForItem);
-			string response = JSONCodec.Encode(Run(cmd, now), false);
+			// The game reports each event from its own rules; the back end's copy reports nothing.
+			Kontagent analytics = Env.kontagent;
+			Env.kontagent = Silent;
+			string response;
+			try
+			{
+				_rules.SetLastRequestTime(now);
+				// Energy regained, supply accrued and timers run out since the last command count first.
+				_rules.GetEnergyParamsByTime(now);
+				_rules.GetAvailableSupply(now);
+				_rules.gameState.WatchdogItems.FindAll(item => item.ExpirationTime <= now).ForEach(_rules.FinishWatchdogForItem);
+				response = JSONCodec.Encode(Run(cmd, now), false);
+			}
+			finally
+			{
+				Env.kontagent = analytics;
+			}
 			File.WriteAllText(SavePath, JSONCodec.Encode(_rules.gameState, true));
 
 			ActionSequence answer = null;

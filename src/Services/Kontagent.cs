@@ -41,8 +41,15 @@ namespace Services
 			_gameState = gameState;
 		}
 
+		/// <summary>
+		/// Sends nothing unless the service runs.
+		/// </summary>
 		internal void Log(string name, string st1, string st2, string st3, int? value)
 		{
+			if (srvState != SrvState.Running)
+			{
+				return;
+			}
 			int? level = _gameState != null ? Env.play.rules.GetPlayerLevel() : (int?)null;
 			Zenmetor.Kontagent.Kontagent.LogEvent(name, st1, st2, st3, level, value);
 		}
