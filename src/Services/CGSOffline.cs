@@ -258,21 +258,22 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Offline every opponent is a walled-garden bot; an empty id finds one at random for the
-		/// find price.
+		/// Offline every opponent is a walled-garden bot, named as the game names it; an empty id
+		/// finds, for the find price, the current walled-garden bot, or once all are beaten one at
+		/// random.
 		/// </summary>
 		private Cmd_findOpponent.Response FindOpponent(Cmd_findOpponent.Request.Parameters parameters)
 		{
 			var response = new Cmd_findOpponent.Response();
 			List<PVPWalledGardenBotRef> bots = _rules.reference.GetAll<PVPWalledGardenBotRef>();
 			bool random = string.IsNullOrEmpty(parameters.opponentID);
-			PVPWalledGardenBotRef bot = random ? bots[_random.Next(bots.Count)] : bots.Find(b => b.id == parameters.opponentID);
+			PVPWalledGardenBotRef bot = random ? (_rules.GetCurrentWalledGardenBot() ?? bots[_random.Next(bots.Count)]) : bots.Find(b => b.id == parameters.opponentID);
 			if (bot == null || (random && !PayFindPrice(parameters.withConversion)))
 			{
 				return response;
 			}
 			response.opponentStats = _rules.CreateWalledGardenOpponent(bot);
-			response.opponentStats.name = bot.names[_random.Next(bot.names.Count)];
+			response.opponentStats.name = Env.play.GetPVPWalledGardenBotName(bot);
 			response.duelData = _rules.CreateWalledGardenDuelData(bot);
 			response.duelData.opponentId = bot.id;
 			_rules.StoreDuelData(response.duelData);

@@ -88,6 +88,19 @@ namespace Tests.Social
 		}
 
 		[Fact]
+		public void WhileAWalledGardenBotIsCurrentEachFindFindsIt()
+		{
+			string current = Env.play.rules.GetCurrentWalledGardenBot().id;
+			for (int i = 0; i < 8; i++)
+			{
+				Cmd_findOpponent.Response found = null;
+				Env.play.TryToFindOpponent((currency, price, withConversion) => Env.play.FindOpponent(null, currency, price, withConversion, r => found = r), null);
+				Runner.Run(1f);
+				Assert.Equal(current, found.duelData.opponentId);
+			}
+		}
+
+		[Fact]
 		public void ShortRangeMatchupWeighsTheHandgunAndShowsAHardFightThenExpires()
 		{
 			Cmd_findOpponent.Response found = null;
