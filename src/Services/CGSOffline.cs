@@ -258,24 +258,26 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Offline every opponent is a walled-garden bot, named as the game names it; an empty id
-		/// finds, for the find price, the current walled-garden bot, or once all are beaten one at
-		/// random.
+		/// Offline every base fought is a walled-garden bot's. An empty id finds, for the find price,
+		/// the current walled-garden bot, or once all are beaten one at random, named as the game
+		/// names it; an attacker of the offline inbox holds the base such a find gives, under their
+		/// own name.
 		/// </summary>
 		private Cmd_findOpponent.Response FindOpponent(Cmd_findOpponent.Request.Parameters parameters)
 		{
 			var response = new Cmd_findOpponent.Response();
 			List<PVPWalledGardenBotRef> bots = _rules.reference.GetAll<PVPWalledGardenBotRef>();
 			bool random = string.IsNullOrEmpty(parameters.opponentID);
-			PVPWalledGardenBotRef bot = random ? (_rules.GetCurrentWalledGardenBot() ?? bots[_random.Next(bots.Count)]) : bots.Find(b => b.id == parameters.opponentID);
+			zenmetor.Telbeto.PlayerInfo attacker = random ? null : ((MailOffline)Env.mail).FindAttacker(parameters.opponentID);
+			PVPWalledGardenBotRef bot = random || attacker != null ? (_rules.GetCurrentWalledGardenBot() ?? bots[_random.Next(bots.Count)]) : bots.Find(b => b.id == parameters.opponentID);
 			if (bot == null || (random && !PayFindPrice(parameters.withConversion)))
 			{
 				return response;
 			}
 			response.opponentStats = _rules.CreateWalledGardenOpponent(bot);
-			response.opponentStats.name = Env.play.GetPVPWalledGardenBotName(bot);
+			response.opponentStats.name = attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot);
 			response.duelData = _rules.CreateWalledGardenDuelData(bot);
-			response.duelData.opponentId = bot.id;
+			response.duelData.opponentId = attacker != null ? attacker.playerId : bot.id;
 			_rules.StoreDuelData(response.duelData);
 			return response;
 		}
@@ -295,13 +297,15 @@ namespace Services
 		}
 
 		/// <summary>
-		/// The duel pays what its duel data promised, and the bot's reward experience.
+		/// The duel pays what its duel data promised, and the reward experience of the bot whose base
+		/// was fought; its Attack mail lands in the offline inbox.
 		/// </summary>
 		private Cmd_finishDuel.Response FinishDuel(Cmd_finishDuel.Request.Parameters parameters, DateTime now)
 		{
 			DuelData duel = _rules.gameState.ActiveDuelData;
 			bool win = parameters.result.win;
-			PVPWalledGardenBotRef bot = _rules.reference.Get<PVPWalledGardenBotRef>(duel.opponentId);
+			PVPWalledGardenBotRef bot = _rules.reference.Find<PVPWalledGardenBotRef>(duel.opponentId)
+				?? _rules.reference.GetAll<PVPWalledGardenBotRef>().Find(b => b.room_set_id == duel.opponentRoomSetId);
 			RewardData reward = new RewardData
 			{
 				Win = win,
@@ -310,11 +314,14 @@ namespace Services
 				Experience = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose).xp
 			};
 			ConsumeItems(parameters.result);
-			// The client keeps the opponent to brag to; offline no mail is sent, so there is no mail id.
-			_rules.SetBragData(duel.opponentId, null);
+			MailOffline mail = (MailOffline)Env.mail;
+			zenmetor.Telbeto.PlayerInfo attacker = mail.FindAttacker(duel.opponentId);
+			string mailId = mail.ReceiveAttackMessage(attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot), reward);
+			// The client keeps the opponent and the mail id to brag to.
+			_rules.SetBragData(duel.opponentId, mailId);
 			_rules.FinishDuel(reward, parameters.isOfferVideoAvailaible, now);
 			_rules.SetArmorSufferedDamageAfterMission(parameters.result.armorSufferedDamage);
-			return new Cmd_finishDuel.Response { serverTime = now, reward = reward };
+			return new Cmd_finishDuel.Response { serverTime = now, reward = reward, mailId = mailId };
 		}
 
 		/// <summary>

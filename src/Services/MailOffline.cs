@@ -235,6 +235,30 @@ namespace Services
 		}
 
 		#endregion Service
+		#region Offline back end
+
+		/// <summary>
+		/// The player who sent the inbox's defense mail under that player id, or null.
+		/// </summary>
+		public zenmetor.Telbeto.PlayerInfo FindAttacker(string playerId)
+		{
+			zenmetor.Telbeto.MailMessage defense = Messages.Find(m => m.subject == "Defense" && m.fromPlayerInfo.playerId == playerId);
+			return defense != null ? defense.fromPlayerInfo : null;
+		}
+
+		/// <summary>
+		/// A duel the player fought lands in the inbox, unread, as the Attack mail from its opponent;
+		/// answers the mail's id.
+		/// </summary>
+		public string ReceiveAttackMessage(string nickname, RewardData reward)
+		{
+			zenmetor.Telbeto.MailMessage message = CreateAttackTestMessage(nickname, reward.Win, reward.ThirdCurrencyVault, reward.ThirdCurrencySupply, reward.Experience, reward.VictoryPoints);
+			message.isRead = false;
+			Messages.Add(message);
+			return message.id;
+		}
+
+		#endregion Offline back end
 		#region Helpers
 
 		/// <summary>

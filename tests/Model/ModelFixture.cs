@@ -10,8 +10,8 @@ namespace Tests.Model
 {
 	/// <summary>
 	/// Starts what the offline back end needs, as Env does: the properties, the reference from
-	/// Resources (as DCPUpdate loads it), server time, analytics and the session log, in the Env of a
-	/// test based on Tests.Start.Game.
+	/// Resources (as DCPUpdate loads it), server time, analytics, the offline inbox and the session
+	/// log, in the Env of a test based on Tests.Start.Game.
 	/// </summary>
 	public static class ModelFixture
 	{
@@ -20,6 +20,7 @@ namespace Tests.Model
 			Env.props = GameProperties.Load();
 			Env.serverTime = new ServerTime();
 			Env.kontagent = new Kontagent();
+			Env.mail = new MailOffline();
 			Env.sessionWriter = new Assets.Scripts.Services.Network.SessionWriter();
 			Env.play = new Play();
 			Env.play.AssignReference(Resources.Load<TextAsset>("Reference").bytes);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,12 +17,8 @@ namespace Tests.Social
 	[Collection("Engine")]
 	public class SocialTests : InMenu
 	{
-		private readonly ScreensManager _screens;
-
-		public SocialTests()
-		{
-			_screens = ScreensManager.Instance;
-		}
+		// Read on each use: a duel reloads the menu and its manager.
+		private static ScreensManager _screens { get { return ScreensManager.Instance; } }
 
 		private SocialScreen OpenSocial()
 		{
@@ -80,17 +77,63 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void RevengeOnAPlayerTheServerCannotFindSaysSo()
+		public void RevengeOnAPlayerTheServerDoesNotKnowSaysSo()
 		{
 			var social = OpenSocial();
-			var kasha = social.UIGrid.GetComponentsInChildren<DefenseLogPlate>().First(d => d.RevengeButton.activeSelf);
+			social.UIGrid.transform.DestroyChilds();
+			Runner.Step();
+			social.BattleLog.OnMailReceived(new[] { new MailMessage
+			{
+				id = "lost", subject = "Defense", body = JSONCodec.Encode(new DefenseBody(), true), isRead = true,
+				fromPlayerInfo = new PlayerInfo("uid_Stranger", "Stranger"), createDate = DateTime.UtcNow
+			} });
 
-			kasha.OnRevengeTapped();
+			social.UIGrid.GetComponentInChildren<DefenseLogPlate>().OnRevengeTapped();
 			Runner.Run(2f);
 
 			var dialog = Object.FindObjectOfType<StandardDialog>();
 			Assert.Equal(Strings.GetString("LID_CANNOT_REVENGE_TITLE"), dialog.Title.nonLocalizedText);
 			Assert.Same(social, _screens.GetCurrentScreen());
+		}
+
+		/// <summary>Taps revenge on Kasha's lost defense, the one plain loss of the offline inbox.</summary>
+		private void RevengeOnKasha()
+		{
+			var social = OpenSocial();
+			social.UIGrid.GetComponentsInChildren<DefenseLogPlate>().First(d => d.RevengeButton.activeSelf).OnRevengeTapped();
+			Runner.Run(5f);
+		}
+
+		[Fact]
+		public void RevengeOnAnAttackerOfTheInboxIsADuelAgainstThem()
+		{
+			RevengeOnKasha();
+
+			Assert.Equal("HUD", Application.loadedLevelName);
+			Assert.True(PrototypeGame.Mission.IsPVP);
+			Assert.Equal("Kasha", Env.staticData.OpponentName);
+			Assert.Equal("uid_Kasha", Env.play.rules.gameState.ActiveDuelData.opponentId);
+			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void TheDuelsAttackMailShowsInTheBattleLogUnderTheMailIdKeptForTheBrag()
+		{
+			RevengeOnKasha();
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+			Runner.Run(3f);
+			Object.FindObjectOfType<ResultDialog>().OnNextTapped();
+			Runner.Run(5f);
+
+			var rows = OpenSocial().UIGrid.GetComponentsInChildren<BaseLogPlate>();
+			Assert.Equal(3, rows.OfType<AttackLogPlate>().Count());
+			Assert.IsType<AttackLogPlate>(rows[0]);
+			Assert.Equal("Kasha", rows[0].Name.nonLocalizedText);
+			List<MailMessage> inbox = null;
+			Env.mail.GetMail(l => inbox = l, null);
+			Runner.Run(1f);
+			Assert.Equal("Attack", inbox.Single(m => m.id == Env.play.rules.gameState.BragData.mailId).subject);
+			Assert.Empty(Runner.Errors);
 		}
 
 		[Fact]
