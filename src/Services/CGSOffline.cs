@@ -22,6 +22,8 @@ namespace Services
 		private PlayRules _rules;
 		private readonly List<ActionSequence> _answers = new List<ActionSequence>();
 		private readonly System.Random _random = new System.Random();
+		/// <summary>Analytics never started, so they send nothing.</summary>
+		private static readonly Kontagent Silent = new Kontagent();
 
 		public static string SavePath
 		{
@@ -44,17 +46,34 @@ namespace Services
 
 		protected override void Execute(Cmd cmd)
 		{
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Env.serverTime.UtcNow;
 			if (_rules == null || cmd is Cmd_startSession)
 			{
 				Load();
 			}
-			_rules.SetLastRequestTime(now);
-			// Energy regained, supply accrued and timers run out since the last command count first.
-			_rules.GetEnergyParamsByTime(now);
-			_rules.GetAvailableSupply(now);
-			_rules.gameState.WatchdogItems.FindAll(item => item.ExpirationTime <= now).ForEach(_rules.FinishWatchdogForItem);
-			string response = JSONCodec.Encode(Run(cmd, now), false);
+			// The game's clock, which starts again from the device's after a restart, never turns
+			// the saved time back; the session's answer sets the game's clock to it.
+			if (now < _rules.gameState.lastRequestTime)
+			{
+				now = _rules.gameState.lastRequestTime;
+			}
+			// The game reports each event from its own rules; the back end's copy reports nothing.
+			Kontagent analytics = Env.kontagent;
+			Env.kontagent = Silent;
+			string response;
+			try
+			{
+				_rules.SetLastRequestTime(now);
+				// Energy regained, supply accrued and timers run out since the last command count first.
+				_rules.GetEnergyParamsByTime(now);
+				_rules.GetAvailableSupply(now);
+				_rules.gameState.WatchdogItems.FindAll(item => item.ExpirationTime <= now).ForEach(_rules.FinishWatchdogForItem);
+				response = JSONCodec.Encode(Run(cmd, now), false);
+			}
+			finally
+			{
+				Env.kontagent = analytics;
+			}
 			File.WriteAllText(SavePath, JSONCodec.Encode(_rules.gameState, true));
 
 			ActionSequence answer = null;
@@ -239,23 +258,26 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Offline every opponent is a walled-garden bot; an empty id finds one at random for the
-		/// find price.
+		/// Offline every base fought is a walled-garden bot's. An empty id finds, for the find price,
+		/// the current walled-garden bot, or once all are beaten one at random, named as the game
+		/// names it; an attacker of the offline inbox holds the base such a find gives, under their
+		/// own name.
 		/// </summary>
 		private Cmd_findOpponent.Response FindOpponent(Cmd_findOpponent.Request.Parameters parameters)
 		{
 			var response = new Cmd_findOpponent.Response();
 			List<PVPWalledGardenBotRef> bots = _rules.reference.GetAll<PVPWalledGardenBotRef>();
 			bool random = string.IsNullOrEmpty(parameters.opponentID);
-			PVPWalledGardenBotRef bot = random ? bots[_random.Next(bots.Count)] : bots.Find(b => b.id == parameters.opponentID);
+			zenmetor.Telbeto.PlayerInfo attacker = random ? null : ((MailOffline)Env.mail).FindAttacker(parameters.opponentID);
+			PVPWalledGardenBotRef bot = random || attacker != null ? (_rules.GetCurrentWalledGardenBot() ?? bots[_random.Next(bots.Count)]) : bots.Find(b => b.id == parameters.opponentID);
 			if (bot == null || (random && !PayFindPrice(parameters.withConversion)))
 			{
 				return response;
 			}
 			response.opponentStats = _rules.CreateWalledGardenOpponent(bot);
-			response.opponentStats.name = bot.names[_random.Next(bot.names.Count)];
+			response.opponentStats.name = attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot);
 			response.duelData = _rules.CreateWalledGardenDuelData(bot);
-			response.duelData.opponentId = bot.id;
+			response.duelData.opponentId = attacker != null ? attacker.playerId : bot.id;
 			_rules.StoreDuelData(response.duelData);
 			return response;
 		}
@@ -275,13 +297,15 @@ namespace Services
 		}
 
 		/// <summary>
-		/// The duel pays what its duel data promised, and the bot's reward experience.
+		/// The duel pays what its duel data promised, and the reward experience of the bot whose base
+		/// was fought; its Attack mail lands in the offline inbox.
 		/// </summary>
 		private Cmd_finishDuel.Response FinishDuel(Cmd_finishDuel.Request.Parameters parameters, DateTime now)
 		{
 			DuelData duel = _rules.gameState.ActiveDuelData;
 			bool win = parameters.result.win;
-			PVPWalledGardenBotRef bot = _rules.reference.Get<PVPWalledGardenBotRef>(duel.opponentId);
+			PVPWalledGardenBotRef bot = _rules.reference.Find<PVPWalledGardenBotRef>(duel.opponentId)
+				?? _rules.reference.GetAll<PVPWalledGardenBotRef>().Find(b => b.room_set_id == duel.opponentRoomSetId);
 			RewardData reward = new RewardData
 			{
 				Win = win,
@@ -290,11 +314,14 @@ namespace Services
 				Experience = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose).xp
 			};
 			ConsumeItems(parameters.result);
-			// The client keeps the opponent to brag to; offline no mail is sent, so there is no mail id.
-			_rules.SetBragData(duel.opponentId, null);
+			MailOffline mail = (MailOffline)Env.mail;
+			zenmetor.Telbeto.PlayerInfo attacker = mail.FindAttacker(duel.opponentId);
+			string mailId = mail.ReceiveAttackMessage(attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot), reward);
+			// The client keeps the opponent and the mail id to brag to.
+			_rules.SetBragData(duel.opponentId, mailId);
 			_rules.FinishDuel(reward, parameters.isOfferVideoAvailaible, now);
 			_rules.SetArmorSufferedDamageAfterMission(parameters.result.armorSufferedDamage);
-			return new Cmd_finishDuel.Response { serverTime = now, reward = reward };
+			return new Cmd_finishDuel.Response { serverTime = now, reward = reward, mailId = mailId };
 		}
 
 		/// <summary>
