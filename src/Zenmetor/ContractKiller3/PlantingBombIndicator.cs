@@ -20,6 +20,7 @@ namespace Zenmetor.ContractKiller3
 			// first message.
 			GameMessenger.Get<MessageBombPlantingStarted>().Subscribe(this);
 			GameMessenger.Get<MessageBombPlantingProgress>().Subscribe(this);
+			SetVisible(false);
 		}
 		
 		void OnDestroy()

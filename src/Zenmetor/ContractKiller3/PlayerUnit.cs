@@ -9,6 +9,15 @@ namespace Zenmetor.ContractKiller3
 	{
 		public TravelingBehaviour travelingBehaviour = new TravelingBehaviour();
 
+		/// <summary>
+		/// Reports its health as it comes into the mission, so the HUD's bars bind to it before
+		/// the first hit.
+		/// </summary>
+		void Start()
+		{
+			GameMessenger.Get<MessageUnitHealthChanged>().Send(this);
+		}
+
 		public override void Destruct(IWeapon weapon, DamageDescription damage, Hitable hitable)
 		{
 			GameMessenger.Get<MessagePlayer>().Send(MessagePlayer.Type.ProtaginistRemoved);
