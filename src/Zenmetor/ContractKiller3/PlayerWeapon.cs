@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenmetor.Actor;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 
@@ -6,7 +7,8 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// A player's firearm: it shoots when fire is pressed and, while fire is held, every
-	/// FireInterval seconds, at the actor the camera aims at, hitting it for Damage.
+	/// FireInterval seconds, at the actor the camera aims at, hitting the part aimed at for
+	/// Damage.
 	/// </summary>
 	public class PlayerWeapon : MonoBehaviour, IWeapon
 	{
@@ -63,8 +65,24 @@ namespace Zenmetor.ContractKiller3
 			ReplayMuzzleEffect(cameraController.Camera.transform.position, cameraController.Camera.transform.forward);
 			if (target != null)
 			{
-				target.destructible.Hit(this);
+				HitPart(target, cameraController.Camera.transform).Hit(this);
 			}
+		}
+
+		/// <summary>
+		/// The part of the target a shot hits: a zoomed shot flies along the sight line and hits
+		/// the head when the crosshair is nearer the head than the body; any other shot hits the
+		/// body.
+		/// </summary>
+		Hitable HitPart(DestructibleActor target, Transform eye)
+		{
+			var ai = target.destructible as AIDestructible;
+			if (zoomMode && ai != null
+				&& Vector3.Angle(eye.forward, ai.HeadHitable.transform.position - eye.position) < Vector3.Angle(eye.forward, target.transform.position - eye.position))
+			{
+				return ai.HeadHitable;
+			}
+			return target.destructible;
 		}
 
 		/// <summary>
