@@ -4,7 +4,7 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// Starts the chosen mission: the server is told (a PvP duel was started by the matchup),
-	/// then the gameplay scene, holding the gameplay controller and the level, loads.
+	/// then the mission's scene, holding the gameplay controller and the level, loads.
 	/// </summary>
 	public static class PrototypeGame
 	{
@@ -19,7 +19,7 @@ namespace Zenmetor.ContractKiller3
 				Env.play.StartMission(Mission.Ref.id);
 			}
 			LoadingScreen.ShowDefaultLoading();
-			Application.LoadLevel(GAMEPLAY_SCENE);
+			Application.LoadLevel(Mission.Ref.scene ?? GAMEPLAY_SCENE);
 		}
 	}
 }

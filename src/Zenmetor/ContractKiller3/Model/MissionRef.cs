@@ -34,6 +34,8 @@ namespace Zenmetor.ContractKiller3.Model
 		public string objective_parameter2;
 		public string lid_boss_name;
 		public string icon_prefab_path_result;
+		/// <summary>The scene of the mission's level; the default gameplay scene when not set.</summary>
+		public string scene;
 		public int intel;
 		/// <summary>Seconds to complete the objective; secondary_time once a bomb is planted.</summary>
 		public int time;
