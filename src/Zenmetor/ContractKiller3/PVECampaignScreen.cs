@@ -5,7 +5,7 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// Campaign map of the current chapter (the first one not completed): the missions the player
-	/// may play, in order. A tap starts the mission if there is energy for it.
+	/// may play, in order. A tap starts the mission; only PvP spends energy.
 	/// </summary>
 	public class PVECampaignScreen : BaseScreen
 	{
@@ -49,11 +49,6 @@ namespace Zenmetor.ContractKiller3
 
 		public void StartMission(MissionRef mission)
 		{
-			if (!Env.play.rules.CanConsumeEnergy())
-			{
-				EnergyDialog.Create();
-				return;
-			}
 			PrototypeGame.Mission = MissionDescriptor.CreatePVE(mission);
 			PrototypeGame.Start();
 		}
