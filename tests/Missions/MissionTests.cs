@@ -47,6 +47,12 @@ namespace Tests.Missions
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, pressed);
 		}
 
+		/// <summary>A finger's drag over the HUD: at the default sensitivity a dot turns the view by 0.1° (0.05° zoomed).</summary>
+		private static void Drag(float x, float y)
+		{
+			GameObject.Find("TouchInput").SendMessage("OnDrag", new Vector2(x, y));
+		}
+
 		private static string Finish()
 		{
 			return Finish<LandingScreen>();
@@ -107,6 +113,8 @@ namespace Tests.Missions
 
 		[Theory]
 		[InlineData("mission_1_02", ObjectiveResult.BossKilled)]
+		[InlineData("mission_1_03", ObjectiveResult.BossKilled)]
+		[InlineData("mission_1_06", ObjectiveResult.BossKilled)]
 		[InlineData("mission_1_07", ObjectiveResult.AllBombsPlanted)]
 		[InlineData("mission_1_08", ObjectiveResult.ObjectsDestroyedWithTotalPrice)]
 		[InlineData("mission_1_09", ObjectiveResult.LastNodeReached)]
@@ -126,9 +134,27 @@ namespace Tests.Missions
 					break;
 				case ObjectiveType.DestroyObject:
 					var barrel = GameplayController.CurrentRoom.UnitController.Explosives[0];
-					GameObject.Find("TouchInput").SendMessage("OnDrag", new Vector2(230f, 0));
+					Drag(230f, 0);
 					Fire(true);
 					Assert.True(Runner.RunUntil(() => barrel.Exploded, 10f));
+					break;
+				case ObjectiveType.KillBossOnly:
+					// The boss stands between two guards, 26.6° to the left of the guard ahead.
+					var units = GameplayController.CurrentRoom.UnitController.Units;
+					Drag(-265.65f, 0);
+					Fire(true);
+					Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 10f));
+					Assert.Equal(2, units.Count(u => u != null && !u.IsBoss));
+					break;
+				case ObjectiveType.KillBossWithHeadshot:
+					// The guards fall first; the boss then comes alone at (-2, 0, 12), his head 0.7 above.
+					Fire(true);
+					Assert.True(Runner.RunUntil(() => GameplayController.CurrentRoom.name == "Room2" && GameplayController.CurrentRoom.UnitController.Units.Count == 0, 30f));
+					Fire(false);
+					Assert.True(Runner.RunUntil(() => GameplayController.CurrentRoom.UnitController.Units.Count == 1, 5f));
+					Press("ZoomButton");
+					Drag(-189.25f, 65.86f);
+					Fire(true);
 					break;
 				case ObjectiveType.InfiltrateExit:
 					Press("ForwardArrow");
@@ -145,10 +171,12 @@ namespace Tests.Missions
 			Assert.Equal(Strings.GetString("LID_VICTORY"), Finish());
 			Assert.Equal(expected, (ObjectiveResult)PlayerPrefs.GetInt("LastMissionObjectiveResult"));
 			Assert.True(Env.play.rules.IsMissionCompleted(id));
+			Assert.Contains(ModelFixture.Saved().PlayerData.CompletedMissions_02, m => m.Id == id);
 		}
 
 		[Theory]
 		[InlineData("mission_1_03", true, ObjectiveResult.WrongTargetKilled)]
+		[InlineData("mission_1_06", true, ObjectiveResult.WrongWayKilled)]
 		[InlineData("mission_1_01", false, ObjectiveResult.PlayerDied)]
 		[InlineData("mission_1_09", false, ObjectiveResult.TimerExpired)]
 		public void ALostMissionEndsWithTheFailSequenceAndTheLoseReward(string id, bool fire, ObjectiveResult expected)
@@ -202,6 +230,27 @@ namespace Tests.Missions
 
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+		}
+
+		[Fact]
+		public void TheHudShowsFullHealthAndTheWornArmorsShareFromTheStartAndNoBombBar()
+		{
+			State.Inventory.AddArmor(new ArmorData { Id = "armor_light", SufferedDamage = 2f });
+			State.Inventory.EquipArmor("armor_light");
+			OpenCampaign().StartMission(Env.play.reference.Get<MissionRef>("mission_1_01"));
+			Assert.True(Runner.RunUntil(() => GameplayController.isGameplayActive, 30f));
+
+			Assert.Equal(1f, GameObject.Find("HUD/PlayerHealth").GetComponent<UISlider>().value);
+			Assert.Equal(0.8f, GameObject.Find("HUD/PlayerArmor").GetComponent<UISlider>().value, 3);
+			Assert.Null(Object.FindObjectOfType<PlantingBombIndicator>());
+		}
+
+		[Fact]
+		public void ACampaignMissionStartsWithNoEnergyAndSpendsNone()
+		{
+			State.PlayerData.EnergyBars = 0;
+			Start("mission_1_01");
+			Assert.Equal(0, State.PlayerData.EnergyBars);
 		}
 
 		[Fact]
