@@ -26,13 +26,13 @@ namespace Tests.Store
 			_rules = Env.play.rules;
 		}
 
-		private static void Tap(GameObject button)
+		internal static void Tap(GameObject button)
 		{
 			button.SendMessage("OnClick");
 			Runner.Step();
 		}
 
-		private static void BuyOn(Component plate)
+		internal static void BuyOn(Component plate)
 		{
 			Tap(plate.GetComponentsInChildren<ButtonBuy>().Last().gameObject);
 			Runner.Run(1f);
@@ -202,6 +202,7 @@ namespace Tests.Store
 
 			Assert.Equal(300, _rules.SoftCurrency);
 			Assert.NotNull(Env.watchdog.GetItem("item_upgrade_sniper_01_scope"));
+
 		}
 
 		[Fact]
@@ -256,27 +257,6 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void ALimitedTimeOfferCountsDownAndBuyingAPackClosesIt()
-		{
-			PlayerPrefs.DeleteKey("last_lto_announced");
-			_rules.AddWatchdogItem("offer_limited_level_2", Env.serverTime.UtcNow.AddHours(48));
-
-			Env.offers.TryShowLimitedTimeOfferPopup();
-			var dialog = Top<LimitedTimeOfferDialog>();
-			Runner.Run(1.5f);
-			var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
-
-			Assert.Equal(new[] { "pack_offer_sniper", "pack_offer_assault" }, plates.Select(p => p.Item.id));
-			Assert.StartsWith("Time left: 1d 23:59:5", dialog.TimeLeft.nonLocalizedText);
-
-			BuyOn(plates[0]);
-
-			Assert.True(dialog == null);
-			Assert.True(_rules.gameState.Inventory.HasWeapon("weapon_sniper_02"));
-			Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
-		}
-
-		[Fact]
 		public void AOneTimePackOfferAfterALostMissionShowsOnce()
 		{
 			PlayerPrefs.DeleteKey("offer_starter_after_loss");
@@ -315,23 +295,6 @@ namespace Tests.Store
 
 			Assert.True(_rules.gameState.RatedOrDenied);
 			Assert.Null(Object.FindObjectOfType<RateMeDialog>());
-		}
-
-		[Fact]
-		public void AOneTimeWeaponOfferAfterATrialMissionBuysAndEquipsIt()
-		{
-			PlayerPrefs.DeleteKey("offer_sniper_after_trial");
-			Apply(new Cheat { addHC = 10 });
-			_rules.gameState.LastPlayedMissionID = "mission_tutorial_1001";
-
-			Env.play.TryToShowOneTimeOffer();
-			var dialog = Top<OneTimeOfferDialogItem>();
-			Assert.True(dialog.Trial.activeSelf);
-			BuyOn(dialog.Plate);
-
-			Assert.True(dialog == null);
-			Assert.Equal(0, _rules.HardCurrency);
-			Assert.True(_rules.gameState.Inventory.IsItemEquipped("weapon_sniper_02"));
 		}
 
 		[Fact]

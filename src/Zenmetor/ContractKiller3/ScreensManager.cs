@@ -166,6 +166,10 @@ namespace Zenmetor.ContractKiller3
 			Open(new Entry { type = _startScreen });
 			_startScreen = typeof(LandingScreen);
 			LoadingScreen.HideImmediately();
+			// The menu has opened: the active limited-time offer, and the one-time offers of the
+			// mission played last, show once each.
+			Env.offers.TryShowLimitedTimeOfferPopup();
+			Env.play.TryToShowOneTimeOffer();
 		}
 
 		private void OnDestroy()
