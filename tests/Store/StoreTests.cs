@@ -1,5 +1,6 @@
 using System.Linq;
 using Services;
+using Tests.Model;
 using Tests.UI;
 using UnityEngine;
 using Xunit;
@@ -342,19 +343,36 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void TheShieldPlateTurnsOnWhenAShieldIsBought()
+		public void TheEquipmentStoreSellsTheShieldWhichThePvPShieldPlateThenShowsOn()
 		{
-			_screens.SwitchTo<PVPLandingScreen>();
-			Runner.Step();
-			var plate = _screens.GetCurrentScreen().GetComponentInChildren<ShieldPlate>();
-			Assert.Equal("Shield is OFF", plate.Status.nonLocalizedText);
-
-			Env.play.BuyAndEquipShield(Env.play.reference.Get<StoreItemRef>("item_shield_day"), CountableItem.Type.hc, 10, false);
+			Tap(Plate("item_shield_day").BuyButton.gameObject);
 			Runner.Run(1f);
+			Tap(_screens.BottomBoard.PVPButton.gameObject);
+			var plate = _screens.GetCurrentScreen().GetComponentInChildren<ShieldPlate>();
 
 			Assert.Equal(10, _rules.HardCurrency);
+			Assert.Equal("10", _screens.TopBoard.HardCurrencyLabel.GetComponent<UILabel>().text);
+			Assert.Equal(10, ModelFixture.Saved().Inventory.HardCurrency);
+			Assert.Contains(ModelFixture.Saved().WatchdogItems, i => i.Id == "shield_day");
 			Assert.Equal("Shield is ON", plate.Status.nonLocalizedText);
 			Assert.StartsWith("23:59:5", plate.Timer.Timer.Label.nonLocalizedText);
+		}
+
+		[Fact]
+		public void TheBaseTileSellsABaseUnitSetWhichBecomesTheBasesSet()
+		{
+			Apply(new Cheat { addTC = 400 });
+			var plate = OpenTile<StoreScreen>("Base").ItemsGrid.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == "item_unitset_elite");
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(0, _rules.ThirdCurrency);
+			Assert.True(plate.EquippedPlate.activeSelf);
+			Assert.Equal("unitset_elite", Env.play.GetEquippedBaseDescriptor().unitSetId);
+			GameState saved = ModelFixture.Saved();
+			Assert.Equal(0, saved.Inventory.ThirdCurrency);
+			Assert.Equal("unitset_elite", saved.Inventory.GetEquippedBaseUnitSet());
 		}
 
 		[Fact]

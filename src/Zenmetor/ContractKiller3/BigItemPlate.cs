@@ -149,6 +149,14 @@ namespace Zenmetor.ContractKiller3
 			{
 				_controller = new BigItemPlateControllerArmor(this);
 			}
+			else if (Env.play.reference.Find<ShieldRef>(_item.Get_item_id()) != null)
+			{
+				_controller = new BigItemPlateControllerEquippable(this, Env.play.BuyAndEquipShield);
+			}
+			else if (Env.play.reference.Find<BaseUnitSetRef>(_item.Get_item_id()) != null)
+			{
+				_controller = new BigItemPlateControllerEquippable(this, (i, c, p, w) => { Env.play.BuyBaseUnitSet(i, c, p, w); Env.play.EquipItem(i.Get_item_id()); });
+			}
 			else
 			{
 				_controller = new BigItemPlateControllerCountable(this);

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// The store of all equipment categories at once: armor, knives, grenades, rockets, medkits.
+	/// The store of all equipment categories at once: armor, knives, grenades, rockets, medkits and
+	/// the equipment category itself (the shield, the energy rechargers).
 	/// </summary>
 	public class EquipmentStoreScreen : StoreScreen
 	{
@@ -16,7 +17,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			get
 			{
-				return new[] { Config.ARMOR_CATEGORY_ID, Config.KNIVES_CATEGORY_ID, Config.GRENADES_CATEGORY_ID, Config.ROCKETS_CATEGORY_ID, Config.MEDKITS_CATEGORY_ID };
+				return new[] { Config.ARMOR_CATEGORY_ID, Config.KNIVES_CATEGORY_ID, Config.GRENADES_CATEGORY_ID, Config.ROCKETS_CATEGORY_ID, Config.MEDKITS_CATEGORY_ID, Config.EQUIPMENT_CATEGORY_ID };
 			}
 		}
 	}
