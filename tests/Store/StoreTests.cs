@@ -376,6 +376,22 @@ namespace Tests.Store
 		}
 
 		[Fact]
+		public void HeavyArmorOnABigPlateIsBoughtForHardCurrencyAtLevelOneAndSaved()
+		{
+			Assert.Equal(1, _rules.GetPlayerLevel());
+			var plate = Plate("item_armor_heavy");
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(0, _rules.HardCurrency);
+			Assert.True(plate.EquippedPlate.activeSelf);
+			GameState saved = ModelFixture.Saved();
+			Assert.Equal(0, saved.Inventory.HardCurrency);
+			Assert.Equal("armor_heavy", saved.Inventory.EquippedArmor);
+		}
+
+		[Fact]
 		public void TheTopBoardTitlesAStoreAndItsBackButtonReturnsToTheCategories()
 		{
 			OpenTile<EquipmentStoreScreen>("Equipment");
