@@ -189,6 +189,8 @@ namespace Tests.Store
 			Assert.Equal(10, _rules.HardCurrency);
 			int drops = _rules.GetAmount("knife") / 3 + _rules.GetAmount("medkit") / 3 + (_rules.gameState.Inventory.HasWeapon("weapon_sniper_02") ? 1 : 0);
 			Assert.Equal(1, drops);
+			var dropped = panel.transform.Find("Drop").GetComponentsInChildren<MysteryBoxContentItemPlate>().Single().Item;
+			Assert.True(_rules.gameState.Inventory.HasItem(dropped.Get_item_id()));
 			Assert.Null(Object.FindObjectOfType<DialogWait>());
 		}
 

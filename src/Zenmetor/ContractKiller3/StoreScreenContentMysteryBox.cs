@@ -1,14 +1,16 @@
 using Zenmetor.ContractKiller3.Model;
+using UnityEngine;
 
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// Detail panel of a mystery box: the items it may drop and its buy buttons. Buying opens the
-	/// box at once and grants what dropped.
+	/// box at once, shows what dropped and grants it.
 	/// </summary>
 	public class StoreScreenContentMysteryBox : StoreScreenContent
 	{
 		public UIGrid ItemsGrid;
+		public Transform Drop;
 
 		public override bool IsForStoreItem(StoreItemRef storeItem)
 		{
@@ -20,9 +22,7 @@ namespace Zenmetor.ContractKiller3
 			base.OnActivate();
 			foreach (var item in (_storeItem as MysteryBoxRef).items)
 			{
-				var plate = MysteryBoxContentItemPlate.Create();
-				Utils.PlaceUnderAndApplyLayer(plate.gameObject, ItemsGrid.transform);
-				plate.Init(Env.play.reference.Get<StoreItemRef>(item.storeItemId), false);
+				AddPlate(ItemsGrid.transform, item.storeItemId, false);
 			}
 			ItemsGrid.Reposition();
 			GenerateBuyButtons();
@@ -32,6 +32,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			base.OnDeactivate();
 			ItemsGrid.transform.DestroyChilds();
+			Drop.DestroyChilds();
 		}
 
 		protected override void OnBuy(CountableItem.Type currency, int price)
@@ -43,11 +44,23 @@ namespace Zenmetor.ContractKiller3
 		{
 			Env.play.BuyAndOpenMysteryBox(storeItem, currency, price, withConversion, drops =>
 			{
-				drops.ForEach(d => d.Value());
+				Drop.DestroyChilds();
+				foreach (var drop in drops)
+				{
+					AddPlate(Drop, drop.Key, true);
+					drop.Value();
+				}
 				UIButtonSound.PlaySound(UIButtonSound.ButtonSound.Buy);
 				GameMessenger.Get<MessageItemBought>().Send(storeItem.id, CountableItem.id(currency));
 				OnRefreshInvoked();
 			});
+		}
+
+		private void AddPlate(Transform parent, string storeItemId, bool dropped)
+		{
+			var plate = MysteryBoxContentItemPlate.Create();
+			Utils.PlaceUnderAndApplyLayer(plate.gameObject, parent);
+			plate.Init(Env.play.reference.Get<StoreItemRef>(storeItemId), dropped);
 		}
 	}
 }
