@@ -206,6 +206,16 @@ namespace Tests.Store
 			Assert.Equal(300, _rules.SoftCurrency);
 			Assert.NotNull(Env.watchdog.GetItem("item_upgrade_sniper_01_scope"));
 
+			// The speed-up costs the time left converted to hard currency: 3 with ~600 s left, 2 with ~300 s.
+			var speedUp = upgrades.UpgradesGrid.GetComponentsInChildren<UpgradePlate>().First().GetComponentInChildren<ButtonBuy>();
+			Assert.Equal("3", speedUp.Number.nonLocalizedText);
+			Runner.Run(300f);
+			Assert.Equal("2", speedUp.Number.nonLocalizedText);
+			Tap(speedUp.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(18, _rules.HardCurrency);
+			Assert.True(_rules.IsUpgradePurchaised("upgrade_sniper_01_scope"));
 		}
 
 		[Fact]

@@ -7,7 +7,8 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// One upgrade of a weapon or the base: bought, locked, running (with its timer; hard
-	/// currency finishes it at once) or for sale with a button per priced currency.
+	/// currency for the time left finishes it at once) or for sale with a button per priced
+	/// currency.
 	/// </summary>
 	public class UpgradePlate : MonoBehaviour
 	{
@@ -19,6 +20,8 @@ namespace Zenmetor.ContractKiller3
 		public GameObject Locked;
 		public WatchdogTimerPlate Timer;
 		public Transform BuyButtonsOffset;
+
+		private Action _refreshSpeedUp;
 
 		public void Init(UpgradeRef upgrade, StoreItemRef storeItem, Action<StoreItemRef, CountableItem.Type, int> onBuy)
 		{
@@ -42,11 +45,28 @@ namespace Zenmetor.ContractKiller3
 			foreach (var currency in new[] { CountableItem.Type.tc, CountableItem.Type.hc, CountableItem.Type.sc })
 			{
 				int price = rules.GetPrice(storeItem, currency);
-				if (price > 0 && (running == null || currency == CountableItem.Type.hc))
+				if (price > 0 && running == null)
 				{
 					StoreBuyButton.CreateButton(BuyButtonsOffset, currency, price, 0, () => onBuy(storeItem, currency, price));
 				}
 			}
+			if (running != null && rules.GetPrice(storeItem, CountableItem.Type.hc) > 0)
+			{
+				// The speed-up costs the time left converted to hard currency, so its price falls
+				// as the timer runs.
+				var speedUp = StoreBuyButton.CreateButton(BuyButtonsOffset, CountableItem.Type.hc, 0, 0, null);
+				_refreshSpeedUp = () =>
+				{
+					int price = rules.GetConvertedHCPrice(CountableItem.Type.time, (int)(running.ExpirationTime - Env.serverTime.UtcNow).TotalSeconds);
+					speedUp.InitRegular(CountableItem.Type.hc, price, 0, () => onBuy(storeItem, CountableItem.Type.hc, price));
+				};
+				_refreshSpeedUp();
+			}
+		}
+
+		private void Update()
+		{
+			LangUtils.InvokeEvent(_refreshSpeedUp);
 		}
 	}
 }
