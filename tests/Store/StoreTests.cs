@@ -1,5 +1,6 @@
 using System.Linq;
 using Services;
+using Tests.Model;
 using Tests.UI;
 using UnityEngine;
 using Xunit;
@@ -26,13 +27,13 @@ namespace Tests.Store
 			_rules = Env.play.rules;
 		}
 
-		private static void Tap(GameObject button)
+		internal static void Tap(GameObject button)
 		{
 			button.SendMessage("OnClick");
 			Runner.Step();
 		}
 
-		private static void BuyOn(Component plate)
+		internal static void BuyOn(Component plate)
 		{
 			Tap(plate.GetComponentsInChildren<ButtonBuy>().Last().gameObject);
 			Runner.Run(1f);
@@ -188,6 +189,8 @@ namespace Tests.Store
 			Assert.Equal(10, _rules.HardCurrency);
 			int drops = _rules.GetAmount("knife") / 3 + _rules.GetAmount("medkit") / 3 + (_rules.gameState.Inventory.HasWeapon("weapon_sniper_02") ? 1 : 0);
 			Assert.Equal(1, drops);
+			var dropped = panel.transform.Find("Drop").GetComponentsInChildren<MysteryBoxContentItemPlate>().Single().Item;
+			Assert.True(_rules.gameState.Inventory.HasItem(dropped.Get_item_id()));
 			Assert.Null(Object.FindObjectOfType<DialogWait>());
 		}
 
@@ -202,6 +205,17 @@ namespace Tests.Store
 
 			Assert.Equal(300, _rules.SoftCurrency);
 			Assert.NotNull(Env.watchdog.GetItem("item_upgrade_sniper_01_scope"));
+
+			// The speed-up costs the time left converted to hard currency: 3 with ~600 s left, 2 with ~300 s.
+			var speedUp = upgrades.UpgradesGrid.GetComponentsInChildren<UpgradePlate>().First().GetComponentInChildren<ButtonBuy>();
+			Assert.Equal("3", speedUp.Number.nonLocalizedText);
+			Runner.Run(300f);
+			Assert.Equal("2", speedUp.Number.nonLocalizedText);
+			Tap(speedUp.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(18, _rules.HardCurrency);
+			Assert.True(_rules.IsUpgradePurchaised("upgrade_sniper_01_scope"));
 		}
 
 		[Fact]
@@ -256,27 +270,6 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void ALimitedTimeOfferCountsDownAndBuyingAPackClosesIt()
-		{
-			PlayerPrefs.DeleteKey("last_lto_announced");
-			_rules.AddWatchdogItem("offer_limited_level_2", Env.serverTime.UtcNow.AddHours(48));
-
-			Env.offers.TryShowLimitedTimeOfferPopup();
-			var dialog = Top<LimitedTimeOfferDialog>();
-			Runner.Run(1.5f);
-			var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
-
-			Assert.Equal(new[] { "pack_offer_sniper", "pack_offer_assault" }, plates.Select(p => p.Item.id));
-			Assert.StartsWith("Time left: 1d 23:59:5", dialog.TimeLeft.nonLocalizedText);
-
-			BuyOn(plates[0]);
-
-			Assert.True(dialog == null);
-			Assert.True(_rules.gameState.Inventory.HasWeapon("weapon_sniper_02"));
-			Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
-		}
-
-		[Fact]
 		public void AOneTimePackOfferAfterALostMissionShowsOnce()
 		{
 			PlayerPrefs.DeleteKey("offer_starter_after_loss");
@@ -315,23 +308,6 @@ namespace Tests.Store
 
 			Assert.True(_rules.gameState.RatedOrDenied);
 			Assert.Null(Object.FindObjectOfType<RateMeDialog>());
-		}
-
-		[Fact]
-		public void AOneTimeWeaponOfferAfterATrialMissionBuysAndEquipsIt()
-		{
-			PlayerPrefs.DeleteKey("offer_sniper_after_trial");
-			Apply(new Cheat { addHC = 10 });
-			_rules.gameState.LastPlayedMissionID = "mission_tutorial_1001";
-
-			Env.play.TryToShowOneTimeOffer();
-			var dialog = Top<OneTimeOfferDialogItem>();
-			Assert.True(dialog.Trial.activeSelf);
-			BuyOn(dialog.Plate);
-
-			Assert.True(dialog == null);
-			Assert.Equal(0, _rules.HardCurrency);
-			Assert.True(_rules.gameState.Inventory.IsItemEquipped("weapon_sniper_02"));
 		}
 
 		[Fact]
@@ -379,19 +355,52 @@ namespace Tests.Store
 		}
 
 		[Fact]
-		public void TheShieldPlateTurnsOnWhenAShieldIsBought()
+		public void TheEquipmentStoreSellsTheShieldWhichThePvPShieldPlateThenShowsOn()
 		{
-			_screens.SwitchTo<PVPLandingScreen>();
-			Runner.Step();
-			var plate = _screens.GetCurrentScreen().GetComponentInChildren<ShieldPlate>();
-			Assert.Equal("Shield is OFF", plate.Status.nonLocalizedText);
-
-			Env.play.BuyAndEquipShield(Env.play.reference.Get<StoreItemRef>("item_shield_day"), CountableItem.Type.hc, 10, false);
+			Tap(Plate("item_shield_day").BuyButton.gameObject);
 			Runner.Run(1f);
+			Tap(_screens.BottomBoard.PVPButton.gameObject);
+			var plate = _screens.GetCurrentScreen().GetComponentInChildren<ShieldPlate>();
 
 			Assert.Equal(10, _rules.HardCurrency);
+			Assert.Equal("10", _screens.TopBoard.HardCurrencyLabel.GetComponent<UILabel>().text);
+			Assert.Equal(10, ModelFixture.Saved().Inventory.HardCurrency);
+			Assert.Contains(ModelFixture.Saved().WatchdogItems, i => i.Id == "shield_day");
 			Assert.Equal("Shield is ON", plate.Status.nonLocalizedText);
 			Assert.StartsWith("23:59:5", plate.Timer.Timer.Label.nonLocalizedText);
+		}
+
+		[Fact]
+		public void TheBaseTileSellsABaseUnitSetWhichBecomesTheBasesSet()
+		{
+			Apply(new Cheat { addTC = 400 });
+			var plate = OpenTile<StoreScreen>("Base").ItemsGrid.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == "item_unitset_elite");
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(0, _rules.ThirdCurrency);
+			Assert.True(plate.EquippedPlate.activeSelf);
+			Assert.Equal("unitset_elite", Env.play.GetEquippedBaseDescriptor().unitSetId);
+			GameState saved = ModelFixture.Saved();
+			Assert.Equal(0, saved.Inventory.ThirdCurrency);
+			Assert.Equal("unitset_elite", saved.Inventory.GetEquippedBaseUnitSet());
+		}
+
+		[Fact]
+		public void HeavyArmorOnABigPlateIsBoughtForHardCurrencyAtLevelOneAndSaved()
+		{
+			Assert.Equal(1, _rules.GetPlayerLevel());
+			var plate = Plate("item_armor_heavy");
+
+			Tap(plate.BuyButton.gameObject);
+			Runner.Run(1f);
+
+			Assert.Equal(0, _rules.HardCurrency);
+			Assert.True(plate.EquippedPlate.activeSelf);
+			GameState saved = ModelFixture.Saved();
+			Assert.Equal(0, saved.Inventory.HardCurrency);
+			Assert.Equal("armor_heavy", saved.Inventory.EquippedArmor);
 		}
 
 		[Fact]

@@ -168,6 +168,10 @@ namespace Zenmetor.ContractKiller3
 			LoadingScreen.HideImmediately();
 			// Back in the menu after a mission, the reminders may be offered.
 			Env.notifications.TryShowEnableAnyNotificationsPopup();
+			// The menu has opened: the active limited-time offer, and the one-time offers of the
+			// mission played last, show once each.
+			Env.offers.TryShowLimitedTimeOfferPopup();
+			Env.play.TryToShowOneTimeOffer();
 		}
 
 		private void OnDestroy()
