@@ -11,6 +11,8 @@ public class GameProperties
 
 	public bool Online = false;
 	public bool UseAssetBundles = false;
+	/// <summary>The content server the online build reads its dynamic content from.</summary>
+	public string ContentUrl;
 
 	public static GameProperties Load()
 	{

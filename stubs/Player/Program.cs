@@ -19,9 +19,10 @@ static class Program
 		{
 			if (args[i] == "--data") data = args[i + 1];
 			else if (args[i] == "--locale") locale = args[i + 1];
+			else if (args[i] == "--resources") Environment.SetEnvironmentVariable("PLAYER_RESOURCES", Path.GetFullPath(args[i + 1]));
 			else
 			{
-				Console.Error.WriteLine("usage: Player [--data DIR] [--locale CODE]");
+				Console.Error.WriteLine("usage: Player [--data DIR] [--locale CODE] [--resources DIR]");
 				return 2;
 			}
 		}
@@ -35,7 +36,10 @@ static class Program
 		};
 		createBoot();
 		// Like a device, the player is shown the game once it has left the boot scene and its first screen has settled.
-		Runner.RunUntil(() => Application.loadedLevel != 0, 60f);
+		// The network answers in real time, so frames wait for it as a device's do, for up to a minute.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!Runner.RunUntil(() => Application.loadedLevel != 0, 1f) && clock.Elapsed.TotalSeconds < 60 && !Runner.QuitRequested)
+			System.Threading.Thread.Sleep(30);
 		Runner.Run(2f);
 		string line;
 		while (!Runner.QuitRequested && (line = Console.ReadLine()) != null)

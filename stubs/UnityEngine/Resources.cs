@@ -1,4 +1,5 @@
-// Stands in for the engine's Resources and TextAsset: assets read from Assets/Resources next to the build.
+// Stands in for the engine's Resources and TextAsset: assets read from Assets/Resources next to the build, and first
+// from the folder PLAYER_RESOURCES names, if any (a build variant's own resources, such as the online build's settings).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Assets", "Resources"); } }
+		static string Variant { get { return Environment.GetEnvironmentVariable("PLAYER_RESOURCES"); } }
 
 		internal static void ClearCache() { cache.Clear(); }
 
@@ -32,9 +34,9 @@ namespace UnityEngine
 		/// </summary>
 		public static Object Load(string path, Type type)
 		{
-			string full = Path.Combine(Root, path);
-			string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);
-			string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, file + ".*").Where(f => Path.GetFileNameWithoutExtension(f) == file).ToArray() : new string[0];
+			string file = Path.GetFileName(path);
+			string[] files = new[] { Variant, Root }.Where(r => !string.IsNullOrEmpty(r)).Select(r => Path.GetDirectoryName(Path.Combine(r, path)))
+				.Where(Directory.Exists).SelectMany(dir => Directory.GetFiles(dir, file + ".*").Where(f => Path.GetFileNameWithoutExtension(f) == file)).ToArray();
 			string prefab = files.FirstOrDefault(f => f.EndsWith(".prefab"));
 			string text = files.FirstOrDefault(f => textExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
 			bool wantsObject = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);

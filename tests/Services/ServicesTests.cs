@@ -97,6 +97,7 @@ namespace Tests.Services
 		{
 			Tests.Model.ModelFixture.StartUp();
 			Env.play.AssignReference((Zenmetor.ContractKiller3.Model.Reference)null);
+			Env.flags.Set(EnvFlags.SkipDCP);
 			List<string> log = new List<string>();
 			Netflow netflow = new Netflow();
 			netflow.StartUp();

@@ -189,10 +189,9 @@ namespace Zenmetor.AssetBundles
 				{
 					IndexFile online = null;
 					yield return DownloadManager.Fetch(_url, "check_" + _name, file => online = ReadPrefetched(file));
-					if (online != null)
-					{
-						checkStatus = cached.version == online.version ? CheckStatus.UpToDate : CheckStatus.Outdated;
-					}
+					// A server that cannot be read leaves the cached copy unconfirmed: it counts as
+					// outdated, and loading it falls back to the cached copy.
+					checkStatus = online != null && cached.version == online.version ? CheckStatus.UpToDate : CheckStatus.Outdated;
 				}
 			}
 			state = State.Ready;

@@ -7,10 +7,14 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// Detail panel of the store screen for the store items it is for: Show fills it for one item,
-	/// and it offers one buy button per currency the item is priced in.
+	/// and it offers one buy button per currency the item is priced in. A panel with a download
+	/// manager downloads the item's pack while it is not up to date and shows the item anew once
+	/// the download ends.
 	/// </summary>
 	public abstract class StoreScreenContent : UIElement
 	{
+		public DLCDownloadManager DownloadManager;
+
 		protected StoreItemRef _storeItem;
 		protected DLC.AssetBundlePack.Status _bundleStatus;
 		protected List<StoreBuyButton> _buyButtons = new List<StoreBuyButton>();
@@ -35,6 +39,11 @@ namespace Zenmetor.ContractKiller3
 			_onRefresh = onRefresh;
 			_bundleStatus = GetBundleStatus();
 			Activate();
+			if (DownloadManager != null)
+			{
+				IPackRef item = Env.play.reference.Get<EntityRef>(storeItem.Get_item_id()) as IPackRef;
+				DownloadManager.Init(() => Show(storeItem, level, onRefresh), item != null ? item.pack_id : null);
+			}
 		}
 
 		public virtual void Refresh()
