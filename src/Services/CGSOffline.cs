@@ -46,6 +46,25 @@ namespace Services
 
 		protected override void Execute(Cmd cmd)
 		{
+			string response = Answer(cmd);
+			ActionSequence answer = null;
+			answer = new ActionSequence(
+				new ActionWait1Frame(),
+				new ActionCall(() =>
+				{
+					_answers.Remove(answer);
+					cmd.RespondJson(response);
+				}));
+			_answers.Add(answer);
+			answer.Start();
+		}
+
+		/// <summary>
+		/// Runs the command with the rules on the saved state, saves the state and gives the
+		/// response as JSON.
+		/// </summary>
+		public string Answer(Cmd cmd)
+		{
 			DateTime now = Env.serverTime.UtcNow;
 			if (_rules == null || cmd is Cmd_startSession)
 			{
@@ -75,17 +94,7 @@ namespace Services
 				Env.kontagent = analytics;
 			}
 			File.WriteAllText(SavePath, JSONCodec.Encode(_rules.gameState, true));
-
-			ActionSequence answer = null;
-			answer = new ActionSequence(
-				new ActionWait1Frame(),
-				new ActionCall(() =>
-				{
-					_answers.Remove(answer);
-					cmd.RespondJson(response);
-				}));
-			_answers.Add(answer);
-			answer.Start();
+			return response;
 		}
 
 		private void Load()

@@ -10,8 +10,8 @@ namespace Services
 	/// <summary>
 	/// Loads the reference tables shipped in Resources into Play. Without SkipDCP (the online build)
 	/// it first reads the dynamic content, the A/B test values the packs are found by, from the
-	/// content server GameProperties.ContentUrl names. The content read last is kept in the cache and
-	/// is used while the server cannot be reached; with none kept, the operation fails.
+	/// content server GameProperties.ContentUrl names. The content read last is kept in the data
+	/// folder and is used while the server cannot be reached; with none kept, the operation fails.
 	/// </summary>
 	public class DCPUpdate : NetworkOperation
 	{
@@ -23,7 +23,7 @@ namespace Services
 
 		private static string CachePath
 		{
-			get { return Path.Combine(Application.temporaryCachePath, DynamicContentFile); }
+			get { return Path.Combine(Application.persistentDataPath, DynamicContentFile); }
 		}
 
 		protected override void Execute()

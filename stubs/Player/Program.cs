@@ -27,6 +27,7 @@ static class Program
 			}
 		}
 		Runner.DataPath = data;
+		GameServer.Register();
 		Environment.SetEnvironmentVariable("PLAYER_LOCALE", locale);
 		System.Type boot = Type.GetType("Zenmetor.ContractKiller3.Boot, Assembly-CSharp", true);
 		Action createBoot = () => new GameObject("Boot").AddComponent(boot);

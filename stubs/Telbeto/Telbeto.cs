@@ -1,6 +1,6 @@
 // Stands in for the zenmetor.Telbeto back-end SDK client: login, mail, leaderboards, player
-// attributes and custom game-server messages, answered at once by the in-memory Server (no
-// network). Callbacks run before the call returns.
+// attributes and custom game-server messages, answered by the in-memory Server (no network) on a
+// later frame, as a server's answers come.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -108,14 +108,20 @@ namespace zenmetor.Telbeto
 			return account != null && account.playerId == playerInfo.playerId ? account : null;
 		}
 
+		/// <summary>
+		/// Marks the message done and calls back on the next frame.
+		/// </summary>
 		static T Answer<T>(T message, bool succeeded, Action<T> callback) where T : TelbetoMessage
 		{
-			message.isDone = true;
-			message.succeeded = succeeded;
-			if (callback != null)
+			Zenmetor.Plugins.NextFrame.Call(() =>
 			{
-				callback(message);
-			}
+				message.isDone = true;
+				message.succeeded = succeeded;
+				if (callback != null)
+				{
+					callback(message);
+				}
+			});
 			return message;
 		}
 

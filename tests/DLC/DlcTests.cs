@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using DLC;
@@ -26,56 +24,6 @@ namespace Tests.DLC
 	[Collection("Engine")]
 	public class DlcTests : Game, IDisposable
 	{
-		/// <summary>Serves Files (path → text; absent = 404) and logs the paths asked for.</summary>
-		private sealed class ContentServer : IDisposable
-		{
-			public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
-			public readonly List<string> Requests = new List<string>();
-			public readonly string Url;
-			private readonly HttpListener _listener = new HttpListener();
-
-			public ContentServer()
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				_listener.Prefixes.Add(Url + "/");
-				_listener.Start();
-				new Thread(Serve) { IsBackground = true }.Start();
-			}
-
-			private void Serve()
-			{
-				while (_listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = _listener.GetContext(); } catch (Exception) { return; }
-					string path = context.Request.Url.AbsolutePath, text;
-					lock (Requests)
-					{
-						Requests.Add(path);
-						Files.TryGetValue(path, out text);
-					}
-					byte[] body = Encoding.UTF8.GetBytes(text ?? "");
-					context.Response.StatusCode = text != null ? 200 : 404;
-					context.Response.ContentLength64 = body.Length;
-					context.Response.OutputStream.Write(body, 0, body.Length);
-					context.Response.Close();
-				}
-			}
-
-			public int Count(string path)
-			{
-				lock (Requests) return Requests.FindAll(r => r == path).Count;
-			}
-
-			public void Dispose()
-			{
-				_listener.Close();
-			}
-		}
-
 		private readonly ContentServer _server = new ContentServer();
 
 		public DlcTests()
@@ -105,11 +53,7 @@ namespace Tests.DLC
 
 		private void Serve(string name, string text)
 		{
-			lock (_server.Requests)
-			{
-				if (text == null) _server.Files.Remove("/Android/" + name);
-				else _server.Files["/Android/" + name] = text;
-			}
+			_server.Serve("/Android/" + name, text);
 		}
 
 		private int Fetches(string name)
