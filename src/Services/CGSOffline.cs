@@ -19,7 +19,7 @@ namespace Services
 		public const string SaveFileName = "GameState.json";
 		private const string BuildTag = "offline";
 
-		private PlayRules _rules;
+		protected PlayRules _rules;
 		private readonly List<ActionSequence> _answers = new List<ActionSequence>();
 		private readonly System.Random _random = new System.Random();
 		/// <summary>Analytics never started, so they send nothing.</summary>
@@ -106,7 +106,7 @@ namespace Services
 			_rules = new PlayRules(reference, GameStateVersioning.ConvertToNewest(state, reference), this);
 		}
 
-		private object Run(Cmd cmd, DateTime now)
+		protected virtual object Run(Cmd cmd, DateTime now)
 		{
 			IReference reference = _rules.reference;
 			switch (cmd)
@@ -277,7 +277,7 @@ namespace Services
 			var response = new Cmd_findOpponent.Response();
 			List<PVPWalledGardenBotRef> bots = _rules.reference.GetAll<PVPWalledGardenBotRef>();
 			bool random = string.IsNullOrEmpty(parameters.opponentID);
-			zenmetor.Telbeto.PlayerInfo attacker = random ? null : ((MailOffline)Env.mail).FindAttacker(parameters.opponentID);
+			zenmetor.Telbeto.PlayerInfo attacker = random ? null : FindAttacker(parameters.opponentID);
 			PVPWalledGardenBotRef bot = random || attacker != null ? (_rules.GetCurrentWalledGardenBot() ?? bots[_random.Next(bots.Count)]) : bots.Find(b => b.id == parameters.opponentID);
 			if (bot == null || (random && !PayFindPrice(parameters.withConversion)))
 			{
@@ -323,14 +323,30 @@ namespace Services
 				Experience = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose).xp
 			};
 			ConsumeItems(parameters.result);
-			MailOffline mail = (MailOffline)Env.mail;
-			zenmetor.Telbeto.PlayerInfo attacker = mail.FindAttacker(duel.opponentId);
-			string mailId = mail.ReceiveAttackMessage(attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot), reward);
+			zenmetor.Telbeto.PlayerInfo attacker = FindAttacker(duel.opponentId);
+			string mailId = ReceiveAttackMessage(attacker != null ? attacker.nickName : Env.play.GetPVPWalledGardenBotName(bot), reward);
 			// The client keeps the opponent and the mail id to brag to.
 			_rules.SetBragData(duel.opponentId, mailId);
 			_rules.FinishDuel(reward, parameters.isOfferVideoAvailaible, now);
 			_rules.SetArmorSufferedDamageAfterMission(parameters.result.armorSufferedDamage);
 			return new Cmd_finishDuel.Response { serverTime = now, reward = reward, mailId = mailId };
+		}
+
+		/// <summary>
+		/// The sender of a Defense mail in the player's inbox (the offline one), or null.
+		/// </summary>
+		protected virtual zenmetor.Telbeto.PlayerInfo FindAttacker(string playerId)
+		{
+			return ((MailOffline)Env.mail).FindAttacker(playerId);
+		}
+
+		/// <summary>
+		/// Lands a duel the player fought in their inbox (the offline one) as the opponent's Attack
+		/// mail; answers the mail's id.
+		/// </summary>
+		protected virtual string ReceiveAttackMessage(string nickname, RewardData reward)
+		{
+			return ((MailOffline)Env.mail).ReceiveAttackMessage(nickname, reward);
 		}
 
 		/// <summary>
@@ -363,7 +379,7 @@ namespace Services
 		/// <summary>
 		/// Offline there are no leaderboards, so no PvP event runs.
 		/// </summary>
-		private List<LeaderboardInfo> SyncLeaderboards(DateTime now)
+		protected virtual List<LeaderboardInfo> SyncLeaderboards(DateTime now)
 		{
 			List<LeaderboardInfo> boards = new List<LeaderboardInfo>();
 			_rules.UpdateLeaderboardsParams(boards, now);

@@ -45,6 +45,15 @@ namespace zenmetor.Telbeto
 		readonly List<Action<MailMessageNotification>> mailCallbacks = new List<Action<MailMessageNotification>>();
 
 		/// <summary>
+		/// Server hook, for the game server: the player's inbox as the back end holds it.
+		/// </summary>
+		public static List<MailMessage> Inbox(string playerId)
+		{
+			var account = Server.ByPlayer(playerId);
+			return account != null ? account.mail.Select(m => m.Copy()).ToList() : new List<MailMessage>();
+		}
+
+		/// <summary>
 		/// Test hook: the server puts a mail in the player's inbox and pushes it to the callbacks
 		/// when that player is the one logged in.
 		/// </summary>

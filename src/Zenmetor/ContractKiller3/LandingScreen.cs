@@ -42,7 +42,14 @@ namespace Zenmetor.ContractKiller3
 			var action = _oneTimeCollectAction;
 			_oneTimeCollectAction = null;
 			LangUtils.InvokeEvent(action);
-			Env.play.CollectSupply(count => RefreshSupply());
+			// The answer may come once the screen is gone; Unity's overloaded null check catches that.
+			Env.play.CollectSupply(count =>
+			{
+				if (this != null)
+				{
+					RefreshSupply();
+				}
+			});
 		}
 
 		/// <summary>

@@ -32,10 +32,12 @@ namespace Zenmetor.ContractKiller3.Model
 	}
 
 	/// <summary>
-	/// Its id is the event's leaderboard name.
+	/// Its id is the event's leaderboard name. It runs in rounds of duration_hours, counted from
+	/// the Unix epoch.
 	/// </summary>
 	public class PVPEventRef : EntityRef
 	{
+		public int duration_hours;
 		public List<PVPEventRewardRef> rewards = new List<PVPEventRewardRef>();
 	}
 
