@@ -32,9 +32,9 @@ namespace Services
 		public void OnMailReceived(IEnumerable<MailMessage> messages)
 		{
 			
-			// Mail that arrives during gameplay is ignored here and is handled again on a later
-			// mail message.
-			if(Env.flags.Has(EnvFlags.GameplayRunning))
+			// Mail that arrives during gameplay, or before the game has started (a dialog would go
+			// with the loading scene), is ignored here and is handled again on a later mail message.
+			if(Env.flags.Has(EnvFlags.GameplayRunning) || !Env.flags.Has(EnvFlags.GameStarted))
 			{
 				return;
 			}			

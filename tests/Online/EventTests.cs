@@ -77,7 +77,9 @@ namespace Tests.Online
 			Runner.StepSeconds = step;
 			Runner.Pause(false);
 
-			Assert.True(Until(() => ModalDialog.Top is PVPEventRewardDialog));
+			Assert.True(Until(() => OnLandingScreen() && ModalDialog.Top is PVPEventRewardDialog));
+			Runner.Run(1f);
+			Assert.IsType<PVPEventRewardDialog>(ModalDialog.Top);
 			PVPEventRewardRef reward = Env.play.rules.GetRewardForPlace("TopScoreAP_event", 1);
 			Assert.Equal(hc + reward.hc, Env.play.rules.HardCurrency);
 

@@ -39,11 +39,11 @@ namespace Tests.Online
 		public void BattleLogListsTheBackEndsMailAnsweredOnALaterFrame()
 		{
 			Boot(NewFolder(s => s.TutorialData.step = TutorialData.Step.Completed));
-			Assert.True(Until(OnLandingScreen));
+			Assert.True(Until(() => OnLandingScreen() && Env.telbeto.IsConnectionEstablished()));
 			Telbeto.SendMail(Telbeto.Instance.playerInfo.playerId, new PlayerInfo("uid_x", "X"), "Defense", JSONCodec.Encode(new DefenseBody { hadWin = true, vp = 2 }));
-			Runner.Run(1f);
+			Assert.True(Until(() => ModalDialog.Top is NewBattleLogDialog, 5f));
 
-			ScreensManager.Instance.BottomBoard.SocialButton.SendMessage("OnClick");
+			((NewBattleLogDialog)ModalDialog.Top).OnShowTapped();
 
 			Assert.True(Until(() => Object.FindObjectOfType<DefenseLogPlate>() != null, 5f));
 			Assert.Empty(Runner.Errors);
