@@ -19,13 +19,15 @@ static class Program
 		{
 			if (args[i] == "--data") data = args[i + 1];
 			else if (args[i] == "--locale") locale = args[i + 1];
+			else if (args[i] == "--resources") Environment.SetEnvironmentVariable("PLAYER_RESOURCES", Path.GetFullPath(args[i + 1]));
 			else
 			{
-				Console.Error.WriteLine("usage: Player [--data DIR] [--locale CODE]");
+				Console.Error.WriteLine("usage: Player [--data DIR] [--locale CODE] [--resources DIR]");
 				return 2;
 			}
 		}
 		Runner.DataPath = data;
+		GameServer.Register();
 		Environment.SetEnvironmentVariable("PLAYER_LOCALE", locale);
 		System.Type boot = Type.GetType("Zenmetor.ContractKiller3.Boot, Assembly-CSharp", true);
 		Action createBoot = () => new GameObject("Boot").AddComponent(boot);
@@ -35,7 +37,10 @@ static class Program
 		};
 		createBoot();
 		// Like a device, the player is shown the game once it has left the boot scene and its first screen has settled.
-		Runner.RunUntil(() => Application.loadedLevel != 0, 60f);
+		// The network answers in real time, so frames wait for it as a device's do, for up to a minute.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!Runner.RunUntil(() => Application.loadedLevel != 0, 1f) && clock.Elapsed.TotalSeconds < 60 && !Runner.QuitRequested)
+			System.Threading.Thread.Sleep(30);
 		Runner.Run(2f);
 		string line;
 		while (!Runner.QuitRequested && (line = Console.ReadLine()) != null)
