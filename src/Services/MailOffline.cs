@@ -242,7 +242,15 @@ namespace Services
 		/// </summary>
 		public zenmetor.Telbeto.PlayerInfo FindAttacker(string playerId)
 		{
-			zenmetor.Telbeto.MailMessage defense = Messages.Find(m => m.subject == "Defense" && m.fromPlayerInfo.playerId == playerId);
+			return FindAttacker(Messages, playerId);
+		}
+
+		/// <summary>
+		/// The player who sent the defense mail of the inbox under that player id, or null.
+		/// </summary>
+		public static zenmetor.Telbeto.PlayerInfo FindAttacker(List<zenmetor.Telbeto.MailMessage> inbox, string playerId)
+		{
+			zenmetor.Telbeto.MailMessage defense = inbox.Find(m => m.subject == "Defense" && m.fromPlayerInfo.playerId == playerId);
 			return defense != null ? defense.fromPlayerInfo : null;
 		}
 

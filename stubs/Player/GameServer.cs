@@ -117,8 +117,7 @@ public class GameServer : CGSOffline
 
 	protected override PlayerInfo FindAttacker(string playerId)
 	{
-		MailMessage defense = Telbeto.Inbox(PlayerId).Find(m => m.subject == "Defense" && m.fromPlayerInfo.playerId == playerId);
-		return defense != null ? defense.fromPlayerInfo : null;
+		return MailOffline.FindAttacker(Telbeto.Inbox(PlayerId), playerId);
 	}
 
 	protected override string ReceiveAttackMessage(string nickname, RewardData reward)
