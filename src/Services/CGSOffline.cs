@@ -306,8 +306,8 @@ namespace Services
 		}
 
 		/// <summary>
-		/// The duel pays what its duel data promised, and the reward experience of the bot whose base
-		/// was fought; its Attack mail lands in the offline inbox.
+		/// The duel pays what its duel data promised, and the reward experience and event points of
+		/// the bot whose base was fought; its Attack mail lands in the offline inbox.
 		/// </summary>
 		private Cmd_finishDuel.Response FinishDuel(Cmd_finishDuel.Request.Parameters parameters, DateTime now)
 		{
@@ -315,12 +315,14 @@ namespace Services
 			bool win = parameters.result.win;
 			PVPWalledGardenBotRef bot = _rules.reference.Find<PVPWalledGardenBotRef>(duel.opponentId)
 				?? _rules.reference.GetAll<PVPWalledGardenBotRef>().Find(b => b.room_set_id == duel.opponentRoomSetId);
+			RewardRef botReward = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose);
 			RewardData reward = new RewardData
 			{
 				Win = win,
 				VictoryPoints = win ? duel.resultSelf.victoryPointsOnWin : duel.resultSelf.victoryPointsOnLose,
 				ThirdCurrencyVault = win ? duel.resultSelf.tcVaultRewardWin : 0,
-				Experience = _rules.reference.Get<RewardRef>(win ? bot.reward_id_win : bot.reward_id_lose).xp
+				AP = botReward.ap,
+				Experience = botReward.xp
 			};
 			ConsumeItems(parameters.result);
 			zenmetor.Telbeto.PlayerInfo attacker = FindAttacker(duel.opponentId);

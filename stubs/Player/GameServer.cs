@@ -1,9 +1,10 @@
 // Stands in for the game's server, which is not rebuilt: the handler the player registers on the back-end stand-in.
 // It answers each custom game-server message, {"command": name, "parameters": {...}}, by running that command with
 // the game's own server rules (the code CGSOffline runs) on the player's state saved in the data folder. Its mailbox
-// and leaderboards are the back end's: it runs the PvP event of the reference, posts the player's VP on the event's
-// board once a fight has changed it, mails the player their rank once the event has ended and pays the rank's reward when that mail
-// is marked read.
+// and leaderboards are the back end's: it posts the player's VP on the permanent board once it changes, runs the PvP
+// event of the reference, posts the player's event points on the event's board once a fight has raised them, mails the
+// player their rank once the event has ended and pays the rank's reward when that mail is marked read. It gives the
+// back end the save's nickname, which the player's rows carry.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -16,7 +17,7 @@ using zenmetor.Telbeto;
 
 public class GameServer : CGSOffline
 {
-	/// <summary>The first tag of the board the Leaderboards tab shows.</summary>
+	/// <summary>The permanent board of VP, which the Leaderboards tab shows.</summary>
 	private const string VPBoard = "TopScoreVP";
 	private const string EventFinished = "PVPEventFinished";
 	private static readonly PlayerInfo EventSender = new PlayerInfo("uid_PVPEvent", "PVPEvent");
@@ -54,16 +55,27 @@ public class GameServer : CGSOffline
 				_rules.PVPEventFinished(finished.leaderboardRank, finished.leaderboard, now);
 			}
 		}
-		int vp = _rules.gameState.pvpWinPoints;
+		int vp = _rules.gameState.pvpWinPoints, ap = _rules.gameState.AP;
 		object response = base.Run(cmd, now);
-		if (_rules.gameState.pvpWinPoints != vp)
+		GameState state = _rules.gameState;
+		if (state.pvpWinPoints != vp)
 		{
-			foreach (LeaderboardInfo board in Boards(now))
-			{
-				Telbeto.Instance.SetLeaderboardEntry(new LeaderboardEntry(board.leaderboardTelbeToName, PlayerId, _rules.gameState.pvpWinPoints), m => { });
-			}
+			Post(VPBoard, state.pvpWinPoints);
+		}
+		if (state.AP > ap)
+		{
+			Boards(now).FindAll(b => b.leaderboard == state.PlayerData.CurrentEventName).ForEach(b => Post(b.leaderboardTelbeToName, state.AP));
+		}
+		if ((cmd is Cmd_startSession || cmd is Cmd_changeNickname) && !string.IsNullOrEmpty(state.nickname))
+		{
+			Telbeto.SetNickName(PlayerId, state.nickname);
 		}
 		return response;
+	}
+
+	private static void Post(string board, long score)
+	{
+		Telbeto.Instance.SetLeaderboardEntry(new LeaderboardEntry(board, PlayerId, score), m => { });
 	}
 
 	protected override List<LeaderboardInfo> SyncLeaderboards(DateTime now)
@@ -73,17 +85,20 @@ public class GameServer : CGSOffline
 		return boards;
 	}
 
-	/// <summary>The board of the round of each PvP event of the reference that runs now; each ends with its round.</summary>
+	/// <summary>
+	/// The permanent VP board, which never ends, and the board of the round of each PvP event of the
+	/// reference that runs now, which ends with its round.
+	/// </summary>
 	private List<LeaderboardInfo> Boards(DateTime now)
 	{
-		List<LeaderboardInfo> boards = new List<LeaderboardInfo>();
+		List<LeaderboardInfo> boards = new List<LeaderboardInfo> { new LeaderboardInfo { leaderboard = VPBoard, leaderboardTelbeToName = VPBoard, end = DateTime.MaxValue } };
 		foreach (PVPEventRef pvpEvent in _rules.reference.GetAll<PVPEventRef>())
 		{
 			long round = (long)((now - DateTime.UnixEpoch).TotalHours / pvpEvent.duration_hours);
 			boards.Add(new LeaderboardInfo
 			{
 				leaderboard = pvpEvent.id,
-				leaderboardTelbeToName = VPBoard + "_" + pvpEvent.id + "_" + round,
+				leaderboardTelbeToName = pvpEvent.id + "_" + round,
 				end = DateTime.UnixEpoch.AddHours((round + 1) * pvpEvent.duration_hours)
 			});
 		}

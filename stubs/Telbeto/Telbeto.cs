@@ -54,6 +54,18 @@ namespace zenmetor.Telbeto
 		}
 
 		/// <summary>
+		/// Server hook, for the game server: the nickname the player's leaderboard rows and mail carry.
+		/// </summary>
+		public static void SetNickName(string playerId, string nickName)
+		{
+			var account = Server.ByPlayer(playerId);
+			if (account != null)
+			{
+				account.nickName = nickName;
+			}
+		}
+
+		/// <summary>
 		/// Test hook: the server puts a mail in the player's inbox and pushes it to the callbacks
 		/// when that player is the one logged in.
 		/// </summary>

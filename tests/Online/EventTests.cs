@@ -9,8 +9,8 @@ using Zenmetor.Localization;
 namespace Tests.Online
 {
 	/// <summary>
-	/// The PvP event the game server runs online: its board on the Leaderboards tab, the event on the
-	/// PvP screen, and its rank reward once it has ended.
+	/// The PvP event the game server runs online: the VP board on the Leaderboards tab, a duel's event
+	/// points on the PvP screen with the score reward, and the rank reward once the event has ended.
 	/// </summary>
 	[Collection("Engine")]
 	public class EventTests : Start.Online
@@ -23,28 +23,57 @@ namespace Tests.Online
 			Runner.Run(2f);
 		}
 
-		/// <summary>From the landing screen: a duel found on the PvP screen, won with the fire button held.</summary>
-		private static void WinADuel()
+		/// <summary>A player past the tutorial who has beaten the walled garden's bots, so a find brings a duel, with the event points given.</summary>
+		private static string Duelist(int ap = 0)
+		{
+			return NewFolder(s =>
+			{
+				s.TutorialData.step = TutorialData.Step.Completed;
+				s.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("bot_1"));
+				s.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("bot_2"));
+				s.AP = ap;
+			});
+		}
+
+		/// <summary>From the landing screen: the nickname given, a duel found on the PvP screen and won with the fire button held; answers its result dialog.</summary>
+		private static ResultDialog WinADuel(string nickname = "Agent")
 		{
 			Click(Screens.BottomBoard.PVPButton.gameObject);
-			Object.FindObjectOfType<NicknameDialog>().OnOKTapped();
+			NicknameDialog dialog = Object.FindObjectOfType<NicknameDialog>();
+			dialog.Input.value = nickname;
+			dialog.OnOKTapped();
 			Assert.True(Until(() => Screens.GetCurrentScreen() is PVPLandingScreen && Object.FindObjectOfType<NicknameDialog>() == null));
 			Click(((PVPLandingScreen)Screens.GetCurrentScreen()).CommonPanel.FindButton.transform.Find("ButtonBuy").gameObject);
 			Assert.True(Until(() => Screens.GetCurrentScreen() is PVPMatchupScreen));
 			((PVPMatchupScreen)Screens.GetCurrentScreen()).OnAttack();
 			Assert.True(Until(() => GameObject.Find("HUD/FireButton") != null));
-			GameObject.Find("HUD/FireButton").SendMessage("OnPress", true);
-			Assert.True(Until(() => Object.FindObjectOfType<ResultDialog>() != null, 120f));
-			Object.FindObjectOfType<ResultDialog>().OnNextTapped();
+			Assert.True(Until(() =>
+			{
+				GameObject fire = GameObject.Find("HUD/FireButton");
+				if (fire != null)
+				{
+					fire.SendMessage("OnPress", true);
+					fire.SendMessage("OnPress", false);
+					fire.SendMessage("OnClick");
+				}
+				Runner.Run(1f);
+				return Object.FindObjectOfType<ResultDialog>() != null;
+			}, 120f));
+			return Object.FindObjectOfType<ResultDialog>();
+		}
+
+		private static void Claim(ResultDialog result)
+		{
+			result.OnNextTapped();
 			Assert.True(Until(() => Screens != null && Screens.GetCurrentScreen() is PVPLandingScreen));
 		}
 
 		[Fact]
 		public void ADuelsVPIsThePlayersRowOnTheLeaderboardsTab()
 		{
-			Boot(NewFolder(s => s.TutorialData.step = TutorialData.Step.Completed));
+			Boot(Duelist());
 			Assert.True(Until(OnLandingScreen));
-			WinADuel();
+			Claim(WinADuel("Vasya"));
 			var pvp = (PVPLandingScreen)Screens.GetCurrentScreen();
 			Assert.True(pvp.EventPanel.EventGroup.activeSelf);
 			Assert.Equal(Strings.GetString("LID_PVP_EVENT"), pvp.EventPanel.Name.nonLocalizedText);
@@ -54,8 +83,9 @@ namespace Tests.Online
 			social.OnLeaderboardsSelected();
 			Assert.True(Until(() => social.UIGrid.GetComponentsInChildren<LeaderboardPlate>().Length > 0, 5f));
 
-			// The player's own row is the one tinted.
+			// The player's own row is the one tinted, under the nickname they gave.
 			var row = Assert.Single(social.UIGrid.GetComponentsInChildren<LeaderboardPlate>(), r => r.Border.color == r.PlayerColor);
+			Assert.Equal("Vasya", row.Name.nonLocalizedText);
 			Assert.Equal(Env.play.rules.gameState.pvpWinPoints.ToString(), row.Score.nonLocalizedText);
 			Assert.Empty(Runner.Errors);
 		}
@@ -63,10 +93,10 @@ namespace Tests.Online
 		[Fact]
 		public void AnEventThatEndsBringsItsRankRewardWhichIsKeptAfterARestart()
 		{
-			string data = NewFolder(s => s.TutorialData.step = TutorialData.Step.Completed);
+			string data = Duelist();
 			Boot(data);
 			Assert.True(Until(OnLandingScreen));
-			WinADuel();
+			Claim(WinADuel());
 			int hc = Env.play.rules.HardCurrency;
 
 			// A day in the background: the round the player fought in ends, and the game restarts on resume.
@@ -87,6 +117,31 @@ namespace Tests.Online
 			Assert.True(Until(OnLandingScreen));
 			Assert.Equal(hc + reward.hc, Env.play.rules.HardCurrency);
 			Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_02"));
+			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void ADuelsEventPointsShowAndPastAHundredBringTheScoreRewardWhichIsKeptAfterARestart()
+		{
+			string data = Duelist(60);
+			Boot(data);
+			Assert.True(Until(OnLandingScreen));
+			// The find's price is paid, the score reward's 500 SC earned.
+			int sc = Env.play.rules.SoftCurrency - Env.play.rules.GetPvpFindPrice() + 500;
+			ResultDialog result = WinADuel();
+			Runner.Run(5f);
+			Assert.Equal("60", result.transform.Find("Rewards/R2/APResultRewardPlate(Clone)/Amount").GetComponent<UILabel>().text);
+
+			result.OnNextTapped();
+			Assert.True(Until(() => ModalDialog.Top is PVPEventRewardDialog));
+			((PVPEventRewardDialog)ModalDialog.Top).OnClaimTapped();
+			Assert.True(Until(() => Screens != null && Screens.GetCurrentScreen() is PVPLandingScreen));
+			Assert.Equal("120", ((PVPLandingScreen)Screens.GetCurrentScreen()).EventPanel.Points.nonLocalizedText);
+			Assert.Equal(sc, Env.play.rules.SoftCurrency);
+
+			Boot(data);
+			Assert.True(Until(OnLandingScreen));
+			Assert.Equal(sc, Env.play.rules.SoftCurrency);
 			Assert.Empty(Runner.Errors);
 		}
 	}

@@ -9,6 +9,8 @@ namespace Zenmetor.ContractKiller3.Model
 		public int tc;
 		public int vp;
 		public int xp;
+		/// <summary>The PvP event points a duel with this reward gives while an event runs.</summary>
+		public int ap;
 		public List<string> store_item_ids = new List<string>();
 	}
 
