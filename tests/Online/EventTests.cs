@@ -35,7 +35,7 @@ namespace Tests.Online
 			});
 		}
 
-		/// <summary>From the landing screen: the nickname given, a duel found on the PvP screen and won with the fire button held; answers its result dialog.</summary>
+		/// <summary>From the landing screen: the nickname given, a duel found on the PvP screen and won with the fire button tapped; answers its result dialog.</summary>
 		private static ResultDialog WinADuel(string nickname = "Agent")
 		{
 			Click(Screens.BottomBoard.PVPButton.gameObject);
