@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Security.Cryptography;
 
 using UnityEngine;
 using System.Diagnostics;
@@ -39,13 +40,22 @@ public class LoginEmailFlow
 		}
 	}
 
+	/// <summary>
+	/// A one-way hash of the login (PBKDF2, salted with the email): the password cannot be read back from it.
+	/// </summary>
+	private static string EmailHash( string email, string password )
+	{
+		byte[] hash = Rfc2898DeriveBytes.Pbkdf2( password, Encoding.UTF8.GetBytes( email ), 100000, HashAlgorithmName.SHA256, 32 );
+		return BitConverter.ToString( hash ).Replace( "-", "" ).ToLower();
+	}
+
 	private void OnAuthenticated( AuthenticateEmailPlayerMessage aepm )
 	{
 		TelbetoClient.Instance.LogMessage( "[EmailFlow] OnAuthenticated called!", LogLevel.LOG_LEVEL_INFO );
 
 		if ( aepm.succeeded )
 		{
-			string emailHash = Common.EncryptStringToHexString_AES( aepm.request.email + ":" + TelbetoImpl.Instance.rawPassword, Constants.AesKey, Constants.AesIv );
+			string emailHash = EmailHash( aepm.request.email, TelbetoImpl.Instance.rawPassword );
 
 			TelbetoClient.Instance.LogMessage( "[EmailFlow] Authenticate Email Successful!", LogLevel.LOG_LEVEL_INFO );
 			Telbeto.Instance.udid = aepm.response.loginId;
@@ -106,7 +116,7 @@ public class LoginEmailFlow
 		TelbetoClient.Instance.LogMessage( "[EmailFlow] OnRegistered called!", LogLevel.LOG_LEVEL_INFO );
 		if ( repm.succeeded )
 		{
-			string emailHash = Common.EncryptStringToHexString_AES( repm.request.email + ":" + TelbetoImpl.Instance.rawPassword, Constants.AesKey, Constants.AesIv );
+			string emailHash = EmailHash( repm.request.email, TelbetoImpl.Instance.rawPassword );
 
 			TelbetoClient.Instance.LogMessage( "[EmailFlow] Register Email Successful!", LogLevel.LOG_LEVEL_INFO );
 			Telbeto.Instance.udid = repm.response.loginId;

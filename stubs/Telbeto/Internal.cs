@@ -1,8 +1,6 @@
 // Stands in for the zenmetor.Telbeto SDK's account calls (email and Facebook register and
-// authenticate, answered by the in-memory Server) and its AES helper.
+// authenticate, answered by the in-memory Server).
 using System;
-using System.Security.Cryptography;
-using System.Text;
 
 namespace zenmetor.Telbeto.Internal
 {
@@ -74,28 +72,6 @@ namespace zenmetor.Telbeto.Internal
 			var account = Server.Create(null);
 			account.facebookId = facebookId;
 			Answer(new RegisterFacebookPlayerMessage(), account, ErrorType.NO_ERROR, null, callback);
-		}
-	}
-
-	public static class Constants
-	{
-		public static readonly byte[] AesKey = Encoding.ASCII.GetBytes("telbeto-stand-in");
-		public static readonly byte[] AesIv = Encoding.ASCII.GetBytes("stand-in-aes-iv!");
-	}
-
-	public static class Common
-	{
-		/// <summary>
-		/// AES-CBC of the UTF-8 text, as lower-case hex.
-		/// </summary>
-		public static string EncryptStringToHexString_AES(string text, byte[] key, byte[] iv)
-		{
-			using (var aes = Aes.Create())
-			{
-				aes.Key = key;
-				byte[] data = Encoding.UTF8.GetBytes(text);
-				return Convert.ToHexString(aes.EncryptCbc(data, iv)).ToLowerInvariant();
-			}
 		}
 	}
 }

@@ -268,6 +268,11 @@ namespace Tests.Services
 			Assert.Equal(LoginType.EMAIL, Telbeto.Instance.loginType);
 			Assert.Equal("Email", PlayerPrefs.GetString("LastLoginType"));
 			Assert.Equal(Telbeto.Instance.session, PlayerPrefs.GetString("Session"));
+
+			// The login kept on the device is a one-way hash: as long whatever the password.
+			string hash = PlayerPrefs.GetString("EmailHash");
+			flow.RegisterEmailPlayer(Guid.NewGuid().ToString("N") + "@example.com", "a much longer secret than the first one", results.Add);
+			Assert.Equal(hash.Length, PlayerPrefs.GetString("EmailHash").Length);
 		}
 
 		[Fact]
@@ -388,6 +393,42 @@ namespace Tests.Services
 				Env.videoAds = null;
 				Env.trialPay = null;
 			}
+		}
+
+		[Fact]
+		public void AnOfferVideoGrantsItsItemOnlyOnceItsRewardArrives()
+		{
+			AAds_Wrapper.Instance.AAdsInitWithUserId();
+			int grenades = Env.play.rules.GetAmount("sticky_grenade");
+
+			// No fill: the video fails and nothing is granted.
+			AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1");
+			Runner.Run(1f);
+			Assert.Equal(grenades, Env.play.rules.GetAmount("sticky_grenade"));
+
+			AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1");
+			Zenmetor.Plugins.AAds.VideoAds.RewardsReceived(null, new Zenmetor.Plugins.AAds.RewardsReceivedEventArgs(true, new Zenmetor.Plugins.AAds.IReward[0]));
+			Assert.True(Env.play.rules.GetAmount("sticky_grenade") > grenades);
+		}
+
+		[Fact]
+		public void AnOfferWallRewardWaitsForTheRulesToBeLoaded()
+		{
+			AAds_Wrapper.Instance.AAdsInitWithUserId();
+			PlayRules rules = Env.play.rules;
+			int hc = rules.HardCurrency;
+			Env.play.rules = null;
+			try
+			{
+				Zenmetor.Plugins.AAds.SponsorPay.RewardsReceived(null, new Zenmetor.Plugins.AAds.RewardsReceivedEventArgs(true, new[] { new Zenmetor.Plugins.AAds.Reward("sponsorpay", "hc", 5) }));
+				Runner.Run(0.5f);
+			}
+			finally
+			{
+				Env.play.rules = rules;
+			}
+			Runner.Run(0.5f);
+			Assert.Equal(hc + 5, rules.HardCurrency);
 		}
 
 		[Fact]
