@@ -22,6 +22,7 @@ public class AAds_Wrapper
 
     private static bool _aAdsInitialized = false;
     private static bool notCVA = true;
+    private static string cvaZoneId;
     private static AAds_Wrapper _instance;
     public static AAds_Wrapper Instance
     {
@@ -268,6 +269,12 @@ public class AAds_Wrapper
             type = reward.Type;
         }
 
+        if (cvaZoneId != null)
+        {
+            LocalRewarding("ADCOLONY", cvaZoneId);
+            cvaZoneId = null;
+        }
+
         if (notCVA == true)
         {
             Env.play.rules.AddCurrency(amount, CountableItem.Type.hc, CurrencySource.VIDEOADS);
@@ -290,8 +297,9 @@ public class AAds_Wrapper
     {
        
 		ADebug.LogError("DDD: AAds_Wrapper.ShowCVAVideo(" + id + ")");
+        // The item is granted when the video's reward arrives (OnVideoAdReward), not on show.
+        cvaZoneId = id;
         VideoAds.Show(id);
-        LocalRewarding("ADCOLONY", id);
 
     }
 
@@ -319,7 +327,7 @@ public class AAds_Wrapper
 
     IEnumerator AwardingSponsorPay(int amount)
     {
-        if (Env.play.rules == null)
+        while (Env.play.rules == null)
         {
             yield return null;
         }

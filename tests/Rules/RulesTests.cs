@@ -79,7 +79,7 @@ namespace Tests.Rules
 			{ "weapon upgrade", () => Play.BuyWeaponUpgrade(Item("item_upgrade_sniper_01_scope"), CountableItem.Type.hc, 5, false, null) },
 			{ "base upgrade", () => Play.BuyBaseUpgrade(Item("item_upgrade_base_vault_1"), CountableItem.Type.hc, 10, false, null) },
 			{ "missions set", () => Play.UnlockRepeatableMissionsSet("item_missions_set_1", CountableItem.Type.sc, false) },
-			{ "video reward", () => AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1") },
+			{ "video reward", () => { AAds_Wrapper.Instance.AAdsInitWithUserId(); AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1"); Zenmetor.Plugins.AAds.VideoAds.RewardsReceived(null, new Zenmetor.Plugins.AAds.RewardsReceivedEventArgs(true, new Zenmetor.Plugins.AAds.IReward[0])); } },
 			{ "energy refill", () => Play.RefillEnergyForHC(true) },
 			{ "energy item", () => { Play.BuyCountable(Item("item_energy_bar"), CountableItem.Type.hc, 4, false); Play.ConsumeEnergyItem(CountableItem.Type.one_energy_recharger); } },
 			{ "supply", () => { Load(s => s.PlayerData.SupplyCount = 50); Play.CollectSupply(null); } },

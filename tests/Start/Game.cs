@@ -61,7 +61,8 @@ namespace Tests.Start
 					}
 				}
 			}
-			// Nor is its back-end client connected or logged in yet.
+			// Nor are the ad SDKs started, nor is its back-end client connected or logged in yet.
+			typeof(AAds_Wrapper).GetField("_aAdsInitialized", Private).SetValue(null, false);
 			zenmetor.Telbeto.TelbetoClient.Instance.Disconnect();
 			zenmetor.Telbeto.Telbeto.Instance.session = null;
 		}
