@@ -114,13 +114,15 @@ namespace DLC
         public void Load(Action onCompleteAction)
         {
             Logger.Info("Load started");
-            // Unlike Check, this action is not wrapped. A null onCompleteAction with an empty
-            // queue throws here.
+            // Unlike Check, this action is not wrapped, so it may be null.
             _onCompleteAction = onCompleteAction;
             if (_packsToLoad.Count == 0)
             {
                 OnLoadCompleted();
-                _onCompleteAction();
+                if (_onCompleteAction != null)
+                {
+                    _onCompleteAction();
+                }
             }
             else
             {
@@ -139,9 +141,18 @@ namespace DLC
                 var bundle = _packsToLoad.Pop();
                 bundle.Load();
                 packIDOnLoad = bundle.id;
-                // Subscribed after Load. This handler chains the next pack and is never removed,
-                // so later successes of this pack run LoadNextPack again.
-                bundle.OnSuccess += LoadNextPack;
+                // Subscribed after Load, for this load only: the handler removes itself, and chains
+                // the next pack only while this one is still the pack on load (a failure clears it).
+                Action onLoaded = null;
+                onLoaded = () =>
+                {
+                    bundle.OnSuccess -= onLoaded;
+                    if (packIDOnLoad == bundle.id)
+                    {
+                        LoadNextPack();
+                    }
+                };
+                bundle.OnSuccess += onLoaded;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using DLC;
@@ -135,6 +136,32 @@ namespace Tests.DLC
 			Assert.Null(ModalDialog.Top);
 			Assert.Equal(1, Fetches("weapons.bundle"));
 			Assert.Empty(Runner.Errors);
+		}
+
+		[Fact]
+		public void AfterARetryThePacksStillLoadOneAtATime()
+		{
+			DynamicContent.ABTestingResolution.Data["location_rs_bundle_url"] = "__base_url__/__platform__/location_rs_pack.version";
+			Serve("location_rs_pack.version", "1\nlocation_rs.bundle");
+			Serve("location_rs.bundle", "map");
+			Env.play.reference.Get<StoreItemRef>("item_sniper_01").pack_id = "location_rs_pack";
+			Serve("weapons_pack.version", null);
+			var flow = new DLCFlow();
+			bool done = false;
+			flow.StartGame(false, () => done = true);
+			Assert.True(Pump(flow, () => ModalDialog.Top != null));
+
+			// The retry queues all three packs again, the one that failed on top.
+			Serve("weapons_pack.version", "1\nweapons.bundle");
+			ModalDialog.Top.transform.Find("OkGroup/ButtonOk").gameObject.SendMessage("OnClick");
+			int most = 0;
+			Assert.True(Pump(flow, () =>
+			{
+				most = Math.Max(most, new[] { "pack_localization_en", "weapons_pack", "location_rs_pack" }.Count(p => flow.dlc.GetPackStatus(p) == AssetBundlePack.Status.Loading));
+				return done;
+			}));
+			Assert.Equal(1, most);
+			Assert.Equal(AssetBundlePack.Status.UpToDate, flow.dlc.GetPackStatus("location_rs_pack"));
 		}
 
 		[Fact]
