@@ -1,8 +1,15 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Tests.Start;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.AssetBundles.Internal;
 using Zenmetor.ContractKiller3.Game.Server;
 
 namespace Tests.Online
@@ -100,6 +107,68 @@ namespace Tests.Online
 			Assert.False(weapon.DownloadManager.DownloadErrorPlate.gameObject.activeSelf);
 			Assert.True(weapon.GetComponentInChildren<StoreBuyButton>().Price.GetComponent<UIButton>().isEnabled);
 			Assert.Empty(Runner.Errors);
+		}
+
+		/// <summary>Fetches url with the given timeout (ms) and waits, in real time, until the fetch ends.</summary>
+		private static PrefetchedFile Fetch(string url, int timeout)
+		{
+			var file = new PrefetchedFile(url, timeout, "file");
+			file.Prefetch();
+			SpinWait.SpinUntil(() => file.result != PrefetchedFile.Result.Prefetching && file.result != PrefetchedFile.Result.Checking, 10000);
+			return file;
+		}
+
+		/// <summary>
+		/// Answers one request on a loopback port with the given response, then tells whether the client
+		/// closes the connection within five seconds.
+		/// </summary>
+		private static Task<bool> AnswerOnce(string response, out string url)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/file";
+			return Task.Run(() =>
+			{
+				using (TcpClient client = listener.AcceptTcpClient())
+				{
+					listener.Stop();
+					NetworkStream stream = client.GetStream();
+					stream.ReadTimeout = 5000;
+					var buffer = new byte[4096];
+					stream.Read(buffer, 0, buffer.Length);
+					byte[] bytes = Encoding.ASCII.GetBytes(response);
+					stream.Write(bytes, 0, bytes.Length);
+					try { return stream.Read(buffer, 0, buffer.Length) == 0; }
+					catch (IOException e) { return !(e.InnerException is SocketException s && s.SocketErrorCode == SocketError.TimedOut); }
+				}
+			});
+		}
+
+		[Fact]
+		public void AFileTheServerLacksStaysNotAvailableOnlineAfterItsTimeout()
+		{
+			PrefetchedFile file = Fetch(Content.Url + "/missing", 1000);
+			Assert.Equal(PrefetchedFile.Result.NotAvailableOnline, file.result);
+			Thread.Sleep(1600);
+			Assert.Equal(PrefetchedFile.Result.NotAvailableOnline, file.result);
+		}
+
+		[Fact]
+		public void ADownloadTheServerStallsIsCutOffAtItsTimeout()
+		{
+			Task<bool> closed = AnswerOnce("HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nabc", out string url);
+			PrefetchedFile file = Fetch(url, 1000);
+			Assert.True(closed.Result);
+			// The cut-off read ends as an answer after the timeout does: its file is closed and dropped.
+			Assert.True(SpinWait.SpinUntil(() => file.result == PrefetchedFile.Result.BadInternetConnection, 2000));
+		}
+
+		[Fact]
+		public void ADownloadWithTheStandardContentMD5HeaderIsReady()
+		{
+			string md5 = System.Convert.ToBase64String(MD5.HashData(Encoding.ASCII.GetBytes("models")));
+			AnswerOnce("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nContent-MD5: " + md5 + "\r\n\r\nmodels", out string url);
+			Assert.Equal(PrefetchedFile.Result.Ready, Fetch(url, 5000).result);
 		}
 	}
 }

@@ -229,6 +229,11 @@ namespace Zenmetor.AssetBundles.Internal
       PrefetchedFile.Result result = PrefetchedFile.Result.Unknown;
       if (download != null)
       {
+        lock (download.watchdogLock)
+        {
+          download.watchdogShouldBeFinished = true;
+        }
+
         if (download.fileStream != null)
         {
           try
@@ -322,6 +327,12 @@ namespace Zenmetor.AssetBundles.Internal
             {
               download.watchdogFiredTimeout = true;
               result = Result.Timeout;
+              // The pending response or read then fails, and DispatchException closes the rest
+              download.httpWebRequest.Abort();
+              if (download.httpWebResponse != null)
+              {
+                download.httpWebResponse.Close();
+              }
               break;
             }
           }
@@ -669,7 +680,7 @@ namespace Zenmetor.AssetBundles.Internal
       {
         computedMD5 = computedMD5 != null ? computedMD5 : ComputeMD5();
         LoggerSingleton<Logger>.Debug("MakeSure - MD5: {0} <> {1}", download.headers.contentMD5 != null ? download.headers.contentMD5 : "null", computedMD5 != null ? computedMD5 : "null");
-        if (computedMD5 != null && download.headers.contentMD5.ToLower() != computedMD5.ToLower()) { result = Result.WrongChecksum; return; }
+        if (computedMD5 != null && download.headers.contentMD5.ToLower() != computedMD5.ToLower() && download.headers.contentMD5 != Convert.ToBase64String(Convert.FromHexString(computedMD5))) { result = Result.WrongChecksum; return; }
       }
 
       if (download.headers.server == "AmazonS3" && download.headers.entityTag != null)
