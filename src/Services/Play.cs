@@ -896,9 +896,8 @@ namespace Services
                     if( cvaOffer != null && AAds_Wrapper.Instance.IsCVAVideoAvailable() )
                     {
                         CVAOfferDialog.Create( cvaOffer, CVAOfferDialog.DialogType.WATCH );
-                        // The watchdog period is measured from the device's local clock, not from
-                        // server time.
-                        DateTime watchdogStartTime = DateTime.Now;
+                        // The watchdog period is measured in server time (UTC), as the watchdog checks it.
+                        DateTime watchdogStartTime = Env.serverTime.UtcNow;
                         Env.play.rules.AddWatchdogItem( cvaOffer.id, watchdogStartTime.AddHours(cvaOffer.periodInHours ) );
                     }
                     else
