@@ -115,7 +115,7 @@ public class AndroidGameServicesManager
 	{
 		ADebug.Log("DDD: ASocial_Wrapper.SignIn()");
 		
-		if (!Properties.IsBuildAmazon())
+		if (IsPgsSupported)
 		{
 			mIsLoggingIn = true;
 			
@@ -130,7 +130,7 @@ public class AndroidGameServicesManager
 				Zenmetor.Plugins.ASocial.PlayGameServices.SignIn();
 			}
 		}
-		else
+		else if (Properties.IsBuildAmazon())
 		{
 			if (!IsSignedIn)
 			{

@@ -118,12 +118,13 @@ public static class Env
 			flags.Set(EnvFlags.GameplayRunning);
 		}
 		compatibility = StartupService<Compatibility>();
-		// An unsupported device stops start-up here and clears EnvRunning, so Update, pause and
-		// GUI calls do nothing and a later Startup call checks again.
+		// An unsupported device stops start-up here, clears EnvRunning and shuts the check down, so
+		// Update, pause and GUI calls do nothing and a later Startup call checks again.
 		if (!compatibility.CheckDeviceCompatibility())
 		{
 			StandardDialog.Create(Zenmetor.Localization.Strings.GetString("DEVICE NOT SUPPORTED"), Zenmetor.Localization.Strings.GetString("THE IPOD TOUCH (4TH GENERATION) IS NOT SUPPORTED AT THIS TIME, DUE TO MEMORY REQUIREMENTS"));
 			flags.Reset(EnvFlags.EnvRunning);
+			ShutdownService(compatibility);
 			return;
 		}
 		qualitySettings = StartupService<QualitySettingsService>();

@@ -51,12 +51,10 @@ namespace Services
 				}
 			);
 				
-			// The comparer never returns 0, which is enough to sort oldest first by createDate.
+			// Oldest first by createDate.
 			eventFinishedMessages.Sort(delegate(MailMessage x, MailMessage y)
 				{
-					if(x.createDate > y.createDate) 
-						return 1;
-					return -1;
+					return x.createDate.CompareTo(y.createDate);
 				}
 			);
 			

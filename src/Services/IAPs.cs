@@ -582,7 +582,6 @@ namespace Services
             }, () =>
             {
                 _markedAsReadMailsInQueue--;
-                UnreadMailCount--;
             });
         }
 

@@ -75,9 +75,8 @@ namespace Services
 			rewardFromSupply = win ? supplyReward : 0;
 			// Experience is 10 on a win and 1 on a loss.
 			int exp = win ? 10 : 1;
-			// The message builder takes the attacker's outcome, so the already flipped flag is
-			// negated again here.
-			message = CreateAttackTestMessage("trololosha", !win, rewardFromVault, rewardFromSupply, exp, vp);
+			// The message builder takes the attacker's outcome, the flipped flag.
+			message = CreateAttackTestMessage("trololosha", win, rewardFromVault, rewardFromSupply, exp, vp);
 			mailOffline.Messages.Add(message);
 
 			mailOffline.OnMailMessage(new zenmetor.Telbeto.MailMessageNotification{ message = message });

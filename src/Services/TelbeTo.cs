@@ -63,9 +63,14 @@ namespace Services
 				);
 
 			// Records the server time from each heartbeat; stays null until the first one arrives.
-			TelbetoClient.Instance.OnUtcHeartbeat += delegate(DateTime currentTime) {
-				lastHeartBeatTime = currentTime;
-			};
+			// Removed first, so a restart does not add it again.
+			TelbetoClient.Instance.OnUtcHeartbeat -= Handle_TelbetoHeartbeat;
+			TelbetoClient.Instance.OnUtcHeartbeat += Handle_TelbetoHeartbeat;
+		}
+
+		private void Handle_TelbetoHeartbeat(DateTime currentTime)
+		{
+			lastHeartBeatTime = currentTime;
 		}
 		
 		public virtual void AttemptAuthentication(Action<bool> Handle_AuthenticationResult, float timeout)
@@ -393,6 +398,12 @@ namespace Services
 		public void Shutdown()
 		{
 			Telbeto.Instance.Disconnect();
+		}
+
+		public override void ShutDown()
+		{
+			Shutdown();
+			base.ShutDown();
 		}
 
 		public class Logger : LoggerSingleton<Logger> { public Logger() { SetLoggerName("GlobalLogger.TelbeTo"); } }
