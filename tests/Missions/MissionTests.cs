@@ -201,6 +201,19 @@ namespace Tests.Missions
 		}
 
 		[Fact]
+		public void AMissionWithNoLoseRewardIsLostWithNoneAndLeftForTheMenu()
+		{
+			int sc = State.Inventory.SoftCurrency;
+			Env.play.reference.Get<MissionRef>("mission_1_01").reward_id_lose = null;
+			Start("mission_1_01");
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+			Assert.Null(ModelFixture.Saved().ActiveMissionID);
+			Assert.Equal(sc, State.Inventory.SoftCurrency);
+		}
+
+		[Fact]
 		public void TheStartStoryHoldsTheObjectiveAndCountdownWhichPauseFreezes()
 		{
 			Start("mission_1_01");

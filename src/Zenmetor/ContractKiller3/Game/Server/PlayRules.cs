@@ -1015,7 +1015,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		public RewardRef GetRewardsForCurrentMission(bool win)
 		{
 			MissionRef mission = _ref.Get<MissionRef>(_gameState.ActiveMissionID);
-			return _ref.Find<RewardRef>(win ? mission.reward_id_win : mission.reward_id_lose);
+			// A mission with no reward set for the outcome gives an empty reward.
+			return _ref.Find<RewardRef>(win ? mission.reward_id_win : mission.reward_id_lose) ?? new RewardRef();
 		}
 
 		public void StartDuel(string mailID, DateTime startTime)
