@@ -246,6 +246,24 @@ namespace Tests.Missions
 		}
 
 		[Fact]
+		public void APauseAfterTheObjectiveIsResolvedLeavesTheCountdownStopped()
+		{
+			Start("mission_1_01");
+			Object.FindObjectOfType<StoryDialog>().OnOKTapped();
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
+			int left = Controller.GetComponent<MissionTimer>().TimeLeft();
+
+			Press("PauseButton");
+			Runner.Run(1f);
+			Object.FindObjectOfType<PauseDialog>().OnResumeClicked();
+			Runner.Run(5f);
+
+			Assert.Equal(left, Controller.GetComponent<MissionTimer>().TimeLeft());
+			Assert.Equal(ObjectiveResult.AllEnemiesKilled, Controller.Objective.Result);
+		}
+
+		[Fact]
 		public void TheHudShowsFullHealthAndTheWornArmorsShareFromTheStartAndNoBombBar()
 		{
 			State.Inventory.AddArmor(new ArmorData { Id = "armor_light", SufferedDamage = 2f });

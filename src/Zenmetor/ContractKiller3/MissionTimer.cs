@@ -97,12 +97,13 @@ namespace Zenmetor.ContractKiller3
 
         /// <summary>
         /// Only local time is shifted on pause; server time keeps running, so PVP countdowns
-        /// continue through a pause.
+        /// continue through a pause. Only a running countdown starts again when the pause ends.
         /// </summary>
         public void OnPauseStarted()
         {
             if (_useServerTime == false)
             {
+                _activeBeforePause = _active;
                 Stop();
                 _pausedTime = GetCurrentTime();
             }
@@ -110,7 +111,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnPauseFinished()
         {
-            if (_useServerTime == false)
+            if (_useServerTime == false && _activeBeforePause)
             {
                 Start();
                 var curTime = GetCurrentTime();
@@ -131,6 +132,7 @@ namespace Zenmetor.ContractKiller3
         }
         
         bool _active;
+        bool _activeBeforePause;
 		bool _timerUpdated;
         int _seconds;
         bool _useServerTime;
