@@ -7,6 +7,7 @@ using Zenmetor.ContractKiller3.HUD;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 using Zenmetor.Localization;
+using Tests.Start;
 using Tests.UI;
 
 namespace Tests.Social
@@ -121,6 +122,30 @@ namespace Tests.Social
 			Assert.Equal(Strings.GetString("LID_LOCK_EXPIRED_TITLE"), expired.Title.nonLocalizedText);
 			Click(expired.OkGroup.transform.Find("ButtonOk").gameObject);
 			Assert.IsNotType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+		}
+
+		[Fact]
+		public void AFindNextRefusedForLackOfCurrencyKeepsTheAutoResolverAndTheOpponentsLock()
+		{
+			Game.Boot(Game.NewFolder(s =>
+			{
+				s.TutorialData.step = TutorialData.Step.Completed;
+				s.nicknameChanged = true;
+				s.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("bot_1"));
+				s.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("bot_2"));
+				s.Inventory.SoftCurrency = 5;
+			}));
+			Assert.True(Runner.RunUntil(Game.OnLandingScreen, 60f));
+			Click(_screens.BottomBoard.PVPButton.gameObject);
+			Click(((PVPLandingScreen)_screens.GetCurrentScreen()).CommonPanel.FindButton.transform.Find("ButtonBuy").gameObject);
+			var matchup = Assert.IsType<PVPMatchupScreen>(_screens.GetCurrentScreen());
+
+			Click(matchup.FindNewTargetButton.transform.Find("ButtonBuy").gameObject);
+			Object.FindObjectOfType<CurrencyConversionDialog>().Close();
+
+			Assert.True((bool)typeof(Netflow).GetField("_autoResolver", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.netflow));
+			Runner.Run(RefUtils.GetFloat(Env.play.reference, "attack_lock_duration_menu"));
+			Assert.Equal(Strings.GetString("LID_LOCK_EXPIRED_TITLE"), Object.FindObjectOfType<StandardDialog>().Title.nonLocalizedText);
 		}
 
 		[Fact]

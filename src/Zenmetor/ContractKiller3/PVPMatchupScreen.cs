@@ -144,15 +144,15 @@ namespace Zenmetor.ContractKiller3 {
 		public void OnFindNext()
 		{
 			// The deadline is cleared before the guard, so the timer stops even when a search is
-			// refused during an attack.
+			// refused during an attack; a search refused for lack of currency puts it back.
+			float validUntil = _screenValidUntil;
 			_screenValidUntil = 0;
 			
 			if (_startingAttack) return;
 
 			Env.kontagent.PROG__MATCH_MAKING(false);
 
-			// Auto-resolve stays off during the search and is only turned back on in the success
-			// callback.
+			// Auto-resolve stays off during the search and is turned back on in either callback.
 			Env.netflow.DisableAutoResolver();
 			DialogWait.ShowModal();
 			Env.play.TryToFindOpponent(
@@ -165,6 +165,8 @@ namespace Zenmetor.ContractKiller3 {
 					},
 					() => {
 						DialogWait.HideModal();
+						Env.netflow.EnableAutoResolver();
+						_screenValidUntil = validUntil;
 						Env.kontagent.PROG__MATCH_MAKING_FAIL(Analytics.Calculator.FindOpponentFailReason.NOT_ENOUGH_MONEY);
 					});
 		}
