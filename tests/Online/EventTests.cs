@@ -91,6 +91,19 @@ namespace Tests.Online
 		}
 
 		[Fact]
+		public void ThePvPScreenShowsEachRankRewardOnceAfterTheNicknameIsGiven()
+		{
+			Boot(Duelist());
+			Assert.True(Until(OnLandingScreen));
+			Click(Screens.BottomBoard.PVPButton.gameObject);
+			Object.FindObjectOfType<NicknameDialog>().OnOKTapped();
+			Assert.True(Until(() => Object.FindObjectOfType<NicknameDialog>() == null));
+
+			var pvp = (PVPLandingScreen)Screens.GetCurrentScreen();
+			Assert.Equal(2, pvp.EventPanel.Grid.GetComponentsInChildren<PVPEventWeaponRewardPlate>().Length);
+		}
+
+		[Fact]
 		public void AnEventThatEndsBringsItsRankRewardWhichIsKeptAfterARestart()
 		{
 			string data = Duelist();

@@ -34,10 +34,13 @@ namespace Zenmetor.ContractKiller3 {
         }
 
         /// <summary>
-        /// Rewards with no score are placement rewards; each adds one plate to the grid every time
-        /// the page is enabled.
+        /// Rewards with no score are placement rewards; each enable replaces the grid's plates with
+        /// one plate for each.
         /// </summary>
         void OnEnable() {
+            while (_uiGrid.transform.childCount > 0) {
+                DestroyImmediate(_uiGrid.transform.GetChild(0).gameObject);
+            }
             foreach (PVPEventRewardRef reward in _rewards) {
                 if (reward.score <= 0L) {
                     PlayerWeaponRef weapon = null;
