@@ -104,6 +104,22 @@ namespace Tests.Online
 		}
 
 		[Fact]
+		public void AnEventWhoseRewardsPayNoCurrencyShowsAnEmptyBarWithItsScorePlateOnIt()
+		{
+			Boot(Duelist());
+			Assert.True(Until(OnLandingScreen));
+			Env.play.reference.Get<PVPEventRewardRef>("event_reward_score_100").sc = 0;
+			Click(Screens.BottomBoard.PVPButton.gameObject);
+			Object.FindObjectOfType<NicknameDialog>().OnOKTapped();
+			Assert.True(Until(() => Object.FindObjectOfType<NicknameDialog>() == null));
+
+			RewardsPage rewards = ((PVPLandingScreen)Screens.GetCurrentScreen()).EventPanel.Rewards;
+			float half = rewards.Slider.foregroundWidget.width / 2f;
+			Assert.Equal(0f, rewards.Slider.value);
+			Assert.InRange(rewards.Progress.GetChild(0).localPosition.x, -half, half);
+		}
+
+		[Fact]
 		public void AnEventThatEndsBringsItsRankRewardWhichIsKeptAfterARestart()
 		{
 			string data = Duelist();

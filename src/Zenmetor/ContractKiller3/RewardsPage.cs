@@ -104,9 +104,8 @@ namespace Zenmetor.ContractKiller3 {
             int currentScore = Env.play.rules.gameState.AP;
 
             PointsLabel.nonLocalizedText = Strings.GetStringFormat("LID_POINTS_NUMBER", currentScore);
-            // If no currency reward exists, _maxScore stays 0 and this division gives infinity or
-            // NaN.
-            Slider.value = currentScore / (float)_maxScore;
+            // If no currency reward exists, _maxScore stays 0 and the bar stays empty.
+            Slider.value = _maxScore > 0L ? currentScore / (float)_maxScore : 0f;
 
             foreach (PVPEventRewardRef reward in _rewards) {
                 if (reward.score > 0L)
@@ -140,8 +139,8 @@ namespace Zenmetor.ContractKiller3 {
 
             var newPosition = Vector3.zero;
             // Plates sit along the bar centred on Progress; e.g. width 400 and half the max score
-            // gives x = 0, the max score gives x = 200.
-            float normalizedScore = reward.score / (float)_maxScore;
+            // gives x = 0, the max score gives x = 200. With no max score they sit at the end.
+            float normalizedScore = _maxScore > 0L ? reward.score / (float)_maxScore : 1f;
             newPosition.x = Mathf.RoundToInt(Slider.foregroundWidget.width * (normalizedScore - 0.5f));
             plateTransform.localPosition = newPosition;
             plateTransform.localScale = Vector3.one;
