@@ -175,6 +175,24 @@ namespace Tests.Social
 		}
 
 		[Fact]
+		public void LeaderboardTabSelectedAgainBeforeItsRanksArriveShowsEachRowOnce()
+		{
+			// A board of its own, so the rows of the other tests' players stay off it.
+			Env.play.rules.gameState.PlayerData.ActiveLeaderboards = new List<string> { "TopScoreVP_" + Guid.NewGuid().ToString("N") };
+			zenmetor.Telbeto.Telbeto.Instance.Login(ok => { });
+			Env.telbeto.SetLeaderboardPlayerEntry(Env.play.GetLeaderboardName(), 77, null);
+			var social = OpenSocial();
+
+			foreach (string tab in new[] { "Tabs/2. LeaderboardsButton", "Tabs/1. BattleLogButton", "Tabs/2. LeaderboardsButton" })
+			{
+				social.transform.Find(tab).gameObject.SendMessage("OnClick");
+			}
+			Runner.Run(2f);
+
+			Assert.Single(social.UIGrid.GetComponentsInChildren<LeaderboardPlate>());
+		}
+
+		[Fact]
 		public void EventRewardDialogsShowRankItemsOrScoreCurrencyAndClaimCloses()
 		{
 			int claims = 0;

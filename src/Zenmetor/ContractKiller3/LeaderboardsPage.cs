@@ -134,8 +134,9 @@ namespace Zenmetor.ContractKiller3
 		protected void ActionComplete()
 		{
 			_actionsToDo --;
-			// Rows are built only after both replies and only while the page is active.
-			if ((_actionsToDo <= 0) && gameObject.activeInHierarchy)
+			// Rows are built when the second reply since the enable arrives, and only while the page is
+			// active; replies beyond two, such as late ones of an earlier enable, build nothing more.
+			if ((_actionsToDo == 0) && gameObject.activeInHierarchy)
 			{
 				if (_allEntries != null)
 				{
