@@ -174,6 +174,21 @@ namespace Tests.Missions
 			Assert.Contains(ModelFixture.Saved().PlayerData.CompletedMissions_02, m => m.Id == id);
 		}
 
+		[Fact]
+		public void ACountedDestroyObjectiveIsNotMetByFewerExplosionsThanItsCount()
+		{
+			Env.play.reference.Get<MissionRef>("mission_1_08").objective_parameter = "2";
+			Start("mission_1_08");
+			var barrel = GameplayController.CurrentRoom.UnitController.Explosives[0];
+			Drag(230f, 0);
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => barrel.Exploded, 10f));
+			Runner.Run(1f);
+
+			Assert.Equal(1, ((ObjectiveDestroyObject)Controller.Objective).ObjectsDestroyed);
+			Assert.Equal(ObjectiveResult.None, Controller.Objective.Result);
+		}
+
 		[Theory]
 		[InlineData("mission_1_03", true, ObjectiveResult.WrongTargetKilled)]
 		[InlineData("mission_1_06", true, ObjectiveResult.WrongWayKilled)]

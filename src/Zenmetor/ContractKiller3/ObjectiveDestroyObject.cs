@@ -83,9 +83,9 @@ namespace Zenmetor.ContractKiller3
         {
             string param = missionRef.objective_parameter;
             NeedCalculatePrice = IsPrice(param);
-            // In count mode ObjectsTotalCount is 0, so the count check passes as soon as any
-            // objective explosive explodes.
-            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice(param) : 0;
+            // In count mode the parameter is the number of objective explosives to destroy, e.g.
+            // "3"; with none given it is 0, so any objective explosion meets it.
+            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice(param) : (string.IsNullOrEmpty(param) ? 0 : int.Parse(param));
 
             _availableExplosions = new List<string>();
             if (!string.IsNullOrEmpty(missionRef.objective_parameter2))
