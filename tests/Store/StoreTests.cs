@@ -238,6 +238,19 @@ namespace Tests.Store
 		}
 
 		[Fact]
+		public void ARefillGivenWhileTheEnergyDialogIsOpenShowsOnItsPlate()
+		{
+			Apply(new Cheat { clearEnergy = true });
+			Tap(_screens.TopBoard.transform.Find("EnergyButton").gameObject);
+			var plate = Top<EnergyDialog>().GetComponentsInChildren<EnergyItemPlate>().Single(p => !p.Full);
+
+			Env.play.RewardItem(plate.Item, CountableItem.Type.hc);
+
+			Assert.Equal("1", plate.Amount.nonLocalizedText);
+			Assert.True(plate.ButtonUse.activeSelf);
+		}
+
+		[Fact]
 		public void TheStoreBadgeShowsOnItsTabTileAndCategoryUnlessTheTabIsLocked()
 		{
 			var board = _screens.BottomBoard;

@@ -100,8 +100,8 @@ namespace Zenmetor.ContractKiller3
 		
 		public void OnCountableAmountChanged( string id, int amount )
 		{
-			// Only amount changes of this plate's own item trigger a refresh.
-			if ( id == Item.id )
+			// Only amount changes of this plate's own countable trigger a refresh.
+			if ( id == Item.Get_item_id() )
 			{
 				Refresh();
 			}
