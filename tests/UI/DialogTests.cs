@@ -32,5 +32,16 @@ namespace Tests.UI
 			Assert.True(dialog == null);
 			Assert.Null(ModalDialog.Top);
 		}
+
+		[Fact]
+		public void ATwoButtonDialogOverAnotherDialogLabelsItsOwnButtons()
+		{
+			var below = StandardDialog.CreateYesNo("QUIT", "TEXT", null, null);
+			var dialog = StandardDialog.CreateTwoButton("SAVES", "TEXT", null, null, "CLOUD", "LOCAL");
+
+			Assert.Equal("CLOUD", dialog.YesNoGroup.transform.Find("ButtonYes").GetComponentInChildren<UILabel>().text);
+			Assert.Equal("LOCAL", dialog.YesNoGroup.transform.Find("ButtonNo").GetComponentInChildren<UILabel>().text);
+			Assert.NotEqual("CLOUD", below.YesNoGroup.transform.Find("ButtonYes").GetComponentInChildren<UILabel>().text);
+		}
 	}
 }

@@ -102,7 +102,7 @@ namespace Zenmetor.ContractKiller3
             menu.YesNoGroup.SetActive(true);
 
             // Replacing YES button with custom text
-            GameObject YesButton = GameObject.Find("ButtonYes");
+            Transform YesButton = menu.YesNoGroup.transform.Find("ButtonYes");
             if (YesButton != null)
             {
                 // The text is assigned as given, without localization.
@@ -110,7 +110,7 @@ namespace Zenmetor.ContractKiller3
             }
 
             // Replacing NO button with custom text
-            GameObject NoButton = GameObject.Find("ButtonNo");
+            Transform NoButton = menu.YesNoGroup.transform.Find("ButtonNo");
             if (NoButton != null)
             {
                 NoButton.GetComponentInChildren<UILabel>().text = noButtonText;
