@@ -342,6 +342,25 @@ namespace Tests.Missions
 		}
 
 		[Fact]
+		public void ADragWithTheKnifeTakenDoesNotThrowIt()
+		{
+			var storeItem = Env.play.reference.Get<StoreItemRef>("item_knife_small_pack");
+			Env.play.BuyCountable(storeItem, CountableItem.Type.sc, 100, false);
+			Runner.Run(1f);
+			int count = State.Inventory.GetCountableItemCount(storeItem.Get_item_id());
+			Start("mission_1_03");
+
+			GameObject.Find("KnifeButton").SendMessage("OnClick");
+			GameObject.Find("TouchInput").SendMessage("OnPress", true);
+			Drag(5f, 0);
+			Drag(5f, 0);
+			GameObject.Find("TouchInput").SendMessage("OnPress", false);
+			Runner.Run(1f);
+
+			Assert.Equal(count, State.Inventory.GetCountableItemCount(storeItem.Get_item_id()));
+		}
+
+		[Fact]
 		public void AMedkitRestoresThePlayersHealthAndEndsItsHint()
 		{
 			string medkit = CountableItem.id(CountableItem.Type.medkit);

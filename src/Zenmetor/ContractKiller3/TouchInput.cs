@@ -89,16 +89,20 @@ namespace Zenmetor.ContractKiller3
 		{
 			// По какой-то причине событие Pressed летит не только про события начала нажатия.
 			// Видимо, действие, сопровождающее движением пальцем.
+			// A release with no drag since the press is a click.
+			bool clicked = !pressed && _pressedFirstTime;
 			_pressedFirstTime = true;
 
 			if (pressed)
 			{
-				// Clicked goes before Pressed on every press; listeners rely on that order.
-				_messageTouch.Send(MessageTouch.Type.Clicked, UICamera.lastTouchPosition);
 				_messageTouch.Send(MessageTouch.Type.Pressed, UICamera.lastTouchPosition);
 			}
 			else
 			{
+				if (clicked)
+				{
+					_messageTouch.Send(MessageTouch.Type.Clicked, UICamera.lastTouchPosition);
+				}
 				_messageTouch.Send(MessageTouch.Type.Released, UICamera.lastTouchPosition);
 			}
 		}
