@@ -118,6 +118,17 @@ namespace Tests.UI
 		}
 
 		[Fact]
+		public void TheBottomBoardsTabsEndInsideTheScreen()
+		{
+			var board = _screens.BottomBoard;
+			// The layout places every tab but a hidden VIP tab; the Play button takes the Campaign tab's place.
+			var tabs = board.TabControl.Items.Where(t => t != board.VIPButton || t.gameObject.activeSelf);
+
+			float right = tabs.Max(t => t.transform.localPosition.x + t.GetComponent<BoxCollider>().size.x / 2);
+			Assert.InRange(right, 0f, Screen.width / 2f);
+		}
+
+		[Fact]
 		public void TabsSwitchScreensAndACachedScreenIsReused()
 		{
 			var board = _screens.BottomBoard;

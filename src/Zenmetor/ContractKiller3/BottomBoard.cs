@@ -318,7 +318,8 @@ namespace Zenmetor.ContractKiller3
 			var homeButtonWidth = unitButtonWidth * 2;
 
 			// The layout starts at the left screen edge, with the origin at the screen centre.
-			// Each step adds half the button width on each side of its centre.
+			// Each step adds one Spacing gap before the tab and half the button width on each side of
+			// its centre; the last gap is left after the last tab.
 			var x = -screenWidth / 2;
 
 			foreach (var button in GetItems())
@@ -340,7 +341,7 @@ namespace Zenmetor.ContractKiller3
 				// drawn.
 				button.GetComponent<UISprite>().width = (int) buttonWidth;
 
-				x += Spacing + buttonWidth / 2;
+				x += buttonWidth / 2;
 			}
 		}
 
