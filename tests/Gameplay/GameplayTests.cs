@@ -75,6 +75,19 @@ namespace Tests.Gameplay
 		}
 
 		[Fact]
+		public void ANodeMarkSetUpHiddenThenShownAppears()
+		{
+			var node = new GameObject("Node").AddComponent<PlayerNode>();
+			node.IsVisible = false;
+			var mark = new GameObject("Mark").AddComponent<PlayerNodeMark>();
+			mark.Setup(node);
+			mark.Show();
+			Runner.Run(1f);
+
+			Assert.True(mark.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void TutorialStepCompletesAndTheNextStarts()
 		{
 			new GameObject("TutorialHUD").AddComponent<TutorialHUD>().Activate();

@@ -94,7 +94,9 @@ namespace Zenmetor.ContractKiller3
 				_materials.Add(renderer.material);
 			}
 			
-			SetState(VisualState.Invisible);
+			// The mark starts invisible unless Show or Hide came before this first frame.
+			if (_visualState == VisualState.Invisible)
+				SetState(VisualState.Invisible);
 		}
 	
 		void Update()
