@@ -174,6 +174,21 @@ namespace Tests.Missions
 			Assert.Contains(ModelFixture.Saved().PlayerData.CompletedMissions_02, m => m.Id == id);
 		}
 
+		[Fact]
+		public void ACountedDestroyObjectiveIsNotMetByFewerExplosionsThanItsCount()
+		{
+			Env.play.reference.Get<MissionRef>("mission_1_08").objective_parameter = "2";
+			Start("mission_1_08");
+			var barrel = GameplayController.CurrentRoom.UnitController.Explosives[0];
+			Drag(230f, 0);
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => barrel.Exploded, 10f));
+			Runner.Run(1f);
+
+			Assert.Equal(1, ((ObjectiveDestroyObject)Controller.Objective).ObjectsDestroyed);
+			Assert.Equal(ObjectiveResult.None, Controller.Objective.Result);
+		}
+
 		[Theory]
 		[InlineData("mission_1_03", true, ObjectiveResult.WrongTargetKilled)]
 		[InlineData("mission_1_06", true, ObjectiveResult.WrongWayKilled)]
@@ -198,6 +213,19 @@ namespace Tests.Missions
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
 			Assert.Equal(xp + Reward(mission.reward_id_lose).xp, State.PlayerData.Experience);
 			Assert.Equal(completed, State.PlayerData.CompletedMissions_02.Count);
+		}
+
+		[Fact]
+		public void AMissionWithNoLoseRewardIsLostWithNoneAndLeftForTheMenu()
+		{
+			int sc = State.Inventory.SoftCurrency;
+			Env.play.reference.Get<MissionRef>("mission_1_01").reward_id_lose = null;
+			Start("mission_1_01");
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+
+			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+			Assert.Null(ModelFixture.Saved().ActiveMissionID);
+			Assert.Equal(sc, State.Inventory.SoftCurrency);
 		}
 
 		[Fact]
@@ -230,6 +258,24 @@ namespace Tests.Missions
 
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
 			Assert.Equal(Strings.GetString("LID_DEFEAT"), Finish());
+		}
+
+		[Fact]
+		public void APauseAfterTheObjectiveIsResolvedLeavesTheCountdownStopped()
+		{
+			Start("mission_1_01");
+			Object.FindObjectOfType<StoryDialog>().OnOKTapped();
+			Fire(true);
+			Assert.True(Runner.RunUntil(() => Controller.Objective.Result != ObjectiveResult.None, 60f));
+			int left = Controller.GetComponent<MissionTimer>().TimeLeft();
+
+			Press("PauseButton");
+			Runner.Run(1f);
+			Object.FindObjectOfType<PauseDialog>().OnResumeClicked();
+			Runner.Run(5f);
+
+			Assert.Equal(left, Controller.GetComponent<MissionTimer>().TimeLeft());
+			Assert.Equal(ObjectiveResult.AllEnemiesKilled, Controller.Objective.Result);
 		}
 
 		[Fact]
@@ -293,6 +339,25 @@ namespace Tests.Missions
 
 			Finish();
 			Assert.Equal(count - 1, ModelFixture.Saved().Inventory.GetCountableItemCount(item));
+		}
+
+		[Fact]
+		public void ADragWithTheKnifeTakenDoesNotThrowIt()
+		{
+			var storeItem = Env.play.reference.Get<StoreItemRef>("item_knife_small_pack");
+			Env.play.BuyCountable(storeItem, CountableItem.Type.sc, 100, false);
+			Runner.Run(1f);
+			int count = State.Inventory.GetCountableItemCount(storeItem.Get_item_id());
+			Start("mission_1_03");
+
+			GameObject.Find("KnifeButton").SendMessage("OnClick");
+			GameObject.Find("TouchInput").SendMessage("OnPress", true);
+			Drag(5f, 0);
+			Drag(5f, 0);
+			GameObject.Find("TouchInput").SendMessage("OnPress", false);
+			Runner.Run(1f);
+
+			Assert.Equal(count, State.Inventory.GetCountableItemCount(storeItem.Get_item_id()));
 		}
 
 		[Fact]
