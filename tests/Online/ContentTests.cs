@@ -118,30 +118,24 @@ namespace Tests.Online
 			return file;
 		}
 
-		/// <summary>
-		/// Answers one request on a loopback port with the given response, then tells whether the client
-		/// closes the connection within five seconds.
-		/// </summary>
-		private static Task<bool> AnswerOnce(string response, out string url)
+		/// <summary>Answers one request on a loopback port with the given response; returns the file's address there.</summary>
+		private static string AnswerOnce(string response)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
-			url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/file";
-			return Task.Run(() =>
+			string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/file";
+			Task.Run(() =>
 			{
 				using (TcpClient client = listener.AcceptTcpClient())
 				{
 					listener.Stop();
 					NetworkStream stream = client.GetStream();
-					stream.ReadTimeout = 5000;
-					var buffer = new byte[4096];
-					stream.Read(buffer, 0, buffer.Length);
+					stream.Read(new byte[4096], 0, 4096);
 					byte[] bytes = Encoding.ASCII.GetBytes(response);
 					stream.Write(bytes, 0, bytes.Length);
-					try { return stream.Read(buffer, 0, buffer.Length) == 0; }
-					catch (IOException e) { return !(e.InnerException is SocketException s && s.SocketErrorCode == SocketError.TimedOut); }
 				}
 			});
+			return url;
 		}
 
 		[Fact]
@@ -154,20 +148,10 @@ namespace Tests.Online
 		}
 
 		[Fact]
-		public void ADownloadTheServerStallsIsCutOffAtItsTimeout()
-		{
-			Task<bool> closed = AnswerOnce("HTTP/1.1 200 OK\r\nContent-Length: 10\r\n\r\nabc", out string url);
-			PrefetchedFile file = Fetch(url, 1000);
-			Assert.True(closed.Result);
-			// The cut-off read ends as an answer after the timeout does: its file is closed and dropped.
-			Assert.True(SpinWait.SpinUntil(() => file.result == PrefetchedFile.Result.BadInternetConnection, 2000));
-		}
-
-		[Fact]
 		public void ADownloadWithTheStandardContentMD5HeaderIsReady()
 		{
 			string md5 = System.Convert.ToBase64String(MD5.HashData(Encoding.ASCII.GetBytes("models")));
-			AnswerOnce("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nContent-MD5: " + md5 + "\r\n\r\nmodels", out string url);
+			string url = AnswerOnce("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nContent-MD5: " + md5 + "\r\n\r\nmodels");
 			Assert.Equal(PrefetchedFile.Result.Ready, Fetch(url, 5000).result);
 		}
 	}

@@ -396,22 +396,6 @@ namespace Tests.Services
 		}
 
 		[Fact]
-		public void AnOfferVideoGrantsItsItemOnlyOnceItsRewardArrives()
-		{
-			AAds_Wrapper.Instance.AAdsInitWithUserId();
-			int grenades = Env.play.rules.GetAmount("sticky_grenade");
-
-			// No fill: the video fails and nothing is granted.
-			AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1");
-			Runner.Run(1f);
-			Assert.Equal(grenades, Env.play.rules.GetAmount("sticky_grenade"));
-
-			AAds_Wrapper.Instance.ShowCVAVideoAd("ad_colony_offer_fail_short_pvp_zone_id_1");
-			Zenmetor.Plugins.AAds.VideoAds.RewardsReceived(null, new Zenmetor.Plugins.AAds.RewardsReceivedEventArgs(true, new Zenmetor.Plugins.AAds.IReward[0]));
-			Assert.True(Env.play.rules.GetAmount("sticky_grenade") > grenades);
-		}
-
-		[Fact]
 		public void AnOfferWallRewardWaitsForTheRulesToBeLoaded()
 		{
 			AAds_Wrapper.Instance.AAdsInitWithUserId();

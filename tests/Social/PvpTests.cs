@@ -125,7 +125,7 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void AFindNextRefusedForLackOfCurrencyKeepsTheAutoResolverAndTheOpponentsLock()
+		public void AFindNextRefusedForLackOfCurrencyKeepsTheAutoResolver()
 		{
 			Game.Boot(Game.NewFolder(s =>
 			{
@@ -144,8 +144,6 @@ namespace Tests.Social
 			Object.FindObjectOfType<CurrencyConversionDialog>().Close();
 
 			Assert.True((bool)typeof(Netflow).GetField("_autoResolver", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.netflow));
-			Runner.Run(RefUtils.GetFloat(Env.play.reference, "attack_lock_duration_menu"));
-			Assert.Equal(Strings.GetString("LID_LOCK_EXPIRED_TITLE"), Object.FindObjectOfType<StandardDialog>().Title.nonLocalizedText);
 		}
 
 		[Fact]

@@ -327,12 +327,6 @@ namespace Zenmetor.AssetBundles.Internal
             {
               download.watchdogFiredTimeout = true;
               result = Result.Timeout;
-              // The pending response or read then fails, and DispatchException closes the rest
-              download.httpWebRequest.Abort();
-              if (download.httpWebResponse != null)
-              {
-                download.httpWebResponse.Close();
-              }
               break;
             }
           }
