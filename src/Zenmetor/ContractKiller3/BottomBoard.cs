@@ -1,4 +1,3 @@
-#region NamespaceFiles
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +6,8 @@ using NGUIControlsLibrary;
 using UnityEngine;
 using Assert = Assertion;
 
-#endregion
-
 namespace Zenmetor.ContractKiller3
 {
-	#region GeneratedClass
 	#region BottomBoard
 	/// <summary>
 	/// Bottom tab bar. Its tab widths are laid out from the screen width, and its badges refresh
@@ -466,6 +462,5 @@ namespace Zenmetor.ContractKiller3
 		#endregion
 		#endregion
 	}
-	#endregion
 	#endregion
 }

@@ -1,14 +1,11 @@
-#region NamespaceFiles
 using System;
 using System.Linq;
 using Zenmetor.UIAnimation;
 using Action = System.Action;
 using UnityEngine;
-#endregion
 
 namespace Zenmetor.ContractKiller3
 {
-	#region GeneratedClass
 	#region ButtonBuy
 	/// <summary>
 	/// Buy button showing a price in one currency. Init must run before a press, since OnPressed
@@ -95,6 +92,5 @@ namespace Zenmetor.ContractKiller3
 		}
 		#endregion
 	}
-	#endregion
 	#endregion
 }
