@@ -311,7 +311,7 @@ namespace Zenmetor.ContractKiller3
 			// Spacing 20 and 6 tabs give 860/11 ≈ 78.2, so 1 unit is ≈78 and 2 units are ≈156.
 			var totalSpacingWidth = screenWidth - Spacing * (numItems + 1);
 			var unitButtonWidth = totalSpacingWidth / (numItems*2-1);
-			var homeButtonWidth = unitButtonWidth * 2;
+			var doubleButtonWidth = unitButtonWidth * 2;
 
 			// The layout starts at the left screen edge, with the origin at the screen centre.
 			// Each step adds one Spacing gap before the tab and half the button width on each side of
@@ -322,7 +322,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				// The tab that gets the single unit is HomeButton. All other tabs get twice that
 				// width.
-				var buttonWidth = button == HomeButton.gameObject ? unitButtonWidth : homeButtonWidth;
+				var buttonWidth = button == HomeButton.gameObject ? unitButtonWidth : doubleButtonWidth;
 
 				x += Spacing + buttonWidth / 2;
 
