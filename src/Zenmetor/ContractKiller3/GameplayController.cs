@@ -360,7 +360,7 @@ namespace Zenmetor.ContractKiller3
 
         public static GameObject GetEnemiesRagdollPrefab()
         {
-            return _instance._enemiesRagdollPrefab as GameObject;
+            return _instance._enemiesRagdollPrefab;
         }
 
         #region Data

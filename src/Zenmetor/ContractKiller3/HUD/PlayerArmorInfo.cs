@@ -6,7 +6,7 @@ namespace Zenmetor.ContractKiller3.HUD
 		{
 			// Assumes the player's destructible is an ArmoredDestructible; any other type throws
 			// here.
-			var armor = (_actor.destructible as ArmoredDestructible).GetArmor() as Armor;
+			var armor = (_actor.destructible as ArmoredDestructible).GetArmor();
 
 			// The bar hides once armor is gone or broken.
 			if ((armor != null) && (armor.GetDurability() > 0))
