@@ -175,8 +175,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			float depth;
 			bool isCorrect;
-			// The returned flag is the clipped flag from ClipPosition, not a depth test, despite
-			// the name used by callers.
+			// The returned flag is the clipped flag from ClipPosition, not a depth test.
 			hudPosition = Utils.TransformCoordFromMainCameraSpace(_hudCamera, point, out depth, out isCorrect); // isCorrect - не используется
 
 			// A point behind the camera has negative depth and is always pushed to the ellipse
@@ -189,14 +188,13 @@ namespace Zenmetor.ContractKiller3
 
 		void UpdateIcon()
 		{
-			// isZPositive here really means "was clipped": true when the marker sits on the edge
-			// and the arrow should show.
-			var isZPositive = WorldToHUD(_pointPos, ref _pos);
-			if (!isZPositive)
+			// True when the marker was clipped: it sits on the edge and the arrow should show.
+			var clipped = WorldToHUD(_pointPos, ref _pos);
+			if (!clipped)
 			{
 				Vector3 pivotIsSameToPoint = _pos;
-				isZPositive = WorldToHUD(_pointPos + LABEL_SHIFT, ref pivotIsSameToPoint);
-				if (isZPositive)
+				clipped = WorldToHUD(_pointPos + LABEL_SHIFT, ref pivotIsSameToPoint);
+				if (clipped)
 				{
 					ClipPosition(false, ref _pos);
 				}
@@ -210,7 +208,7 @@ namespace Zenmetor.ContractKiller3
 			transform.position = _pos;
 
 			var angle = 0f;
-			if (isZPositive)
+			if (clipped)
 			{
 				AllPartsSetActive(true);
 
@@ -253,7 +251,7 @@ namespace Zenmetor.ContractKiller3
 
 			// Clipped markers are drawn at 0.75 scale, on-screen ones at full size; UpdatePulse
 			// multiplies on top of this each frame.
-			transform.localScale = ( isZPositive ? OFF_SIZE : NORMAL_SIZE) * Vector3.one;
+			transform.localScale = ( clipped ? OFF_SIZE : NORMAL_SIZE) * Vector3.one;
 		}
 
 		void AllPartsSetActive(bool active)
