@@ -182,8 +182,7 @@ namespace Zenmetor.ContractKiller3
 			// edge.
 			var isZPositive = depth >= 0.0f;
 
-			var bClipped = ClipPosition(isZPositive, ref hudPosition);
-			return bClipped;
+			return ClipPosition(isZPositive, ref hudPosition);
 		}
 
 		void UpdateIcon()
