@@ -96,7 +96,7 @@ namespace Zenmetor.ContractKiller3
             DestroyExistingCameras();
             GameplayUtils.Rand.Init();
             // Negative sleep timeout keeps the screen from dimming during the mission.
-            Screen.sleepTimeout = -1;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
             StartCoroutine(LoadCoroutine());
         }
 
