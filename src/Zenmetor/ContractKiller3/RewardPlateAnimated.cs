@@ -10,18 +10,18 @@ namespace Zenmetor.ContractKiller3 {
         /// Hides the base CreatePlate; each plate's animations start later the further along its
         /// slot is.
         /// </summary>
-        public static new GameObject CreatePlate(ref int rewardPlates, List<Transform> rewardPlatesPositions, string prefabID, int amount) {
-            GameObject plateObject = RewardPlate.LoadPlate(ref rewardPlates, rewardPlatesPositions, prefabID, amount);
+        public static new GameObject CreatePlate(ref int platePosition, List<Transform> rewardPlatesPositions, string prefabID, int amount) {
+            GameObject plateObject = RewardPlate.LoadPlate(ref platePosition, rewardPlatesPositions, prefabID, amount);
 
             RewardPlateAnimated plate = plateObject.GetComponent<RewardPlateAnimated>();
 
             Zenmetor.UIAnimation.UIAnimation[] animations = plate.GetComponentsInChildren<Zenmetor.UIAnimation.UIAnimation>();
             float animationsDuration = 0f;
             foreach (Zenmetor.UIAnimation.UIAnimation animation in animations) {
-                // rewardPlates was already incremented, so the slot index is rewardPlates - 1;
+                // platePosition was already incremented, so the slot index is platePosition - 1;
                 // e.g. third plate with 0.2 delay adds 0.4 s. The counter runs after the last
                 // animation's delay.
-                animationsDuration = animation.delayAfterStart + (rewardPlates - 1) * plate.AnimationDelayPerReward;
+                animationsDuration = animation.delayAfterStart + (platePosition - 1) * plate.AnimationDelayPerReward;
                 animation.delayAfterStart = animationsDuration;
             }
                 
