@@ -374,9 +374,9 @@ namespace Zenmetor.ContractKiller3 {
 			EnemyAttackPower.label.color = isHardFightWithOpponent ? HardFightColor : NormalFightColor;
 		}
 
-		void SetupRewardPanel(int currency)
+		void SetupRewardPanel(int amount)
 		{
-			RewardValue.nonLocalizedText = currency.ToString();
+			RewardValue.nonLocalizedText = amount.ToString();
 		}
 
 		void SetupRangePanel(bool shortRange) {
