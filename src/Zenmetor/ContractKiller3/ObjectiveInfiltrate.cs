@@ -106,8 +106,8 @@ namespace Zenmetor.ContractKiller3
             // Uses the squared distance from the protagonist to the exit node, compared against
             // DISTANCE_TO_EXIT_SQR.
             UnityEngine.Vector3  playerPosition = GameplayController.PlayerController.Protagonist.transform.position;
-            float distanceToexitNode = (_exitNode.transform.position - playerPosition).sqrMagnitude;
-            return distanceToexitNode < DISTANCE_TO_EXIT_SQR;
+            float sqrDistanceToExitNode = (_exitNode.transform.position - playerPosition).sqrMagnitude;
+            return sqrDistanceToExitNode < DISTANCE_TO_EXIT_SQR;
         }
     }
 }
