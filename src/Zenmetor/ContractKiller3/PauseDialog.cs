@@ -124,8 +124,8 @@ namespace Zenmetor.ContractKiller3
 				}
 			}
 			
-			var ti = ObjectiveLabel.gameObject.AddMissingComponent<Zenmetor.UIAnimation.UIAnimationTypingTextWithSticking>();
-            ti.Setup(0.4f, 0.2f, 0.5f, 1f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).ForcePlay();
+			var typingAnimation = ObjectiveLabel.gameObject.AddMissingComponent<Zenmetor.UIAnimation.UIAnimationTypingTextWithSticking>();
+            typingAnimation.Setup(0.4f, 0.2f, 0.5f, 1f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).ForcePlay();
         }
 
 		public override void Show()
