@@ -244,8 +244,8 @@ namespace Zenmetor.ContractKiller3
 
         protected void RemoveAllLinksOnPlayerNode(UnitNode unlinkNode)
         {
-            var objs = GetRoomNodes().GetAll(new NodeTypeSpecification<PlayerNode>());
-            foreach (PlayerNode node in objs)
+            var playerNodes = GetRoomNodes().GetAll(new NodeTypeSpecification<PlayerNode>());
+            foreach (PlayerNode node in playerNodes)
             {
                 // Only the last matching link per node is removed, which covers nodes with at most
                 // one link to the given node.
