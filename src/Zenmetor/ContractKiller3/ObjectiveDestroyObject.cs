@@ -40,8 +40,8 @@ namespace Zenmetor.ContractKiller3
         {
             param = param.Substring(1);
             int result = 0;            
-            bool succsess = int.TryParse(param, out result);
-            Assertion.Check(succsess, "Can't parce price \"{0}\" to int!", param);
+            bool parsed = int.TryParse(param, out result);
+            Assertion.Check(parsed, "Can't parce price \"{0}\" to int!", param);
             return result;
         }
 
