@@ -54,8 +54,7 @@ namespace Zenmetor.ContractKiller3
 			GameMessenger.Get<MessageLeaderboardsUpdated>().Subscribe(this);
 
 			string id = _storeItem.Get_item_id();
-			var weapon = Env.play.reference.Get<EntityRef>(id);
-			_weapon = weapon as PlayerWeaponRef;
+			_weapon = Env.play.reference.Get<EntityRef>(id) as PlayerWeaponRef;
 			// The store model is loaded only from an up-to-date bundle.
 			if (_bundleStatus == DLC.AssetBundlePack.Status.UpToDate)
 			{
@@ -101,8 +100,7 @@ namespace Zenmetor.ContractKiller3
 
 			ModelRotator.gameObject.SetActive(true);
 
-			var localized_name = Env.play.GetLocalizedName(_storeItem);
-			ItemName.nonLocalizedText = localized_name;
+			ItemName.nonLocalizedText = Env.play.GetLocalizedName(_storeItem);
 
 			UpdatePower();
 			UpdateTier();
