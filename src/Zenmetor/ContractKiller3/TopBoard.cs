@@ -173,13 +173,13 @@ namespace Zenmetor.ContractKiller3 {
         /// </summary>
         void UpdateExp() {
             int playerLvl = -1;
-            float offset = 0.5f;
+            float progress = 0.5f;
 
             if(Env.flags.Has(EnvFlags.GameServicesStarted)) {
                 playerLvl = Env.play.rules.GetPlayerLevel();
-                offset = Env.play.GetLevelProgress();
+                progress = Env.play.GetLevelProgress();
             }
-            ExpProgressBar.value = offset;
+            ExpProgressBar.value = progress;
             LvlLabel.nonLocalizedText = Strings.GetStringFormat("LID_PLAYER_LEVEL", playerLvl);
         }
 
@@ -229,8 +229,8 @@ namespace Zenmetor.ContractKiller3 {
 
         void UpdateEnergy(int amount) {
             // The label is set here only when energy is at or above the max.
-            bool canCharge = (amount >= Env.play.rules.GetMaxEnergy());
-            if(canCharge) {
+            bool isFull = (amount >= Env.play.rules.GetMaxEnergy());
+            if(isFull) {
                 EnergyTimer.Label.nonLocalizedText = Strings.GetString("LID_FULL");
             }
         }
