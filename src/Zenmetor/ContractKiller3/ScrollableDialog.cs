@@ -31,15 +31,15 @@ namespace Zenmetor.ContractKiller3
             menu.Title.nonLocalizedText = title;
             menu.Message.nonLocalizedText = message;
 
-            var mLabel = menu.Message.GetComponent<UILabel>();
-            var mCollider = menu.Message.GetComponent<BoxCollider>();
+            var label = menu.Message.GetComponent<UILabel>();
+            var boxCollider = menu.Message.GetComponent<BoxCollider>();
             // The box collider is resized to the label's size after the text is set, so dragging
             // anywhere on the text scrolls it. Its centre is moved down by half the height because
             // the label grows downward from its top.
-            mCollider.size = new Vector3(mLabel.width, mLabel.height);
-            Vector3 v = mCollider.center;
-            v.y = -(mLabel.height / 2f);
-            mCollider.center = v;
+            boxCollider.size = new Vector3(label.width, label.height);
+            Vector3 v = boxCollider.center;
+            v.y = -(label.height / 2f);
+            boxCollider.center = v;
 
             // The panel is marked static and then refreshed once, so widget positions are computed
             // with the new text.
