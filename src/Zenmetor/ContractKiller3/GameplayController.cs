@@ -42,7 +42,7 @@ namespace Zenmetor.ContractKiller3
             // return also skips analytics and the amount-changed message.
             if (TutorialProps.IgnoreItemConsuming && !showTutorialOnConsume)
             {
-                LoggerSingleton<Services.Tutorial.Logger>.Warn("Consuming of item \"{0}\" was skipped due to tutorial in progress", itemId);
+                Services.Tutorial.Logger.Warn("Consuming of item \"{0}\" was skipped due to tutorial in progress", itemId);
                 return;
             }
 

@@ -89,7 +89,7 @@ namespace Zenmetor.ContractKiller3
 			else
 			{
 				_allEntries = null;
-				LoggerSingleton<AppLogger>.Error("Get GetLeaderboardEntriesByRankRange failed. {0}", message.response.description);
+				AppLogger.Error("Get GetLeaderboardEntriesByRankRange failed. {0}", message.response.description);
 
 				loadingPlate.SetActive(false);
 				errorPlate.SetActive(true);
@@ -117,7 +117,7 @@ namespace Zenmetor.ContractKiller3
 			else
 			{
 				_playerEntry = null;
-				LoggerSingleton<AppLogger>.Error("Get GetLeaderboardEntriesByRankRange failed. {0}", message.response.description);
+				AppLogger.Error("Get GetLeaderboardEntriesByRankRange failed. {0}", message.response.description);
 			}
 
 			// The callback runs on failure too, receiving null.

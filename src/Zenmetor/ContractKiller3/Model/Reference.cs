@@ -116,7 +116,7 @@ namespace Zenmetor.ContractKiller3.Model
 			T entity = Find<T>(id);
 			if (entity == null)
 			{
-				LoggerSingleton<AppLogger>.Error("Not found reference id: {0} for: {1}", id, typeof(T).Name);
+				AppLogger.Error("Not found reference id: {0} for: {1}", id, typeof(T).Name);
 			}
 			return entity;
 		}

@@ -81,7 +81,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		public void PurchaseIAP(IAPRef iap)
 		{
 			float iap_price = iap.Get_default_price();
-			LoggerSingleton<AppLogger>.Info("Trying to buy iap: {0} product: {1} price: {2}", iap.id, iap.Get_product_id(), iap_price);
+			AppLogger.Info("Trying to buy iap: {0} product: {1} price: {2}", iap.id, iap.Get_product_id(), iap_price);
 			_gameState.PlayerData.IAPsPurchased += 1;
 			_gameState.PlayerData.RealMoneySpent += iap_price;
 			StoreItemRef storeItem = this.reference.Get<StoreItemRef>(iap.Get_store_item_id());
@@ -607,12 +607,12 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			// first - remove active mission ID from the previous game
 			if (_gameState.ActiveMissionID != null)
 			{
-				LoggerSingleton<Logger>.Info("ActiveMissionID was set to {0}, resetting...", _gameState.ActiveMissionID);
+				Logger.Info("ActiveMissionID was set to {0}, resetting...", _gameState.ActiveMissionID);
 				_gameState.ActiveMissionID = null;
 			}
 			if (_gameState.ActiveDuelData != null)
 			{
-				LoggerSingleton<Logger>.Info("Active duel present, opponentId = {0}, resetting...", _gameState.ActiveDuelData.opponentId);
+				Logger.Info("Active duel present, opponentId = {0}, resetting...", _gameState.ActiveDuelData.opponentId);
 				_gameState.ActiveDuelData = null;
 			}
 		}
@@ -684,7 +684,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				}
 				_gameState.consecutivePvpFinds = 0;		// engage opponent, reset the find price					
 			}
-			LoggerSingleton<Logger>.Info("Mission {0} started", missionID);
+			Logger.Info("Mission {0} started", missionID);
 			_gameState.ActiveMissionID = missionID;
 			_gameState.LastPlayedMissionID = missionID;
 		}
@@ -965,7 +965,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public void FinishMission(bool win, bool offerVideoAvailable, DateTime completeTime)
 		{
-			LoggerSingleton<Logger>.Info("Mission finished: {0}", _gameState.ActiveMissionID);
+			Logger.Info("Mission finished: {0}", _gameState.ActiveMissionID);
 			MissionRef mission = _ref.Get<MissionRef>(_gameState.ActiveMissionID);
 			if (win)
 			{
@@ -1021,7 +1021,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public void StartDuel(string mailID, DateTime startTime)
 		{
-			LoggerSingleton<Logger>.Info("Duel with  {0} started, mailId = {1}", _gameState.ActiveDuelData.opponentId, mailID);
+			Logger.Info("Duel with  {0} started, mailId = {1}", _gameState.ActiveDuelData.opponentId, mailID);
 			_gameState.ActiveDuelData.revengeMailId = mailID;
 			_gameState.consecutivePvpFinds = 0;		// engage opponent, reset the find price
 
@@ -1048,7 +1048,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public void FinishDuel(RewardData reward, bool offerVideoAvailable, DateTime now)
 		{
-			LoggerSingleton<Logger>.Info("Duel finished, reward: {0}", reward);
+			Logger.Info("Duel finished, reward: {0}", reward);
 			if (reward.Win)
 			{
 				_gameState.pvpWinPoints += RefUtils.GetInt(_ref, "vp_win");
@@ -1429,7 +1429,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public void GiveReward(RewardRef reward, DateTime now)
 		{
-			LoggerSingleton<Logger>.Info("Got reward: {0}", reward.id);
+			Logger.Info("Got reward: {0}", reward.id);
 			AddCurrency(reward.sc, CountableItem.Type.sc, CurrencySource.GAME);
 			AddCurrency(reward.hc, CountableItem.Type.hc, CurrencySource.GAME);
 			AddCurrency(reward.tc, CountableItem.Type.tc, CurrencySource.GAME);
