@@ -102,7 +102,7 @@ public static class Env
 	{
 		LoadingLogger.Info("Env.Startup");
 		UnityEngine.Application.targetFrameRate = 60;
-		UnityEngine.Screen.sleepTimeout = (-1);
+		UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 		props = GameProperties.Load();
 		if (flags.Has(EnvFlags.EnvRunning))
 		{
