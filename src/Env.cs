@@ -509,8 +509,7 @@ public static class Env
 		}
 		// The list is copied because a service update may start or shut down services, and
 		// changing the list during iteration would throw.
-		Service[] array = services.ToArray();
-		foreach (Service service in array)
+		foreach (Service service in services.ToArray())
 		{
 			service.Update();
 		}
@@ -523,8 +522,7 @@ public static class Env
 		{
 			return;
 		}
-		Service[] array = services.ToArray();
-		foreach (Service service in array)
+		foreach (Service service in services.ToArray())
 		{
 			service.OnApplicationPause(pause);
 		}
@@ -552,8 +550,7 @@ public static class Env
 		{
 			return;
 		}
-		Service[] array = services.ToArray();
-		foreach (Service service in array)
+		foreach (Service service in services.ToArray())
 		{
 			service.DrawUnityGUI();
 		}
