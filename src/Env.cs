@@ -564,20 +564,20 @@ public static class Env
 	public static T StartupService<T>() where T : Service
 	{
 		LoadingLogger.Info("Env.StartupService " + typeof(T));
-		T val = services.OfType<T>().FirstOrDefault();
-		if (val == null)
+		T service = services.OfType<T>().FirstOrDefault();
+		if (service == null)
 		{
 			// The service is registered before StartUp runs, so it already receives Update and
 			// pause calls if StartUp triggers them.
-			val = (T)Activator.CreateInstance(typeof(T));
-			services.Add(val);
-			val.StartUp();
+			service = (T)Activator.CreateInstance(typeof(T));
+			services.Add(service);
+			service.StartUp();
 		}
 		else
 		{
 			throw new Exception("Services cannot be runned twice");
 		}
-		return val;
+		return service;
 	}
 
 	/// <summary>
