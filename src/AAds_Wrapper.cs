@@ -381,7 +381,7 @@ public class AAds_Wrapper
 
         TimeSpan timeSinceLastAdShown = DateTime.Now - lastAdShownTime;
 
-        TimeSpan adDelayTimespan = new TimeSpan((long)(int.Parse(AJavaTools.Properties.GetProperty("AADS_INTERSTITIAL_TIMEOUT_SECONDS", "600")) * TimeSpan.TicksPerSecond));
+        TimeSpan adDelayTimespan = new TimeSpan(int.Parse(AJavaTools.Properties.GetProperty("AADS_INTERSTITIAL_TIMEOUT_SECONDS", "600")) * TimeSpan.TicksPerSecond);
 
         Debug.Log("DDD: isFacebookAdDelayComplete() - timeSinceLastAdShown.TotalMinutes = " + timeSinceLastAdShown.TotalMinutes + " adDelayTimespan = " + adDelayTimespan.TotalMinutes);
 
@@ -443,7 +443,7 @@ public class AAds_Wrapper
             ADebug.LogError("DDD: AAds_Wrapper.RewardItem -> " + item);
             notCVA = false;
             StoreItemRef i = Env.play.rules.reference.Get<StoreItemRef>(item);
-            SendReward(new Cheat { addHC = (int)i.price_HC });
+            SendReward(new Cheat { addHC = i.price_HC });
             Env.play.RewardItem(i, CountableItem.Type.hc);
         }
     }
