@@ -442,9 +442,9 @@ public class AAds_Wrapper
         {
             ADebug.LogError("DDD: AAds_Wrapper.RewardItem -> " + item);
             notCVA = false;
-            StoreItemRef i = Env.play.rules.reference.Get<StoreItemRef>(item);
-            SendReward(new Cheat { addHC = i.price_HC });
-            Env.play.RewardItem(i, CountableItem.Type.hc);
+            StoreItemRef storeItem = Env.play.rules.reference.Get<StoreItemRef>(item);
+            SendReward(new Cheat { addHC = storeItem.price_HC });
+            Env.play.RewardItem(storeItem, CountableItem.Type.hc);
         }
     }
 
