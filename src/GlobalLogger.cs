@@ -5,6 +5,6 @@ public class GlobalLogger : LoggerSingleton<GlobalLogger>
 {
 	public GlobalLogger()
 	{
-		LoggerSingleton<GlobalLogger>.SetLoggerName("GlobalLogger");
+		SetLoggerName("GlobalLogger");
 	}
 }

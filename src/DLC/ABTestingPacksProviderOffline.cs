@@ -109,7 +109,7 @@ namespace DLC
             var pack = Env.play.reference.Get<PackRef>(packId);
             if (pack == null)
             {
-                LoggerSingleton<AppLogger>.Error("Can not find pack with id {0}", packId);
+                AppLogger.Error("Can not find pack with id {0}", packId);
                 // -1 marks a pack missing from the reference data. Callers get this value instead
                 // of an exception.
                 return -1;

@@ -45,7 +45,7 @@ namespace Assets.Scripts.Services.Network
       catch(Exception ex)
       {
         // Logging failures are swallowed so a file error never breaks the command flow.
-        LoggerSingleton<GlobalLogger>.Error("Session writer error: {0}", ex.Message);
+        GlobalLogger.Error("Session writer error: {0}", ex.Message);
       }
     }
 
