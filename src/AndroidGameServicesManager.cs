@@ -143,7 +143,7 @@ public class AndroidGameServicesManager
 	
 	private IEnumerator AmazonInit()
 	{
-		Amazon.Init((Amazon.GameCircleFeatures) 7, 12.0f);
+		Amazon.Init(Amazon.GameCircleFeatures.Achievements | Amazon.GameCircleFeatures.Leaderboards | Amazon.GameCircleFeatures.Whispersync, 12.0f);
 		
 		// Polls once per frame with no timeout, so if the data never loads the pop-up location is
 		// never set.
