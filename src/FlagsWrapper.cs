@@ -46,14 +46,12 @@ public class FlagsWrapper<T> where T : struct
 
 	public void Reset(T mask)
 	{
-		var num = (int)(object)mask;
-		iFlags &= ~num;
+		iFlags &= ~(int)(object)mask;
 	}
 
 	public void Toggle(T mask)
 	{
-		var num = (int)(object)mask;
-		iFlags ^= num;
+		iFlags ^= (int)(object)mask;
 	}
 
 	public T Get()
