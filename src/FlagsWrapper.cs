@@ -22,9 +22,9 @@ public class FlagsWrapper<T> where T : struct
 
 	public bool Has(T mask)
 	{
-		var num = (int)(object)mask;
+		var bits = (int)(object)mask;
 		// Has is true only when every bit of the mask is set. A zero mask always returns true.
-		return (iFlags & num) == num;
+		return (iFlags & bits) == bits;
 	}
 
 	public void Set(T mask)
