@@ -38,8 +38,7 @@ public class ACS_Wrapper
 
     private void OnCustomerSupportNotificationReceived(object sender, NotificationReceivedEventArgs e)
     {
-        int count = e.NotificationCount;
-        _instance._notifCount = count;
+        _instance._notifCount = e.NotificationCount;
     }
 
     /// <summary>
