@@ -138,21 +138,21 @@ namespace DLC
             if (_packsToLoad.Count > 0)
             {
                 // A stack, so packs load in reverse order of adding.
-                var bundle = _packsToLoad.Pop();
-                bundle.Load();
-                packIDOnLoad = bundle.id;
+                var pack = _packsToLoad.Pop();
+                pack.Load();
+                packIDOnLoad = pack.id;
                 // Subscribed after Load, for this load only: the handler removes itself, and chains
                 // the next pack only while this one is still the pack on load (a failure clears it).
                 Action onLoaded = null;
                 onLoaded = () =>
                 {
-                    bundle.OnSuccess -= onLoaded;
-                    if (packIDOnLoad == bundle.id)
+                    pack.OnSuccess -= onLoaded;
+                    if (packIDOnLoad == pack.id)
                     {
                         LoadNextPack();
                     }
                 };
-                bundle.OnSuccess += onLoaded;
+                pack.OnSuccess += onLoaded;
             }
         }
 
