@@ -609,10 +609,10 @@ public class AndroidGameServicesManager
 		string level = saveDescriptor.Substring(startIndex, length);
 		
 		ADebug.Log("DDD: GetLevelFromSaveDescriptor(" + saveDescriptor + ") - TryParse(" + level + ", out)");
-		int levelID = -1;
-		if (Int32.TryParse(level, out levelID))
+		int levelNumber = -1;
+		if (Int32.TryParse(level, out levelNumber))
 		{
-			return levelID;
+			return levelNumber;
 		}
 		
 		return -1;
