@@ -512,14 +512,14 @@ namespace Services
         public CategoryRef GetStoreCategoryForWeaponType(WeaponType type)
         {
             List<StoreItemRef> storeItems = reference.GetAll<StoreItemRef>();
-            foreach (StoreItemRef ii in storeItems) {
+            foreach (StoreItemRef storeItem in storeItems) {
 
-                CategoryRef cat = GetItemCategoty(ii);
-                if(cat != null && cat.in_store)
+                CategoryRef category = GetItemCategoty(storeItem);
+                if(category != null && category.in_store)
                 {
-                    var weaponItem = Env.play.reference.Find<PlayerWeaponRef> (ii.Get_item_id());
+                    var weaponItem = Env.play.reference.Find<PlayerWeaponRef> (storeItem.Get_item_id());
                     if (weaponItem != null && weaponItem.type == type) {
-                        return cat;
+                        return category;
                     }
                 }
             }
@@ -633,8 +633,8 @@ namespace Services
                     return true;
             }
 
-            string musBuy = item.Get_hidden_after_mission();
-            string musNotBuy = item.Get_hidden_before_mission();
+            string hiddenAfterMission = item.Get_hidden_after_mission();
+            string hiddenBeforeMission = item.Get_hidden_before_mission();
 
             // A redirect item stays visible while a visible, in-store mystery box, item pack or
             // the current event contains it, even if it is marked hidden.
@@ -652,7 +652,7 @@ namespace Services
 
             // An item is hidden if it is flagged hidden, if its hide-after mission is completed,
             // or if its hide-before mission is not yet completed.
-            return item.Get_hidden() || (!string.IsNullOrEmpty(musBuy) && rules.IsMissionCompleted(musBuy)) || (!string.IsNullOrEmpty(musNotBuy) && !rules.IsMissionCompleted(musNotBuy));
+            return item.Get_hidden() || (!string.IsNullOrEmpty(hiddenAfterMission) && rules.IsMissionCompleted(hiddenAfterMission)) || (!string.IsNullOrEmpty(hiddenBeforeMission) && !rules.IsMissionCompleted(hiddenBeforeMission));
         }
 
         public MysteryBoxRef GetMysteryBoxWithContent(StoreItemRef item)
@@ -663,17 +663,17 @@ namespace Services
             {
                 return null;
             }
-            foreach(MysteryBoxRef a in reference.GetAll<MysteryBoxRef>())
+            foreach(MysteryBoxRef box in reference.GetAll<MysteryBoxRef>())
             {
-                if(IsHiddenInStore(a))
+                if(IsHiddenInStore(box))
                     continue;
 
-                if (!reference.Get<CategoryRef>(a.Get_category_id()).in_store)
+                if (!reference.Get<CategoryRef>(box.Get_category_id()).in_store)
                     continue;
 
-                if (a.items.Exists(i=>i.storeItemId == item.id))
+                if (box.items.Exists(i=>i.storeItemId == item.id))
                 {
-                    return a;
+                    return box;
                 }
             }
             return null;
@@ -700,17 +700,17 @@ namespace Services
                 return null;
             }
             
-            foreach (ItemPackRef iP in reference.GetAll<ItemPackRef>())
+            foreach (ItemPackRef itemPack in reference.GetAll<ItemPackRef>())
             {
-                if (IsHiddenInStore (iP))
+                if (IsHiddenInStore (itemPack))
                     continue;
                 
-                if (!reference.Get<CategoryRef> (iP.Get_category_id ()).in_store)
+                if (!reference.Get<CategoryRef> (itemPack.Get_category_id ()).in_store)
                     continue;
                 
-                if (iP.store_item_ids.Contains (item.id))
+                if (itemPack.store_item_ids.Contains (item.id))
                 {
-                    return iP;
+                    return itemPack;
                 }
             }
             return null;
@@ -722,9 +722,9 @@ namespace Services
         /// </summary>
         public bool IsItemPackAvailable (ItemPackRef itemPack)
         {
-            foreach (string soreItemID in itemPack.store_item_ids)
+            foreach (string storeItemId in itemPack.store_item_ids)
             {
-                StoreItemRef store = reference.Get<StoreItemRef>(soreItemID);
+                StoreItemRef store = reference.Get<StoreItemRef>(storeItemId);
 
                 EntityRef itemRef = reference.Get<EntityRef>(store.Get_item_id());
 
@@ -1429,17 +1429,17 @@ namespace Services
                         {
                             DialogWait.HideModal();
 
-                            var List = new List<KeyValuePair<string, Action>>();
+                            var drops = new List<KeyValuePair<string, Action>>();
 
                             foreach(var rewardName in s.droppedItems){
                                 StoreItemRef rewardItem = reference.Get<StoreItemRef>(rewardName);
                                 Action action = delegate {
                                     rules.GiveRewardForMysteryBox(rewardItem.id);
                                 };
-                                List.Add(new KeyValuePair<string, Action>(rewardName, action));
+                                drops.Add(new KeyValuePair<string, Action>(rewardName, action));
                             }
 
-                            LangUtils.InvokeEvent(onComplete, List);
+                            LangUtils.InvokeEvent(onComplete, drops);
 
                             Env.netflow.EnableAutoResolver();
 
@@ -2251,13 +2251,13 @@ namespace Services
         /// </summary>
         string GetStatName(bool win)
         {
-            string cimc = string.Empty;
+            string prefix = string.Empty;
             if(win)
-                cimc = "complete_mission_";
+                prefix = "complete_mission_";
             else
-                cimc = "failure_mission_";
+                prefix = "failure_mission_";
 
-            return cimc + reference.Get<MissionRef>(rules.gameState.LastPlayedMissionID).order_number.ToString();
+            return prefix + reference.Get<MissionRef>(rules.gameState.LastPlayedMissionID).order_number.ToString();
         }
 
         bool IsFirstWinMissionSession()
