@@ -78,8 +78,7 @@ namespace Services
         {
             // Encoding and decoding through JSON gives a deep copy that is separate from the live
             // rules state.
-            var cloneState = JSONCodec.Decode<GameState> (JSONCodec.Encode (rules.gameState,true));
-            return cloneState;
+            return JSONCodec.Decode<GameState> (JSONCodec.Encode (rules.gameState,true));
         }
 
         public void AddPurchaisedIAP(IAPRef iap)
@@ -756,7 +755,7 @@ namespace Services
 
                     if (IsItemPackAvailable(itemPack1) && IsItemPackAvailable(itemPack2))
                     {
-                        return itemRef as LimitedTimeOfferRef;
+                        return limitedTimeOfferRef;
                     }
                 }
             }
@@ -1022,7 +1021,7 @@ namespace Services
             {
                 // Suffered damage is floored before it is subtracted. For example, a durability of
                 // 10 with 3.7 damage leaves 7 hits.
-                remainingHits -= Mathf.FloorToInt((float)armorData.SufferedDamage);
+                remainingHits -= Mathf.FloorToInt(armorData.SufferedDamage);
             }
             return remainingHits;
         }
@@ -1806,8 +1805,7 @@ namespace Services
             // Ignore rewards for earlier events
             if (eventName != rules.gameState.PlayerData.CurrentEventName)
             {
-                var telbeto = zenmetor.Telbeto.Telbeto.Instance;
-                telbeto.MarkMailAsRead (mailID, (s)=>{}, TelbetoMailTimeout);
+                zenmetor.Telbeto.Telbeto.Instance.MarkMailAsRead (mailID, (s)=>{}, TelbetoMailTimeout);
                 return;
             }
 
