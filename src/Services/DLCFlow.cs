@@ -93,10 +93,9 @@ namespace Services
         /// </summary>
         private void UpdateState()
         {
-            DLCFlow.State state = _state;
             // Progress is logged every frame while in Load, before checking completion, so the
             // last frame of loading is logged too.
-            if (state == DLCFlow.State.Load)
+            if (_state == DLCFlow.State.Load)
             {
                 UpdateLoading();
             }
@@ -357,10 +356,9 @@ namespace Services
 				error,
 				_state
 			});
-            DLCFlow.State state = _state;
             // Only a loading failure offers the player a retry; errors in other states just stop
             // in Error.
-            if (state == DLCFlow.State.Load)
+            if (_state == DLCFlow.State.Load)
             {
                 OnLoadingError();
             }
