@@ -72,7 +72,7 @@ namespace Services
 			_dlc = new DLC.DLC();
             // Any DLC error moves the flow to Error, which has no transition out; only the retry
             // dialog during loading or a new StartGame resumes it.
-            _dlc.OnError += new Action<global::Zenmetor.AssetBundles.IndexInfo.Error>(OnError);
+            _dlc.OnError += OnError;
         }
 
         public void StartGame(bool processLocalizationOnly, Action onGameStateSequenceCompleted)
@@ -241,7 +241,7 @@ namespace Services
         /// </summary>
         private void CheckStatus()
         {
-			_dlc.Check(new Action(OnCheckStatusComplete));
+			_dlc.Check(OnCheckStatusComplete);
         }
 
         private void CollectPacksForLoading()
@@ -338,7 +338,7 @@ namespace Services
 
         private void Load()
         {
-			_dlc.Load(new Action(OnLoadComplete));
+			_dlc.Load(OnLoadComplete);
         }
 
         /// <summary>
