@@ -262,8 +262,8 @@ namespace Services
             {
                 while (enumerator.MoveNext())
                 {
-                    string current = enumerator.Current;
-                    string pack_id = Env.play.reference.Get<PlayerWeaponRef>(current).pack_id;
+                    string weaponId = enumerator.Current;
+                    string pack_id = Env.play.reference.Get<PlayerWeaponRef>(weaponId).pack_id;
                     if (pack_id != null && pack_id.Length > 0)
                     {
                         DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
@@ -273,7 +273,7 @@ namespace Services
                         {
                             LoggerSingleton<DLCFlow.Logger>.Info("weapon \"{0}\" in inventory, but it's pack \"{1}\" is not present -> will be loaded", new object[]
 							{
-								current,
+								weaponId,
 								pack_id
 							});
 							_dlc.AddPackToLoad(pack_id);
@@ -291,9 +291,9 @@ namespace Services
         private void CollectPacksFromStore()
         {
             List<StoreItemRef> all = Env.play.reference.GetAll<StoreItemRef>();
-            foreach (StoreItemRef current in all)
+            foreach (StoreItemRef storeItem in all)
             {
-                string pack_id = current.Get_pack_id();
+                string pack_id = storeItem.Get_pack_id();
                 if (pack_id != null && pack_id.Length > 0)
                 {
                     DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
@@ -301,7 +301,7 @@ namespace Services
                     {
                         LoggerSingleton<DLCFlow.Logger>.Info("Store item \"{0}\" uses pack \"{1}\" -> will be loaded", new object[]
 						{
-							current.id,
+							storeItem.id,
 							pack_id
 						});
 						_dlc.AddPackToLoad(pack_id);
@@ -320,19 +320,19 @@ namespace Services
             List<PackRef> all = Env.play.reference.GetAll<PackRef>();
             List<PackRef> localizationPacks = all.FindAll((PackRef pack) => pack.IsLocalization());
             string locale = Zenmetor.Localization.Strings.Locale;
-            PackRef pack2 = localizationPacks.Find((PackRef pack) => pack.ContainsLocale(locale));
-            if (pack2 == null)
+            PackRef localizationPack = localizationPacks.Find((PackRef pack) => pack.ContainsLocale(locale));
+            if (localizationPack == null)
             {
                 LoggerSingleton<DLCFlow.Logger>.Warn("Locale \"{0}\" was not found, using default \"{1}\"", new object[]
 				{
 					locale,
 					"en"
 				});
-                pack2 = localizationPacks.Find((PackRef pack) => pack.ContainsLocale("en"));
+                localizationPack = localizationPacks.Find((PackRef pack) => pack.ContainsLocale("en"));
             }
-			// If no localization pack contains the locale or "en", pack2 is null here and this
+			// If no localization pack contains the locale or "en", localizationPack is null here and this
 			// line throws.
-			_dlc.AddPackToLoad(pack2.id);
+			_dlc.AddPackToLoad(localizationPack.id);
             CompleteState();
         }
 
