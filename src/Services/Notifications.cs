@@ -144,11 +144,11 @@ namespace Services
 			{
 				BaseDescriptor equippedBase = Env.play.GetEquippedBaseDescriptor();
 				// Supply still missing before full. Example: 40% full with cap 500 leaves 300.
-				float _supplyToEmpty = (1 - Env.supplyCollector.supplyPercent) * equippedBase.supply_cap;
+				float supplyToEmpty = (1 - Env.supplyCollector.supplyPercent) * equippedBase.supply_cap;
 				// Generation is per hour, so it is turned into per second. Example: 300 at 360 per
 				// hour (0.1 per second) gives 3000 seconds.
-				int timeToEmpty = (int)(_supplyToEmpty / (equippedBase.tc_generation_per_hour/3600f));
-				CreateLocalDeviceNotification(Strings.GetParticularString("Local notification", "LID_3C_SUPPLY_IS_FULL"), new TimeSpan(0, 0, (int) timeToEmpty));
+				int timeToEmpty = (int)(supplyToEmpty / (equippedBase.tc_generation_per_hour/3600f));
+				CreateLocalDeviceNotification(Strings.GetParticularString("Local notification", "LID_3C_SUPPLY_IS_FULL"), new TimeSpan(0, 0, timeToEmpty));
 			}			
 			if (! Env.energy.Full)
 			{							
