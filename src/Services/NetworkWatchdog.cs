@@ -49,8 +49,7 @@ namespace Services
 				responceOnError += specialAction;
 			}
 
-			string info = description.printoutUI;
-			if( string.IsNullOrEmpty( info ) )
+			if( string.IsNullOrEmpty( description.printoutUI ) )
 			{
 				_activeDialog = NetworkErrorDialog.Create( description.caption, description.message, description.dialogType, responceOnError );
 			}
