@@ -188,17 +188,17 @@ namespace Zenmetor.AssetBundles.Internal
     {
       try
       {
-        WebRequest httpWebRequest = WebRequest.Create(remoteURL);
-        if (httpWebRequest is HttpWebRequest)
+        WebRequest webRequest = WebRequest.Create(remoteURL);
+        if (webRequest is HttpWebRequest)
         {
-          HttpWebRequest httpWebRequest2 = ((HttpWebRequest)httpWebRequest);
-          httpWebRequest2.AllowAutoRedirect = false;
-          httpWebRequest2.KeepAlive = false;
-          return httpWebRequest2;
+          HttpWebRequest httpWebRequest = (HttpWebRequest)webRequest;
+          httpWebRequest.AllowAutoRedirect = false;
+          httpWebRequest.KeepAlive = false;
+          return httpWebRequest;
         }
         else
         {
-          string message = string.Format("{0} does not implement request for header to \"{1}\" by use of {2}", GetType().Name, remoteURL, httpWebRequest.GetType().Name);
+          string message = string.Format("{0} does not implement request for header to \"{1}\" by use of {2}", GetType().Name, remoteURL, webRequest.GetType().Name);
           Assertion.Fail(message);
           throw new NotImplementedException(message);
         }
