@@ -240,9 +240,9 @@ namespace Zenmetor.AssetBundles.Internal
           {
             download.fileStream.Close();
           }
-          catch (Exception exception2)
+          catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Error("DispatchException - While closing file stream caught exception:\n\n{0}\n\n", exception2.ToString());
+            LoggerSingleton<Logger>.Error("DispatchException - While closing file stream caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
         
@@ -252,9 +252,9 @@ namespace Zenmetor.AssetBundles.Internal
           {
             download.httpWebResponseStream.Close();
           }
-          catch (Exception exception2)
+          catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Warn("DispatchException - While closing response stream caught exception:\n\n{0}\n\n", exception2.ToString());
+            LoggerSingleton<Logger>.Warn("DispatchException - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
 
@@ -264,9 +264,9 @@ namespace Zenmetor.AssetBundles.Internal
           {
             download.httpWebResponse.Close();
           }
-          catch (Exception exception2)
+          catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Warn("DispatchException - While closing response caught exception:\n\n{0}\n\n", exception2.ToString());
+            LoggerSingleton<Logger>.Warn("DispatchException - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
 
@@ -586,9 +586,9 @@ namespace Zenmetor.AssetBundles.Internal
                 {
                   download.httpWebResponseStream.Close();
                 }
-                catch (Exception exception2)
+                catch (Exception closeException)
                 {
-                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response stream caught exception:\n\n{0}\n\n", exception2.ToString());
+                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
                 }
               }
 
@@ -599,9 +599,9 @@ namespace Zenmetor.AssetBundles.Internal
                 {
                   download.httpWebResponse.Close();
                 }
-                catch (Exception exception2)
+                catch (Exception closeException)
                 {
-                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response caught exception:\n\n{0}\n\n", exception2.ToString());
+                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
                 }
               }
 
