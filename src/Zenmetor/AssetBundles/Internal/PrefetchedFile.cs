@@ -297,14 +297,14 @@ namespace Zenmetor.AssetBundles.Internal
       this.result = result;
     }
 
-    private void MaintainWatchdog(object obj)
+    private void MaintainWatchdog(object state)
     {
-      Assertion.Check(obj is Download, "MaintainWatchdog - Parameter is of wrong type");
-      Download download = ((Download)obj);    
-      int test = 500;
+      Assertion.Check(state is Download, "MaintainWatchdog - Parameter is of wrong type");
+      Download download = (Download)state;    
+      int intervalMs = 500;
       while (true)
       {
-        Thread.Sleep(test);
+        Thread.Sleep(intervalMs);
 
         lock (download.watchdogLock)
         {
@@ -315,9 +315,9 @@ namespace Zenmetor.AssetBundles.Internal
 
           if (!download.watchdogShouldBeSuspended)
           {
-            if (download.watchdogTimeout <= int.MaxValue - test)
+            if (download.watchdogTimeout <= int.MaxValue - intervalMs)
             {
-              download.watchdogTimeout += test;
+              download.watchdogTimeout += intervalMs;
             }
             else
             {
