@@ -460,7 +460,7 @@ namespace Zenmetor.AssetBundles.Internal
         try
         {
           download = (Download)asyncResult.AsyncState;
-          download.httpWebResponse = ((HttpWebResponse)download.httpWebRequest.EndGetResponse(asyncResult));
+          download.httpWebResponse = (HttpWebResponse)download.httpWebRequest.EndGetResponse(asyncResult);
           consumeHttpWebResponse(download.httpWebResponse);
         }
         catch (Exception exception)
@@ -468,7 +468,7 @@ namespace Zenmetor.AssetBundles.Internal
           bool swallowed = false;
           if (exception is WebException)
           {
-            WebException webException = ((WebException)exception);
+            WebException webException = (WebException)exception;
             switch (webException.Status)
             {
               case WebExceptionStatus.ProtocolError:
