@@ -134,7 +134,7 @@ namespace Services
 				CheckCurrency();
 		}
 
-		private void OnReward(uint i)
+		private void OnReward(uint amount)
 		{
 			CheckCurrency();
 		}
