@@ -121,7 +121,7 @@ namespace Services
 			// was in contact.
 			System.DateTime lastTime = ( Env.telbeto.lastHeartBeatTime.HasValue && Env.telbeto.lastHeartBeatTime.Value > Env.play.rules.gameState.lastRequestTime ) ? Env.telbeto.lastHeartBeatTime.Value : Env.play.rules.gameState.lastRequestTime;
 			
-			LoggerSingleton<AppLogger>.Warn("ApproximatelyServerTime = " + Env.serverTime.ApproximatelyUtcNow + " LastRequestTime = " + Env.play.rules.gameState.lastRequestTime + " LastHeartBeatTime = " + (Env.telbeto.lastHeartBeatTime.HasValue ? Env.telbeto.lastHeartBeatTime.Value.ToString () : "no value"));
+			AppLogger.Warn("ApproximatelyServerTime = " + Env.serverTime.ApproximatelyUtcNow + " LastRequestTime = " + Env.play.rules.gameState.lastRequestTime + " LastHeartBeatTime = " + (Env.telbeto.lastHeartBeatTime.HasValue ? Env.telbeto.lastHeartBeatTime.Value.ToString () : "no value"));
 			
 			// Approximate server time is used, so a device clock that is off doesn't distort the
 			// gap. Example: 30s since the last heartbeat gives 30.

@@ -176,7 +176,7 @@ namespace Services
 		{
 			if (onlyOnce && _pendingPartnerCurrencyCheck != null)
 			{
-				LoggerSingleton<GlobalLogger>.Info("CGS: checkPartnerCurrency from {0} skipped, one is pending", sender);
+				GlobalLogger.Info("CGS: checkPartnerCurrency from {0} skipped, one is pending", sender);
 				return _pendingPartnerCurrencyCheck;
 			}
 			_pendingPartnerCurrencyCheck = new Cmd_checkPartnerCurrency();
@@ -223,7 +223,7 @@ namespace Services
 				_pending.Remove(sent);
 				if (sent.Value.failed)
 				{
-					LoggerSingleton<GlobalLogger>.Error("CGS: {0} failed", sent.Key.name);
+					GlobalLogger.Error("CGS: {0} failed", sent.Key.name);
 				}
 				else
 				{

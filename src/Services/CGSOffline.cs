@@ -227,7 +227,7 @@ namespace Services
 				case Cmd_markMailMessagesAsRead c:
 					foreach (string id in c.parameters.idContainer.ids)
 					{
-						zenmetor.Telbeto.Telbeto.Instance.MarkMailAsRead(id, r => LoggerSingleton<GlobalLogger>.Info("CGSOffline: mail {0} read", id), 0f);
+						zenmetor.Telbeto.Telbeto.Instance.MarkMailAsRead(id, r => GlobalLogger.Info("CGSOffline: mail {0} read", id), 0f);
 					}
 					return new Cmd_markMailMessagesAsRead.Response();
 				case Cmd_cheat c:
@@ -262,7 +262,7 @@ namespace Services
 			}
 			else
 			{
-				LoggerSingleton<GlobalLogger>.Error("CGSOffline: refused {0}", what is Cmd ? ((Cmd)what).name : what);
+				GlobalLogger.Error("CGSOffline: refused {0}", what is Cmd ? ((Cmd)what).name : what);
 			}
 		}
 
@@ -391,27 +391,27 @@ namespace Services
 		#region IPlayRulesCallbackReceiver: the server has no listeners, it only logs the changes
 		void IPlayRulesCallbackReceiver.OnAddCountable(string itemId)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CGSOffline: added {0}", itemId);
+			GlobalLogger.Info("CGSOffline: added {0}", itemId);
 		}
 
 		void IPlayRulesCallbackReceiver.OnAddWeapon(string itemId)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CGSOffline: added weapon {0}", itemId);
+			GlobalLogger.Info("CGSOffline: added weapon {0}", itemId);
 		}
 
 		void IPlayRulesCallbackReceiver.OnEquipItem(string itemId)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CGSOffline: equipped {0}", itemId);
+			GlobalLogger.Info("CGSOffline: equipped {0}", itemId);
 		}
 
 		void IPlayRulesCallbackReceiver.OnCurrencyAmountChanged(CountableItem.Type currency, int newAmount)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CGSOffline: {0} is now {1}", currency, newAmount);
+			GlobalLogger.Info("CGSOffline: {0} is now {1}", currency, newAmount);
 		}
 
 		void IPlayRulesCallbackReceiver.OnAddWatchdogItem(string itemId)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CGSOffline: timer {0} started", itemId);
+			GlobalLogger.Info("CGSOffline: timer {0} started", itemId);
 		}
 		#endregion
 	}

@@ -50,7 +50,7 @@ namespace Services
 			}
 			else
 			{
-				LoggerSingleton<GlobalLogger>.Warn("DCP: content server not reached ({0}), using the content read last", _file.result);
+				GlobalLogger.Warn("DCP: content server not reached ({0}), using the content read last", _file.result);
 			}
 			_file = null;
 			if (!File.Exists(CachePath))

@@ -126,7 +126,7 @@ namespace Services
 				Pump();
 				return;
 			}
-			LoggerSingleton<GlobalLogger>.Error("NETFLOW: operation {0} failed: {1}", operation.GetType().Name, failure);
+			GlobalLogger.Error("NETFLOW: operation {0} failed: {1}", operation.GetType().Name, failure);
 			_failed = operation;
 			if (_autoResolver && _autoRetries < AutoResolveRetries)
 			{
@@ -161,7 +161,7 @@ namespace Services
 			}
 			catch (Exception e)
 			{
-				LoggerSingleton<GlobalLogger>.Critical("NETFLOW: exception in {0}: {1}", operation.GetType().Name, e);
+				GlobalLogger.Critical("NETFLOW: exception in {0}: {1}", operation.GetType().Name, e);
 				Restart();
 				Dispatch(ErrorDialogType.Restart, e.Message);
 			}

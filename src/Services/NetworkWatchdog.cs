@@ -32,7 +32,7 @@ namespace Services
 				// _attemptsCount grows only on retry and is cleared by Reset.
 				if( _attemptsCount > _maxRetryCount - 1 )
 				{
-					LoggerSingleton<GlobalLogger>.Info( "ERROR DIALOG. MORE THAN 2 RETRY. SET ERROR DIALOG TYPE TO RESTART." );
+					GlobalLogger.Info( "ERROR DIALOG. MORE THAN 2 RETRY. SET ERROR DIALOG TYPE TO RESTART." );
 					description.dialogType = ErrorDialogType.Restart;
 				}
 			}
@@ -87,7 +87,7 @@ namespace Services
 			Action retryNetworkOperation = delegate()
 			{
 				_activeDialog = null;
-				LoggerSingleton<GlobalLogger>.Info( "ERROR DIALOG ACTION. NETWORK OPERATION RETRY: " + printout );
+				GlobalLogger.Info( "ERROR DIALOG ACTION. NETWORK OPERATION RETRY: " + printout );
 				Env.netflow.Retry();
 				++_attemptsCount;
 			};
@@ -95,21 +95,21 @@ namespace Services
 			Action gameRestart = delegate()
 			{
 				_activeDialog = null;
-				LoggerSingleton<GlobalLogger>.Info( "ERROR DIALOG ACTION. CLIENT RESTARTED BY USER DUE TO ERROR IN OPERATION: " + printout );
+				GlobalLogger.Info( "ERROR DIALOG ACTION. CLIENT RESTARTED BY USER DUE TO ERROR IN OPERATION: " + printout );
 				Env.Restart();
 			};
 			
 			Action closeNetworkOperation = delegate()
 			{
 				_activeDialog = null;
-				LoggerSingleton<GlobalLogger>.Info( "ERROR DIALOG ACTION. NETWORK OPERATION CLOSED BY USER: " + printout );
+				GlobalLogger.Info( "ERROR DIALOG ACTION. NETWORK OPERATION CLOSED BY USER: " + printout );
 				Env.netflow.Close();
 			};
 			
 			Action updateAppAction = delegate()
 			{
 				_activeDialog = null;
-				LoggerSingleton<GlobalLogger>.Info( "ERROR DIALOG ACTION. USER CHOSED TO UPDATE CLIENT: " + printout );
+				GlobalLogger.Info( "ERROR DIALOG ACTION. USER CHOSED TO UPDATE CLIENT: " + printout );
 				UnityEngine.Application.OpenURL( ForcedUpdate.GetUpdateURL() );
 			};
 

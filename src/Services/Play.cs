@@ -25,7 +25,7 @@ namespace Services
 
         public void AssignReference (byte[] referenceContent)
         {
-            LoggerSingleton<GlobalLogger>.Info ("Loading reference");
+            GlobalLogger.Info ("Loading reference");
 
             var newReference = new Reference ();
             newReference.ParseTables (new System.IO.MemoryStream (referenceContent)); /// Reference is loaded here
@@ -60,7 +60,7 @@ namespace Services
             }
             catch
             {
-                LoggerSingleton<GlobalLogger>.Critical ("NETWORK ERROR. CAN'T VALIDATE OVERRIDES.");
+                GlobalLogger.Critical ("NETWORK ERROR. CAN'T VALIDATE OVERRIDES.");
 
                 NetworkErrorDesc error = new NetworkErrorDesc ();
                 error.printoutUI = "Error on validate overrides.";
@@ -1314,10 +1314,10 @@ namespace Services
                         {
                             collectingSupplyInProcess = false;
                             DialogWait.HideModal();
-                            LoggerSingleton<GlobalLogger>.Warn("Start Collect Supply. Now = " + Env.serverTime.UtcNow + " last time of collect = " + Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply +" last SupplyCount = "+ Env.play.rules.gameState.PlayerData.SupplyCount + " supply count from responce = "+ s.supplyCount);
+                            GlobalLogger.Warn("Start Collect Supply. Now = " + Env.serverTime.UtcNow + " last time of collect = " + Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply +" last SupplyCount = "+ Env.play.rules.gameState.PlayerData.SupplyCount + " supply count from responce = "+ s.supplyCount);
                             rules.CollectSupply(s.supplyCount);
                             rules.gameState.PlayerData.LastTimeOfCollectSupply = s.lastTimeOfCollectSupply;
-                            LoggerSingleton<GlobalLogger>.Warn("End Collect Supply. Now = " + Env.serverTime.UtcNow + " last time of collect = " + Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply + " last SupplyCount = " + Env.play.rules.gameState.PlayerData.SupplyCount);
+                            GlobalLogger.Warn("End Collect Supply. Now = " + Env.serverTime.UtcNow + " last time of collect = " + Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply + " last SupplyCount = " + Env.play.rules.gameState.PlayerData.SupplyCount);
                             
                             Env.supplyCollector.Collect();
                             Env.netflow.EnableAutoResolver();

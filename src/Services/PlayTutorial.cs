@@ -11,7 +11,7 @@ namespace Services
 		{
 			rules.SetTutorialStep(step);
 			Env.cgs.SendCmd_setTutorialStep(new Cmd_setTutorialStep.Request.Parameters { step = step },
-				response => LoggerSingleton<GlobalLogger>.Info("Tutorial step {0} saved", step));
+				response => GlobalLogger.Info("Tutorial step {0} saved", step));
 		}
 	}
 }

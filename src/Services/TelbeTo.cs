@@ -45,8 +45,8 @@ namespace Services
 
 		public virtual void Initialize(string cgsServerCode, string gameCode)
 		{
-			LoggerSingleton<GlobalLogger>.Info("CK3 NETWORK: Using Zenmetor.CGS id = " + cgsServerCode);
-			LoggerSingleton<GlobalLogger>.Info("CK3 NETWORK: Using Zenmetor.GameCode = " + gameCode);
+			GlobalLogger.Info("CK3 NETWORK: Using Zenmetor.CGS id = " + cgsServerCode);
+			GlobalLogger.Info("CK3 NETWORK: Using Zenmetor.GameCode = " + gameCode);
 			this.cgsServerCode = cgsServerCode;
 			
 			//--- Set this before calling InitTelbeto.

@@ -174,7 +174,7 @@ namespace Zenmetor.AssetBundles.Internal
       }
       catch (Exception exception)
       {
-        LoggerSingleton<Logger>.Warn("Dismiss - Caught exception:\n\n{0}\n\n", exception.ToString());
+        Logger.Warn("Dismiss - Caught exception:\n\n{0}\n\n", exception.ToString());
       }
       return dismissed;
     }
@@ -242,7 +242,7 @@ namespace Zenmetor.AssetBundles.Internal
           }
           catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Error("DispatchException - While closing file stream caught exception:\n\n{0}\n\n", closeException.ToString());
+            Logger.Error("DispatchException - While closing file stream caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
         
@@ -254,7 +254,7 @@ namespace Zenmetor.AssetBundles.Internal
           }
           catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Warn("DispatchException - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
+            Logger.Warn("DispatchException - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
 
@@ -266,7 +266,7 @@ namespace Zenmetor.AssetBundles.Internal
           }
           catch (Exception closeException)
           {
-            LoggerSingleton<Logger>.Warn("DispatchException - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
+            Logger.Warn("DispatchException - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
           }
         }
 
@@ -354,7 +354,7 @@ namespace Zenmetor.AssetBundles.Internal
       }
       catch (Exception exception)
       {
-        LoggerSingleton<Logger>.Debug("GetBody - Failed to make request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
+        Logger.Debug("GetBody - Failed to make request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
         DispatchException(download, exception);
       }
     }
@@ -387,7 +387,7 @@ namespace Zenmetor.AssetBundles.Internal
               {
                 if (download.headers.statusCode < 400)
                 {
-                  LoggerSingleton<Logger>.Error("GetBodyResponse - Not supported status code {0} gotten in response on HTTP HEAD request to \"{1}\"", download.headers.statusCode, remoteURL);
+                  Logger.Error("GetBodyResponse - Not supported status code {0} gotten in response on HTTP HEAD request to \"{1}\"", download.headers.statusCode, remoteURL);
                 }
                 break;
               }
@@ -489,7 +489,7 @@ namespace Zenmetor.AssetBundles.Internal
       }
       catch (Exception exception)
       {
-        LoggerSingleton<Logger>.Debug("GetBodyResponse - Failed to get server response (or parse it) on request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
+        Logger.Debug("GetBodyResponse - Failed to get server response (or parse it) on request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
         DispatchException(download, exception);
       }
     }
@@ -588,7 +588,7 @@ namespace Zenmetor.AssetBundles.Internal
                 }
                 catch (Exception closeException)
                 {
-                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
+                  Logger.Warn("GetBodyStream - While closing response stream caught exception:\n\n{0}\n\n", closeException.ToString());
                 }
               }
 
@@ -601,7 +601,7 @@ namespace Zenmetor.AssetBundles.Internal
                 }
                 catch (Exception closeException)
                 {
-                  LoggerSingleton<Logger>.Warn("GetBodyStream - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
+                  Logger.Warn("GetBodyStream - While closing response caught exception:\n\n{0}\n\n", closeException.ToString());
                 }
               }
 
@@ -630,7 +630,7 @@ namespace Zenmetor.AssetBundles.Internal
       }
       catch (Exception exception)
       {
-        LoggerSingleton<Logger>.Debug("GetBodyStream - Failed to retrieve content from response on request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
+        Logger.Debug("GetBodyStream - Failed to retrieve content from response on request to \"{0}\". Caught exception:\n\n{1}\n\n", remoteURL, exception.ToString());
         DispatchException(download, exception);
       }
     }
@@ -652,7 +652,7 @@ namespace Zenmetor.AssetBundles.Internal
       }
       catch (Exception exception)
       {
-        LoggerSingleton<Logger>.Error("ComputeMD5 - Caught exception:\n\n{0}\n\n", exception.ToString());
+        Logger.Error("ComputeMD5 - Caught exception:\n\n{0}\n\n", exception.ToString());
         md5 = null;
       }
       return md5;
@@ -664,7 +664,7 @@ namespace Zenmetor.AssetBundles.Internal
 
       if (download.headers.contentLength > 0)
       {
-        LoggerSingleton<Logger>.Debug("MakeSure - ContentLength: {0} <> {1}", download.headers.contentLength, download.aggregatedBufferSize);
+        Logger.Debug("MakeSure - ContentLength: {0} <> {1}", download.headers.contentLength, download.aggregatedBufferSize);
         if (download.headers.contentLength != download.aggregatedBufferSize) { result = Result.WrongChecksum; return; }
       }
 
@@ -673,14 +673,14 @@ namespace Zenmetor.AssetBundles.Internal
       if (download.headers.contentMD5 != null)
       {
         computedMD5 = computedMD5 != null ? computedMD5 : ComputeMD5();
-        LoggerSingleton<Logger>.Debug("MakeSure - MD5: {0} <> {1}", download.headers.contentMD5 != null ? download.headers.contentMD5 : "null", computedMD5 != null ? computedMD5 : "null");
+        Logger.Debug("MakeSure - MD5: {0} <> {1}", download.headers.contentMD5 != null ? download.headers.contentMD5 : "null", computedMD5 != null ? computedMD5 : "null");
         if (computedMD5 != null && download.headers.contentMD5.ToLower() != computedMD5.ToLower() && download.headers.contentMD5 != Convert.ToBase64String(Convert.FromHexString(computedMD5))) { result = Result.WrongChecksum; return; }
       }
 
       if (download.headers.server == "AmazonS3" && download.headers.entityTag != null)
       {
         computedMD5 = computedMD5 != null ? computedMD5 : ComputeMD5();
-        LoggerSingleton<Logger>.Debug("MakeSure - ETag: {0} <> {1}", download.headers.entityTag != null ? download.headers.entityTag : "null", computedMD5 != null ? computedMD5 : "null");
+        Logger.Debug("MakeSure - ETag: {0} <> {1}", download.headers.entityTag != null ? download.headers.entityTag : "null", computedMD5 != null ? computedMD5 : "null");
         if (computedMD5 != null && download.headers.entityTag.ToLower() != string.Format("\"{0}\"", computedMD5.ToLower())) { result = Result.WrongChecksum; return; }
       }
 
