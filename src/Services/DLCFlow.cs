@@ -15,7 +15,7 @@ namespace Services
     /// </summary>
     public class DLCFlow : Service
     {
-        public class Logger : LoggerSingleton<DLCFlow.Logger>
+        public class Logger : LoggerSingleton<Logger>
         {
             public Logger()
             {
@@ -42,7 +42,7 @@ namespace Services
         /// Defaults to Error, the first enum member, so Update does nothing until StartGame sets
         /// Start.
         /// </summary>
-        private DLCFlow.State _state;
+        private State _state;
 
         /// <summary>
         /// Reset on every SetState, so a state only advances after its own CompleteState call.
@@ -79,7 +79,7 @@ namespace Services
         {
             _onIdleHandler = onGameStateSequenceCompleted;
             _processLocalizationOnly = processLocalizationOnly;
-            SetState(DLCFlow.State.Start);
+            SetState(State.Start);
         }
 
         public override void Update()
@@ -95,7 +95,7 @@ namespace Services
         {
             // Progress is logged every frame while in Load, before checking completion, so the
             // last frame of loading is logged too.
-            if (_state == DLCFlow.State.Load)
+            if (_state == State.Load)
             {
                 UpdateLoading();
             }
@@ -103,58 +103,58 @@ namespace Services
             {
                 switch (_state)
                 {
-                    case DLCFlow.State.Start:
+                    case State.Start:
                         {
-                            SetState(DLCFlow.State.CollectPacks);
+                            SetState(State.CollectPacks);
                             return;
                         }
-                    case DLCFlow.State.CollectPacks:
+                    case State.CollectPacks:
                         {
-                            SetState(DLCFlow.State.CheckStatus);
+                            SetState(State.CheckStatus);
                             return;
                         }
-                    case DLCFlow.State.CheckStatus:
+                    case State.CheckStatus:
                         {
                             // Localization-only runs skip the inventory and store collection and
                             // go straight to the language pack.
                             if (_processLocalizationOnly)
                             {
-                                this.SetState(DLCFlow.State.CollectPacksLocalization);
+                                this.SetState(State.CollectPacksLocalization);
                                 return;
                             }
-                            this.SetState(DLCFlow.State.CollectPacksForLoading);
+                            this.SetState(State.CollectPacksForLoading);
                             return;
                         }
-                    case DLCFlow.State.CollectPacksForLoading:
+                    case State.CollectPacksForLoading:
                         {
-                            SetState(DLCFlow.State.CollectPacksFromInventory);
+                            SetState(State.CollectPacksFromInventory);
                             return;
                         }
-                    case DLCFlow.State.CollectPacksFromInventory:
+                    case State.CollectPacksFromInventory:
                         {
-                            SetState(DLCFlow.State.CollectPacksFromStore);
+                            SetState(State.CollectPacksFromStore);
                             return;
                         }
-                    case DLCFlow.State.CollectPacksFromStore:
+                    case State.CollectPacksFromStore:
                         {
-                            SetState(DLCFlow.State.CollectPacksLocalization);
+                            SetState(State.CollectPacksLocalization);
                             return;
                         }
-                    case DLCFlow.State.CollectPacksLocalization:
+                    case State.CollectPacksLocalization:
                         {
-                            SetState(DLCFlow.State.Load);
+                            SetState(State.Load);
                             return;
                         }
-                    case DLCFlow.State.Load:
+                    case State.Load:
                         {
-                            SetState(DLCFlow.State.Idle);
+                            SetState(State.Idle);
                             return;
                         }
                 }
             }
         }
 
-        private void SetState(DLCFlow.State state)
+        private void SetState(State state)
         {
             this._state = state;
             StartState();
@@ -166,39 +166,36 @@ namespace Services
         /// </summary>
         private void StartState()
         {
-            LoggerSingleton<DLCFlow.Logger>.Info("state started -> {0}", new object[]
-			{
-				this._state
-			});
+            Logger.Info("state started -> {0}", _state);
             LoadingLogger.Info("DLCFlow.StartState" + _state);
             this._stateCompleted = false;
             switch (this._state)
             {
-                case DLCFlow.State.Idle:
+                case State.Idle:
                     this.OnIdle();
                     break;
-                case DLCFlow.State.Start:
+                case State.Start:
                     this.Start();
                     break;
-                case DLCFlow.State.CollectPacks:
+                case State.CollectPacks:
                     this.CollectPacks();
                     break;
-                case DLCFlow.State.CheckStatus:
+                case State.CheckStatus:
                     this.CheckStatus();
                     break;
-                case DLCFlow.State.CollectPacksForLoading:
+                case State.CollectPacksForLoading:
                     this.CollectPacksForLoading();
                     break;
-                case DLCFlow.State.CollectPacksFromInventory:
+                case State.CollectPacksFromInventory:
                     this.CollectPacksFromInventory();
                     break;
-                case DLCFlow.State.CollectPacksFromStore:
+                case State.CollectPacksFromStore:
                     this.CollectPacksFromStore();
                     break;
-                case DLCFlow.State.CollectPacksLocalization:
+                case State.CollectPacksLocalization:
                     this.CollectPacksLocalization();
                     break;
-                case DLCFlow.State.Load:
+                case State.Load:
                     this.Load();
                     break;
             }
@@ -207,10 +204,7 @@ namespace Services
         private void CompleteState()
         {
             this._stateCompleted = true;
-            LoggerSingleton<DLCFlow.Logger>.Info("state completed -> {0}", new object[]
-			{
-				this._state
-			});
+            Logger.Info("state completed -> {0}", _state);
         }
 
         private void Start()
@@ -258,26 +252,18 @@ namespace Services
         {
             InventoryRef inventory = Env.play.rules.gameState.Inventory;
             List<string> equippedWeaponIds = inventory.GetEquippedWeaponIds();
-            using (List<string>.Enumerator enumerator = equippedWeaponIds.GetEnumerator())
+            foreach (string weaponId in equippedWeaponIds)
             {
-                while (enumerator.MoveNext())
+                string pack_id = Env.play.reference.Get<PlayerWeaponRef>(weaponId).pack_id;
+                if (pack_id != null && pack_id.Length > 0)
                 {
-                    string weaponId = enumerator.Current;
-                    string pack_id = Env.play.reference.Get<PlayerWeaponRef>(weaponId).pack_id;
-                    if (pack_id != null && pack_id.Length > 0)
+                    DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
+                    // Other statuses are left alone, so a present, current pack is not
+                    // downloaded again.
+                    if (packStatus == DLC.AssetBundlePack.Status.NotPresent || packStatus == DLC.AssetBundlePack.Status.Outdated)
                     {
-                        DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
-                        // Other statuses are left alone, so a present, current pack is not
-                        // downloaded again.
-                        if (packStatus == DLC.AssetBundlePack.Status.NotPresent || packStatus == DLC.AssetBundlePack.Status.Outdated)
-                        {
-                            LoggerSingleton<DLCFlow.Logger>.Info("weapon \"{0}\" in inventory, but it's pack \"{1}\" is not present -> will be loaded", new object[]
-							{
-								weaponId,
-								pack_id
-							});
-							_dlc.AddPackToLoad(pack_id);
-                        }
+                        Logger.Info("weapon \"{0}\" in inventory, but it's pack \"{1}\" is not present -> will be loaded", weaponId, pack_id);
+						_dlc.AddPackToLoad(pack_id);
                     }
                 }
             }
@@ -299,11 +285,7 @@ namespace Services
                     DLC.AssetBundlePack.Status packStatus = _dlc.GetPackStatus(pack_id);
                     if (packStatus == DLC.AssetBundlePack.Status.NotPresent || packStatus == DLC.AssetBundlePack.Status.Outdated)
                     {
-                        LoggerSingleton<DLCFlow.Logger>.Info("Store item \"{0}\" uses pack \"{1}\" -> will be loaded", new object[]
-						{
-							storeItem.id,
-							pack_id
-						});
+                        Logger.Info("Store item \"{0}\" uses pack \"{1}\" -> will be loaded", storeItem.id, pack_id);
 						_dlc.AddPackToLoad(pack_id);
                     }
                 }
@@ -323,11 +305,7 @@ namespace Services
             PackRef localizationPack = localizationPacks.Find((PackRef pack) => pack.ContainsLocale(locale));
             if (localizationPack == null)
             {
-                LoggerSingleton<DLCFlow.Logger>.Warn("Locale \"{0}\" was not found, using default \"{1}\"", new object[]
-				{
-					locale,
-					"en"
-				});
+                Logger.Warn("Locale \"{0}\" was not found, using default \"{1}\"", locale, "en");
                 localizationPack = localizationPacks.Find((PackRef pack) => pack.ContainsLocale("en"));
             }
 			// If no localization pack contains the locale or "en", localizationPack is null here and this
@@ -346,24 +324,20 @@ namespace Services
         /// </summary>
         private void UpdateLoading()
         {
-            LoggerSingleton<DLCFlow.Logger>.Info("load pack " + _dlc.packIDOnLoad + " progress = " + _dlc.GetLoadingProgress(_dlc.packIDOnLoad), new object[]{});
+            Logger.Info("load pack " + _dlc.packIDOnLoad + " progress = " + _dlc.GetLoadingProgress(_dlc.packIDOnLoad));
         }
 
         private void OnError(Error error)
         {
-            LoggerSingleton<DLCFlow.Logger>.Info("error {0} in state {1}", new object[]
-			{
-				error,
-				_state
-			});
+            Logger.Info("error {0} in state {1}", error, _state);
             // Only a loading failure offers the player a retry; errors in other states just stop
             // in Error.
-            if (_state == DLCFlow.State.Load)
+            if (_state == State.Load)
             {
                 OnLoadingError();
             }
             // Runs after OnLoadingError, so the flow sits in Error until the player presses RETRY.
-            SetState(DLCFlow.State.Error);
+            SetState(State.Error);
         }
 
         private void OnLoadingError()
@@ -373,7 +347,7 @@ namespace Services
             {
                 // Retry restarts from CheckStatus rather than Load, so pack status is checked
                 // again and collection runs again before loading.
-                SetState(DLCFlow.State.CheckStatus);
+                SetState(State.CheckStatus);
                 LoadingScreen.ShowBootLoading();
             }, "RETRY");
         }
